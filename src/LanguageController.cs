@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class LanguageController : MonoBehaviour {
+	public Language currentLanguage = Language.English;
+	
+	
+	private void Start () {
+		LanguageManager.LoadLanguageFile(currentLanguage);
+	}
+	
+}
