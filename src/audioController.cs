@@ -29,7 +29,7 @@ public class audioController : MonoBehaviour {
 	/// Picks one name at random; Random.Range with ints excludes the upper bound, so any index
 	/// 0..Length-1 can come up, and an empty array throws.
 	/// </summary>
-	public void PlaySounds ( string[] sounds ) {
+	public void PlaySounds ( params string[] sounds ) {
 		if ( ObscuredPrefs.GetBool("sound") ) {
 			audioPlayer.pitch =  1.0f;
 			AudioClip audioClip = Resources.Load( "sound/" + sounds[ Random.Range(0, sounds.Length) ] ) as AudioClip;

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using CyteTor.GoogleAnalytics;
 
 using System.Text.RegularExpressions;
 using System.IO;

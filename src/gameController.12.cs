@@ -656,4 +656,241 @@ public partial class gameController : MonoBehaviour {
 
 
 	}
+
+	/// <summary>
+	/// Deals the top of the deck (deck[0]) into every empty table slot, in slot order; cards left
+	/// from the last room stay where they are. It stops early when the deck runs out, and the win
+	/// check stays with CoCheckIfRoomIsComplete. The first deal of a run also brings in the hero
+	/// card, the pause button and the deck banner, and the first shuffle plays before any card.
+	/// Input comes back at the end.
+	/// </summary>
+	IEnumerator CoDealCards () {
+		canTap = false;
+		// Pause is blocked while the cards are dealt, as in CoSuicide, and turned back on at the end.
+		DisablePauseButton ();
+
+		//FIRST DEAL: HERO CARD AND PAUSE BUTTON COME IN
+		if (firstDeal) {
+			firstDeal = false;
+
+			// The hero card rises from below the table (see Start) to its place over playerButton,
+			// where CreateGameState puts it directly when a saved run is resumed.
+			playerCard.GetComponent<playerCardController> ().MoveToLayer (4);
+			iTween.MoveTo (playerCard, iTween.Hash ("x", playerButton.transform.localPosition.x, "y", playerButton.transform.localPosition.y, "islocal", true, "easeType", "easeOutQuad", "time", 0.5f));
+			iTween.RotateTo (playerCard, iTween.Hash ("z", 0, "islocal", true, "easeType", "easeOutQuad", "time", 0.5f));
+
+			// The same slide-in as CreateGameState; the collider is turned on at the end.
+			iTween.MoveTo (pauseBtnObj, iTween.Hash ("x", 475, "y", 8, "islocal", true, "easeType", "easeOutBounce", "time", 1f));
+
+			yield return new WaitForSeconds (0.5f);
+		}
+
+		// The deck banner opens once per scene. The tutorial keeps it closed until step 23, which
+		// opens it the same way.
+		if (!banderoleOpen && ObscuredPrefs.GetString ("gameMode") != "tutorial") {
+			GameObject.Find ("deckAnim").GetComponent<tk2dSpriteAnimator> ().Play ("open");
+			banderoleOpen = true;
+			iTween.MoveTo (GameObject.Find ("maskAnim"), iTween.Hash ("x", -168, "y", -164, "islocal", true, "easeType", "easeInQuad", "time", .9f));
+
+			yield return new WaitForSeconds (.9f);
+			Destroy (GameObject.Find ("maskAnim"));
+		}
+
+		//FIRST SHUFFLE
+		// The tutorial plays its shuffle at step 1 and clears the flag there; a resumed run clears
+		// it in CreateGameState.
+		if (firstShuffle) {
+			firstShuffle = false;
+			keeper.PlayAnimation ("shuffleStart");
+			if (activeDealer == 1 && !ObscuredPrefs.GetBool ("energySave")) {
+				audioPlayer.PlaySound ("alchiShuffle");
+			} else {
+				audioPlayer.PlaySound ("hoerniShuffle");
+			}
+			yield return new WaitForSeconds (1.5f);
+			keeper.PlayAnimation ("idle");
+		}
+
+		// The tutorial's deal at step 2 only brings the hero in; its first room is dealt at step 7,
+		// after the hands, the backpack and the four slots have been shown empty (steps 3 to 6).
+		if (ObscuredPrefs.GetString ("gameMode") == "tutorial" && tutorialStep == 2) {
+			tutorialStep = 3;
+			canAdvancedTutorial = true;
+		} else {
+			GameObject[] slots = {slot0, slot1, slot2, slot3};
+
+			for (int i = 0; i < 4; i++) {
+				if (playCards [i] == empty && deck.Count > 0) {
+					keeper.PlayAnimation ("draw");
+
+					yield return new WaitForSeconds (0.1f);
+
+					GameObject card = PoolManager.Pools ["Pool"].Spawn ("card").gameObject;
+					card.transform.parent = tableObj.transform;
+					GameObject target = deckButton;
+					if (activeDealer == 1) {
+						target = dealAnchorObj;
+					}
+					card.transform.position = target.transform.position;
+					card.transform.localScale = new Vector3 (0.3f, 0.3f, 0.3f);
+					card.transform.localPosition = new Vector3 (card.transform.localPosition.x, card.transform.localPosition.y - 70, -1);
+
+					// The top card leaves the deck.
+					string nextCard = deck [0];
+					deck.RemoveAt (0);
+
+					string[] cardDetails = nextCard.Split ('/');
+					cardData cD = card.GetComponent<cardData> ();
+
+					// Same special-card rule as the other draws (CoExchange, CoSuicide, CoFaith).
+					if (cardDetails.Length > 1) {
+						if (cardDetails [0].Length > 1) {
+							cD.specialParticle = true;
+						}
+					} else {
+						cD.specialParticle = true;
+					}
+					cD.cardType = nextCard;
+
+					cD.SetupCard ();
+					// A dealt headhunt card shows the current kill count, as CreateGameState does.
+					if (cD.cardType == "headhunt") {
+						cD.UpdateHeadHuntAmount ();
+					}
+					UpdateDeckDisplay ();
+
+					cD.MoveCardToLayer (GetNextHighestSortLayer ());
+					cD.DisplayBack ();
+					playCards [i] = card;
+
+					audioPlayer.PlaySounds (new string[]{"cardHoerniPlay1", "cardHoerniPlay2", "cardHoerniPlay3", "cardHoerniPlay4"});
+					if (activeDealer == 2) {
+						audioPlayer.PlaySounds (new string[]{"undeadRope0", "undeadRope1", "undeadRope2", "undeadRope3"});
+						audioPlayer.PlaySounds (new string[]{"undeadBone0", "undeadBone1", "undeadBone2", "undeadBone3"});
+					}
+
+					keeper.UpdateCardStack ();
+					iTween.MoveTo (card, iTween.Hash ("x", slots [i].transform.localPosition.x, "y", slots [i].transform.localPosition.y, "islocal", true, "easeType", "easeOutQuad", "time", 0.3f));
+					iTween.ScaleTo (card, iTween.Hash ("x", 1, "y", 1, "z", 1, "islocal", true, "easeType", "easeOutQuad", "time", 0.3f));
+					iTween.RotateTo (card, iTween.Hash ("z", Random.Range (3, -3), "islocal", true, "easeType", "easeOutQuad", "time", 0.3f));
+
+					yield return new WaitForSeconds (0.3f);
+
+					if (card.GetComponent<BoxCollider> ()) {
+						card.GetComponent<BoxCollider> ().enabled = true;
+					} else {
+						card.AddComponent<BoxCollider> ();
+					}
+
+					cD.FlipVisible (slots [i]);
+				}
+			}
+		}
+
+		// A new room may be skipped again. As in CreateGameState, a room with an empty slot (the
+		// deck ran out) cannot be skipped.
+		canSkip = true;
+		foreach (GameObject card in playCards) {
+			if (card == empty) {
+				canSkip = false;
+			}
+		}
+
+		UpdateDeckDisplay ();
+		keeper.UpdateCardStack ();
+		EnablePauseButton ();
+		canTap = true;
+	}
+
+	/// <summary>
+	/// Skips the room on the table (the deck button, tapped while canSkip; tutorial step 26). The
+	/// skip costs redrawCost health, the cost shown on the deck banner ("%-" + redrawCost), and
+	/// each skip raises the next one by redrawRaise. The room's cards go back under the deck (the
+	/// end of the list, deals take deck[0]) as CoVanish returns them, then a new room is dealt.
+	/// Running out of health on the cost ends the run unless a revive charge is left.
+	/// </summary>
+	IEnumerator CoSkipRoom () {
+		canTap = false;
+		canSkip = false;
+		DisablePauseButton ();
+
+		//PAY THE SKIP WITH HEALTH
+		int cost = redrawCost;
+
+		playerCard.GetComponent<playerCardController> ().CheckPlayerHp (health, health - cost);
+		health -= cost;
+		if (health < 0) {health = 0;}
+
+		CreateFloaterAtCard (playerCard, "-" + cost);
+		StartCoroutine (Shake (8f, 0.3f));
+		string player = "player";
+		if (playerCard.GetComponent<playerCardController> ().isAndroid) {
+			player = "android";
+		}
+		audioPlayer.PlaySound (player + "Hit");
+		iTween.PunchScale (playerCard, iTween.Hash ("x", -0.4f, "y", -0.4f, "z", -0.4f, "time", 1f));
+		UpdateMainDisplay ();
+
+		// The next skip costs more.
+		redrawCost += redrawRaise;
+		UpdateDeckDisplay ();
+
+		yield return new WaitForSeconds (0.3f);
+
+		if (health <= 0) {
+			if (reviveActive > 0) {
+				CreateFloaterAtCard (playerCard, "Revived");
+				health = 1;
+				playerCard.GetComponent<playerCardController> ().CheckPlayerHp (1, 1);
+				reviveActive--;
+				if (reviveActive == 0) {RemoveStatusIcon ("revive");}
+				UpdateMainDisplay ();
+
+				yield return new WaitForSeconds (0.3f);
+			} else {
+				StartCoroutine (CoPlayerDeath ());
+				yield break;
+			}
+		}
+
+		//HIDE THE ROOM
+		// All cards turn at once, so that in the tutorial the skip and the new room fit in the 4 s
+		// that step 26 waits before its next bubble.
+		foreach (GameObject card in playCards) {
+			if (card != empty) {
+				card.GetComponent<cardData> ().HideCard ();
+				card.GetComponent<BoxCollider> ().enabled = false;
+			}
+		}
+
+		yield return new WaitForSeconds (0.3f);
+
+		//ROOM GOES BACK UNDER THE DECK
+		foreach (GameObject card in playCards) {
+			if (card != empty) {
+				audioPlayer.PlaySounds (new string[]{"cardHoerniPlay1", "cardHoerniPlay2", "cardHoerniPlay3", "cardHoerniPlay4"});
+
+				GameObject target = deckButton;
+				if (activeDealer == 1) {
+					target = dealAnchorObj;
+				}
+				iTween.MoveTo (card, iTween.Hash ("x", target.transform.position.x, "y", target.transform.position.y, "islocal", false, "easeType", "easeOutQuad", "time", 0.3f));
+				iTween.ScaleTo (card, iTween.Hash ("x", .5, "y", .5, "islocal", true, "easeType", "easeOutQuad", "time", 0.3f));
+
+				yield return new WaitForSeconds (0.3f);
+
+				deck.Add (GetCardCodeForCard (card));
+
+				// PlayCardsRemove only swaps in the empty placeholder, so the foreach is not
+				// disturbed.
+				PlayCardsRemove (card);
+				keeper.UpdateCardStack ();
+				UpdateDeckDisplay ();
+
+				PoolManager.Pools["Pool"].Despawn (card.transform, scalerObj.transform);
+			}
+		}
+
+		StartCoroutine (CoDealCards ());
+	}
 }

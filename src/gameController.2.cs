@@ -5,7 +5,6 @@ using System.Linq;
 using System;
 using CodeStage.AntiCheat.ObscuredTypes;
 using MiniJSON;
-using NativeAlertPlugin;
 
 public partial class gameController : MonoBehaviour {
 

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
 using Holoville.HOTween;
-using tk2dRuntime;
 using CodeStage.AntiCheat.ObscuredTypes;
 using PathologicalGames;
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 using System.Collections;
 using Holoville.HOTween;
 using System.Collections.Generic;
@@ -100,6 +99,23 @@ public partial class gameController : MonoBehaviour {
 				card.GetComponent<cardData>().DisplayEquip("right");
 			}
 		}
+	}
+
+	/// <summary>
+	/// Sends a dropped card back to the local x and y it was picked up at, as constructedController
+	/// does. Taps stay blocked for 0.25 s, just longer than the 0.2 s tweens, so the card cannot be
+	/// grabbed mid-flight; they come back afterwards, which is what the drop paths that cleared
+	/// canTap before falling back here rely on.
+	/// </summary>
+	private IEnumerator MoveCardToOrgPosition(GameObject card, float x, float y) {
+
+		canTap = false;
+		iTween.MoveTo (card, iTween.Hash ("x", x, "y", y, "islocal", true, "easeType", "easeOutQuad", "time", .2f));
+		iTween.ScaleTo (card, iTween.Hash ("x", 1f, "y", 1f, "islocal", true, "easeType", "easeOutQuad", "time", .2f));
+
+		yield return new WaitForSeconds(.25f);
+		cardTapedOn = null;
+		canTap = true;
 	}
 
 	/// <summary>

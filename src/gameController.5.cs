@@ -4,11 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-using UnityEngine.UI;
-using com.copyright.cardroomnightmares.enums;
 using CodeStage.AntiCheat.ObscuredTypes;
-using Firebase.Analytics;
-using TDTK;
 using System.Text;
 
 

@@ -991,4 +991,163 @@ public partial class gameController : MonoBehaviour {
 		
 		StartCoroutine(CoCheckIfRoomIsComplete());
 	}
+	
+	/// <summary>
+	/// A monster (selectedPlayCard) dropped on the hero hits the player for its amount, the way the
+	/// overflow past a shield does in CoCheckPlayerHand. A reflect charge turns the hit back on the
+	/// monster instead: the player takes nothing and one charge is spent. Either way the monster is
+	/// used up. Running out of health spends a revive charge or ends the run.
+	/// </summary>
+	IEnumerator CoCheckPlayer()
+	{
+		// Only a monster taken from the table clears canSkip, as in CoCheckPlayerHand.
+		var playCardList = playCards.ToList();
+		
+		if(playCardList.Contains(selectedPlayCard))
+		{
+			canSkip = false;
+		}
+		
+		UpdateDeckDisplay();
+		selectedPlayCard.GetComponent<cardData>().MoveCardToLayer(GetNextHighestSortLayer());
+		
+		// shift the monster onto the player
+		iTween.MoveTo(selectedPlayCard, iTween.Hash(
+								"x", playerButton.transform.localPosition.x, 
+								"y", playerButton.transform.localPosition.y-100f, 
+								"islocal", true,
+								"easeType", "easeOutQuad",
+								"time", 0.2f));
+		
+		yield return new WaitForSeconds(0.2f);
+		
+		selectedPlayCard.GetComponent<cardData>().FadeOut(false);
+		AddCardToRemovedCards(selectedPlayCard);
+		
+		yield return new WaitForSeconds(0.3f);
+		
+		int damage = selectedPlayCard.GetComponent<cardData>().amount;
+		
+		if(reflectActive > 0)
+		{
+			// The reflect charge takes the hit. The icon goes when the last charge is spent.
+			reflectActive--;
+			
+			if(reflectActive == 0)
+				RemoveStatusIcon("reflect");
+			
+			audioPlayer.PlaySound("shieldHit0");
+			StartCoroutine(Shake(8f, 0.3f));
+			StartCoroutine(CreateBlockParticleAt(playerButton));
+			CreateFloaterAtCard(playerCard, LanguageManager.GetText("cardtype.reflect"));
+			
+			selectedPlayCard.GetComponent<cardData>().Hit();
+			audioPlayer.PlaySounds(new string[] {"monsterHit1","monsterHit2"});
+		}else
+		{
+			// CheckPlayerHp takes the unclamped value, before health is clamped at 0.
+			playerCard.GetComponent<playerCardController>().CheckPlayerHp(health, health - damage);
+			
+			health -= damage;
+			
+			if(health < 0)
+				health = 0;
+			
+			if(resetDamageTaken)
+			{
+				damageTakenThisTurn = damage;
+				resetDamageTaken = false;
+			}else
+			{
+				damageTakenThisTurn += damage;
+			}
+			
+			StartCoroutine(Shake(8f, 0.3f));
+			
+			CreateFloaterAtCard(playerCard, "-"+damage);
+			StartCoroutine(CreateAttackParticleAt(playerButton));
+			string player = "player";
+			if(playerCard.GetComponent<playerCardController>().isAndroid)
+			{
+				player = "android";
+			}
+			audioPlayer.PlaySound(player+"Hit");
+			audioPlayer.PlaySounds(new string[] {"swordHit1","swordHit2","swordHit3"});
+			iTween.PunchScale(playerCard, iTween.Hash("x", -0.4f, "y", -0.4f, "z", -0.4f, "time",1f));
+			UpdateMainDisplay();
+		}
+		
+		yield return new WaitForSeconds(0.3f);
+		
+		PlayCardsRemove(selectedPlayCard);
+		
+		PoolManager.Pools["Pool"].Despawn(selectedPlayCard.transform, scalerObj.transform);
+		
+		// A monster can also be held (after a morph) or sit in the backpack (after a steal).
+		if(selectedPlayCard == leftHand)
+			leftHand = null;
+		else if(selectedPlayCard == rightHand)
+			rightHand = null;
+		else if(selectedPlayCard == equip)
+			equip = null;
+		
+		selectedPlayCard = null;
+		
+		if(health <= 0)
+		{
+			if(reviveActive > 0)
+			{
+				CreateFloaterAtCard(playerCard, "Revived");
+				health = 1;
+				playerCard.GetComponent<playerCardController>().CheckPlayerHp(1, 1);
+				reviveActive--;
+				
+				if(reviveActive == 0)
+					RemoveStatusIcon("revive");
+				
+				UpdateMainDisplay();
+				
+				yield return new WaitForSeconds(0.3f);
+				StartCoroutine(CoCheckIfRoomIsComplete());
+			}else
+			{
+				StartCoroutine(CoPlayerDeath());
+			}
+		}else
+		{
+			StartCoroutine(CoCheckIfRoomIsComplete());
+		}
+	}
+	
+	/// <summary>
+	/// A potion or coin dropped on the hero goes into the first empty hand, left before right, and
+	/// CoCheckPlayerHand drinks or cashes it there. A card already held, or both hands full, sends
+	/// it back to where it was picked up (orgX, orgY).
+	/// </summary>
+	IEnumerator CoCheckIfHandsAreEmpty(GameObject card, float orgX, float orgY)
+	{
+		// The same conditions as a drop on an empty hand button.
+		if(card == leftHand || card == rightHand)
+		{
+			StartCoroutine(MoveCardToOrgPosition(card, orgX, orgY));
+		}
+		else if(leftHand == null)
+		{
+			audioPlayer.PlaySounds(new string[] {"cardHoerniPlay1","cardHoerniPlay3"});
+			UpdateDeckDisplay();
+			StartCoroutine(CoCheckPlayerHand(playerLeftHandButton, "left"));
+		}
+		else if(rightHand == null)
+		{
+			audioPlayer.PlaySounds(new string[] {"cardHoerniPlay1","cardHoerniPlay3"});
+			UpdateDeckDisplay();
+			StartCoroutine(CoCheckPlayerHand(playerRightHandButton, "right"));
+		}
+		else
+		{
+			StartCoroutine(MoveCardToOrgPosition(card, orgX, orgY));
+		}
+		
+		yield return new WaitForSeconds(0.01f);
+	}
 }

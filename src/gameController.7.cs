@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using PathologicalGames;
-using UnityEngine.UI;
 using CodeStage.AntiCheat.ObscuredTypes;
 
 public partial class gameController : MonoBehaviour {

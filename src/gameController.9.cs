@@ -787,4 +787,94 @@ public partial class gameController : MonoBehaviour
 
 		StartCoroutine (CoCheckIfRoomIsComplete ());
 	}
+
+	/// <summary>
+	/// Stab is cast on the player like swipe, but strikes a single random monster on the table for
+	/// the stab card's amount: the monster dies when the amount is at least its own value,
+	/// otherwise it keeps the rest. With no monster on the table it misses.
+	/// </summary>
+	IEnumerator CoStab ()
+	{
+		activeMagicHand.GetComponent<cardData> ().MoveCardToLayer (GetNextHighestSortLayer ());
+		audioPlayer.PlaySounds (new string[]{"cardHoerniPlay1", "cardHoerniPlay3"});
+		iTween.MoveTo (activeMagicHand, iTween.Hash ("x", playerButton.transform.localPosition.x, "y", playerButton.transform.localPosition.y - 100, "islocal", true, "time", .3f));
+		yield return new WaitForSeconds (.5f);
+
+		CreateFloaterAtCard (activeMagicHand, LanguageManager.GetText("cardtype."+activeMagicHand.GetComponent<cardData> ().cardType));
+
+		StartCoroutine(ActivateSpecialCard(activeMagicHand));
+
+		yield return new WaitForSeconds (.5f);
+
+		List<GameObject> monsters = new List<GameObject> ();
+
+		foreach (GameObject card in playCards) 
+		{
+			if (card != empty && card.GetComponent<cardData> ().cardType == "M") 
+			{
+				monsters.Add (card);
+			}
+		}
+
+		if (monsters.Count > 0) 
+		{
+			GameObject card = monsters [Random.Range (0, monsters.Count)];
+			int damage = activeMagicHand.GetComponent<cardData> ().amount;
+
+			CreateFloaterAtCard (card, "-" + damage);
+			audioPlayer.PlaySounds (new string[]{"swordHit1", "swordHit2", "swordHit3"});
+			StartCoroutine (Shake (8f, .3f));
+			card.GetComponent<cardData> ().Hit ();
+			StartCoroutine (CreateAttackParticleAt (card));
+
+			// The same kill rule as a sword: a tie kills.
+			if (damage >= card.GetComponent<cardData> ().amount) 
+			{
+				canSkip = false;
+				card.GetComponent<cardData> ().amount = 0;
+				card.GetComponent<cardData> ().DisplayValues ();
+				yield return new WaitForSeconds (.5f);
+				card.GetComponent<cardData> ().FadeOut (true);
+
+				AddCardToRemovedCards (card);
+				card.GetComponent<BoxCollider> ().enabled = false;
+
+				PlayCardsRemove (card);
+
+				yield return new WaitForSeconds (.5f);
+				PoolManager.Pools ["Pool"].Despawn (card.transform, scalerObj.transform);
+			} 
+			else 
+			{
+				card.GetComponent<cardData> ().amount -= damage;
+				card.GetComponent<cardData> ().DisplayValues ();
+				yield return new WaitForSeconds (.5f);
+			}
+		} 
+		else 
+		{
+			CreateFloaterAtCard (activeMagicHand, LanguageManager.GetText("game.missed"));
+			yield return new WaitForSeconds (.5f);
+		}
+
+		activeMagicHand.GetComponent<BoxCollider>().enabled = false;
+		yield return new WaitForSeconds (.5f);
+		PoolManager.Pools ["Pool"].Despawn (activeMagicHand.transform, scalerObj.transform);
+
+		if (activeMagicHand == leftHand) 
+		{
+			leftHand = null;
+		} 
+		else if (activeMagicHand == rightHand) 
+		{
+			rightHand = null;
+		}
+
+		selectedPlayCard = null;
+		activeMagicHand = null;
+
+		UpdateDeckDisplay ();
+
+		StartCoroutine (CoCheckIfRoomIsComplete ());
+	}
 }

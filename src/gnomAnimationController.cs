@@ -1,12 +1,8 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using sysConstants;
 
-using pumpkin.utils;
-using pumpkin.events;
 using pumpkin.display;
-using pumpkin.text;
 
 public class gnomAnimationController : MonoBehaviour {
 

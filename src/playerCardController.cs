@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using pumpkin.display;//import the pumpkin display namespace
-using pumpkin.events;//import the pumpkin events namespace
 using Holoville.HOTween;
 using System.Linq;
 using System.Collections.Generic;

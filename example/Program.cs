@@ -1,0 +1,32 @@
+// The start: boots the game headless and reads the player's commands, one a line, from a file
+// named on the command line or from standard input. Options: --amazon (the Amazon build),
+// --prefs FILE (default game.prefs here), --seed N (the engine's random seed).
+using System;
+using System.IO;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		string prefs = "game.prefs", script = null;
+		bool amazon = false;
+		int? seed = null;
+		for (int i = 0; i < args.Length; i++)
+		{
+			if (args[i] == "--amazon") amazon = true;
+			else if (args[i] == "--prefs" && i + 1 < args.Length) prefs = args[++i];
+			else if (args[i] == "--seed" && i + 1 < args.Length) seed = int.Parse(args[++i]);
+			else script = args[i];
+		}
+		Engine.Log = Console.Error;
+		Host host = new Host(Console.Out);
+		host.Boot(Path.GetFullPath(prefs), amazon, seed);
+		TextReader input = script == null ? Console.In : new StreamReader(script);
+		string line;
+		while ((line = input.ReadLine()) != null)
+			if (!host.Execute(line)) break;
+		GameServer.Stop();
+		return 0;
+	}
+}
