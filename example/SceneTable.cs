@@ -1,7 +1,7 @@
 // Builds scenes and prefabs from compact tables of placeholder objects, as the engine's loader
 // would build them from the missing scene files. One object a line, indented under its parent:
 //   name [#tag] [!] [pos=x,y,z] [+Component ...] [Component.member=value ...]
-// "!" leaves the object inactive. A value "@name" or "@a/b" is an object of the same table
+// A name may hold spaces ("Anchor (UpperCenter)"). "!" leaves the object inactive. A value "@name" or "@a/b" is an object of the same table
 // (a component of it where the member's type asks for one), "$name" a prefab of Resources,
 // "a,b,c" fills a list or an array; anything else is converted to the member's type.
 using System;
@@ -28,12 +28,14 @@ public static class SceneTable
 			if (line.Trim().Length == 0 || line.Trim().StartsWith("//")) continue;
 			int indent = line.Length - line.TrimStart().Length;
 			string[] tokens = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			GameObject go = new GameObject(tokens[0]);
+			int words = 1;
+			while (words < tokens.Length && "#!+".IndexOf(tokens[words][0]) < 0 && !tokens[words].Contains("=")) words++;
+			GameObject go = new GameObject(string.Join(" ", tokens, 0, words));
 			while (stack.Count > 0 && stack[stack.Count - 1].Key >= indent) stack.RemoveAt(stack.Count - 1);
 			if (stack.Count > 0) go.transform.SetParent(stack[stack.Count - 1].Value.transform, false);
 			stack.Add(new KeyValuePair<int, GameObject>(indent, go));
 			built.Add(go);
-			foreach (string token in tokens.Skip(1))
+			foreach (string token in tokens.Skip(words))
 			{
 				if (token == "!") inactive.Add(go);
 				else if (token.StartsWith("#")) go.tag = token.Substring(1);

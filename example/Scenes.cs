@@ -1,6 +1,7 @@
 // The scenes and prefabs that the engine would load from the missing scene files, as tables of
 // placeholder objects (see SceneTable): each table is a const string of this class named like
-// its scene or prefab. Prefabs whose content no script looks into are listed in Blank.
+// its scene or prefab. Prefabs whose content no script looks into are listed in the Blank...
+// strings (one a file).
 using System;
 using System.Linq;
 using System.Reflection;
@@ -25,6 +26,8 @@ public static partial class Scenes
 	{
 		string table = Table(name);
 		if (table != null) return SceneTable.Build(table);
-		return Blank.Split(new[] { ' ', '\n', '\r', '\t' }, StringSplitOptions.RemoveEmptyEntries).Contains(name) ? new GameObject(name) : null;
+		foreach (FieldInfo blank in typeof(Scenes).GetFields(BindingFlags.Static | BindingFlags.NonPublic).Where(f => f.Name.StartsWith("Blank")))
+			if (((string)blank.GetValue(null)).Split(new[] { ' ', '\n', '\r', '\t' }, StringSplitOptions.RemoveEmptyEntries).Contains(name)) return new GameObject(name);
+		return null;
 	}
 }

@@ -15,6 +15,16 @@ public class mainController : MonoBehaviour {
 	
 	
 	private void Awake(){
+		// First start: the five start cards, the first dealer and avatar, sound, music and the intro.
+		if(ObscuredPrefs.GetString("specialCardUnlocked") == string.Empty){
+			ObscuredPrefs.SetString("specialCardUnlocked", "1,1,1,1,1" + string.Concat(System.Linq.Enumerable.Repeat(",0", specialCardTypes.cardTypes.Count - 5)));
+			ObscuredPrefs.SetString("unlockedDealers", "1,0,0");
+			ObscuredPrefs.SetString("unlockedAvatars", "1,0,0,0");
+			ObscuredPrefs.SetBool("sound", true);
+			ObscuredPrefs.SetBool("music", true);
+			ObscuredPrefs.SetBool("startAnimation", true);
+			ObscuredPrefs.Save();
+		}
 		StartCoroutine(CoLoadFirstTime());
 	}
 	
