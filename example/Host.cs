@@ -13,6 +13,7 @@ public class Host
 {
 	public const float SettleSeconds = 2f;
 	readonly TextWriter output;
+	GameObject held;
 
 	public Host(TextWriter output) { this.output = output; }
 
@@ -38,6 +39,13 @@ public class Host
 		string[] words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
 		if (words.Length == 0 || words[0].StartsWith("#")) return true;
 		int errors = Engine.Errors.Count;
+		if (held != null && words[0] != "show" && words[0] != "prefs")
+		{
+			// the finger of the last long press is lifted
+			FingerGestures.SimulateFingerUp(held);
+			held = null;
+			Settle();
+		}
 		switch (words[0] + "/" + words.Length)
 		{
 		case "tap/2": Tap(words[1]); break;
@@ -104,8 +112,8 @@ public class Host
 
 	void Hold(string name)
 	{
-		GameObject target = Find(name);
-		if (target != null) FingerGestures.SimulateLongPress(target);
+		held = Find(name);
+		if (held != null) FingerGestures.SimulateLongPress(held);
 	}
 
 	void Type(string name, string text)
@@ -117,12 +125,17 @@ public class Host
 		else input.Text = text;
 	}
 
-	/// <summary>The screen as text: the scene, then every shown text mesh's text by object path.</summary>
+	/// <summary>The screen as text: the scene, each card's picture, then every shown text mesh's text by object path.</summary>
 	public string Screen()
 	{
 		StringBuilder sb = new StringBuilder();
 		GameObject scene = GameObject.FindGameObjectWithTag("scene");
 		sb.AppendLine("scene: " + (scene == null ? "-" : scene.name));
+		foreach (GameObject card in GameObject.FindGameObjectsWithTag("card"))
+		{
+			tk2dSprite sprite = card.GetComponent<tk2dSprite>();
+			if (sprite != null) sb.AppendLine(Path(card.transform) + " [" + sprite.spriteName + "]");
+		}
 		foreach (tk2dTextMesh mesh in UnityEngine.Object.FindObjectsOfType<tk2dTextMesh>())
 		{
 			if (string.IsNullOrEmpty(mesh.text) || mesh.color.a <= 0f) continue;

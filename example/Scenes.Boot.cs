@@ -7,7 +7,7 @@ public static partial class Scenes
 	const string Boot = @"
 MainController +mainController mainController.camera=@tk2dCameraMain
 tk2dCameraMain +Camera +cameraResize
-  Anchor (UpperCenter)
+  Anchor (UpperCenter) pos=0,568
     ScalerMain
 Sound +audioController
 SoundManager +SoundManager +SoundManagerController
@@ -30,6 +30,5 @@ Chartboost +Chartboost
 ";
 
 	const string Blank = @"
-Overlay usernameMenu dailyErrorMenu
 ";
 }

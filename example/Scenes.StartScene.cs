@@ -7,7 +7,8 @@ public static partial class Scenes
 StartScene #scene
   StartController +startController +dailyDungeonController +TapRecognizer startController.btnNormal=@Normal startController.btnConstructed=@btnConstructed startController.btnConstructedLocked=@btnConstructedLocked startController.btnShop=@Collection startController.btnSettings=@btnSettings startController.btnTrophy=@Trophy startController.btnPlay=@Play startController.btnDaily=@btnDaily startController.btnDailyLocked=@btnDailyLocked startController.btnQuests=@Quests startController.btnDungeonBuilder=@btnDungeonBuilder startController.btnDungeonBuilderLocked=@btnDungeonBuilderLocked startController.gameCamera=@tk2dCamera startController.foxShadow=@foxShadow startController.lizzardShadow=@lizzardShadow startController.unlockKeyIcon=@unlockKeyIcon startController.Scaler=@Scaler
   tk2dCamera +Camera
-    Anchor (UpperCenter)
+    // the top centre of the 640 x 1136 screen: the intro slides Scaler up from the middle to here
+    Anchor (UpperCenter) pos=0,568
   Scaler
     Play #button
     Normal #button
@@ -23,6 +24,7 @@ StartScene #scene
     unlockKeyIcon +shakeKey
   UI +moveUI
     btnSettings #button pos=-512,9,0 +batController
+    soundToggle +soundToggle
   tavern
     wall
     barellAndBanner
@@ -77,5 +79,9 @@ dailyAdsMenu +dailyAdsMenuController
 	// the popups' smoke puffs go away by themselves
 	const string smokePuffFx = @"
 smokePuffFx +SortingLayerExposed +removeAfterTime removeAfterTime.timeToRemove=2
+";
+	// the daily dungeon's dimming overlay: blank
+	const string BlankStartScene = @"
+Overlay
 ";
 }

@@ -66,7 +66,7 @@ public class amazonStoreManager : MonoBehaviour {
 				ObscuredPrefs.SetBool("androidIsUnlocked", true);
 				ObscuredPrefs.Save();
 				
-				GameObject.Find("androidUnlockMenu").GetComponent<androidUnlockMenuController>().Close();
+				GameObject.Find("androidUnlockMenu").SendMessage("Close");
 				AndroidMessage.Create(LanguageManager.GetText("androidUnlock.restore.title"), LanguageManager.GetText("androidUnlock.restore.message"));
 			}
 			else{
@@ -85,7 +85,7 @@ public class amazonStoreManager : MonoBehaviour {
 			if(result.Sku == UNLOCK) {
 				ObscuredPrefs.SetBool("androidIsUnlocked", true);
 				ObscuredPrefs.Save();
-				GameObject.Find("androidUnlockMenu").GetComponent<androidUnlockMenuController>().Close();
+				GameObject.Find("androidUnlockMenu").SendMessage("Close");
 				AndroidMessage.Create(LanguageManager.GetText("androidUnlock.complete.title"), LanguageManager.GetText("androidUnlock.complete.message"));
 			}
 		} else if(result.isFailure) {

@@ -117,7 +117,7 @@ public class androidStoreManager : MonoBehaviour {
 					ObscuredPrefs.SetBool("androidIsUnlocked", true);
 					ObscuredPrefs.Save();
 					
-					GameObject.Find("androidUnlockMenu").GetComponent<androidUnlockMenuController>().Close();
+					GameObject.Find("androidUnlockMenu").SendMessage("Close");
 					AndroidMessage.Create(LanguageManager.GetText("androidUnlock.restore.title"), LanguageManager.GetText("androidUnlock.restore.message"));
 				}
 				else{					
@@ -139,7 +139,7 @@ public class androidStoreManager : MonoBehaviour {
 			if(result.purchase.SKU == UNLOCK) {
 				ObscuredPrefs.SetBool("androidIsUnlocked", true);
 				ObscuredPrefs.Save();
-				GameObject.Find("androidUnlockMenu").GetComponent<androidUnlockMenuController>().Close();
+				GameObject.Find("androidUnlockMenu").SendMessage("Close");
 				AndroidMessage.Create(LanguageManager.GetText("androidUnlock.complete.title"), LanguageManager.GetText("androidUnlock.complete.message"));
 			}
 		} 

@@ -41,7 +41,7 @@ public class androidUnlockInfoMenuController : MonoBehaviour {
 
 		// An empty or null price leaves the button with the localized no-price text, so the button
 		// is never blank.
-		string buttonText = GameObject.Find("AndroidStoreManager").GetComponent<androidStoreManager>().localizedPrice;
+		string buttonText = ObscuredPrefs.GetBool("isAmazon") ? string.Empty : GameObject.Find("AndroidStoreManager").GetComponent<androidStoreManager>().localizedPrice;
 		if (!string.IsNullOrEmpty(buttonText))
 		{
 			unlockButton.transform.FindChild("text").GetComponent<tk2dTextMesh>().text = buttonText;

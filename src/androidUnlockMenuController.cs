@@ -39,7 +39,7 @@ public class androidUnlockMenuController : MonoBehaviour {
 		unlockButton.GetComponent<tk2dUIItem>().sendMessageTarget = gameObject;
     	unlockButton.GetComponent<tk2dUIItem>().SendMessageOnClickMethodName = "Unlock";
 		
-		string buttonText =  GameObject.Find("AndroidStoreManager").GetComponent<androidStoreManager>().localizedPrice;
+		string buttonText = ObscuredPrefs.GetBool("isAmazon") ? string.Empty : GameObject.Find("AndroidStoreManager").GetComponent<androidStoreManager>().localizedPrice;
 		
 		if (!string.IsNullOrEmpty(buttonText)) {
 			unlockButton.transform.FindChild("text").GetComponent<tk2dTextMesh>().text = buttonText;

@@ -30,7 +30,7 @@ public class backButtonController : MonoBehaviour
 				}
 				else if(GameObject.Find("settingsMenu"))
 				{
-					GameObject.Find("settingsMenu").GetComponent<settingsControllerAndroid>().Close();
+					GameObject.Find("settingsMenu").SendMessage("Close");
 				}
 				else if(GameObject.Find("statisticMenu"))
 				{
@@ -108,7 +108,7 @@ public class backButtonController : MonoBehaviour
 				StartCoroutine(CoLoadSceneGame("BuilderSelectionScene"));
 				break;
 			case "BuilderBuilderScene":
-				StartCoroutine(CoLoadSceneGame("BuilderDraftScene"));
+				StartCoroutine(CoLoadSceneGame("BuilderSelectionScene"));
 				break;
 			}
 

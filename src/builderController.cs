@@ -741,6 +741,7 @@ public class builderController : MonoBehaviour
 			{
 				
 				Dictionary<string, object> draftDict = (Dictionary<string, object>)draftObject;
+				totalCards = int.Parse((string)draftDict["totalCards"]);
 				
 				if(ObscuredPrefs.GetBool ("isComplete"+ draftID) == false)
 				{

@@ -136,13 +136,14 @@ public class cardData : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The value an ability card comes with: the damage of swipe and leech, the health of shield,
+	/// The value an ability card comes with: the damage of swipe, stab and leech, the health of shield,
 	/// the cards faith doubles and heist returns, what buff adds, and the gold headhunt pays per
 	/// counted kill. The other abilities have none.
 	/// </summary>
 	int GetAbilityValue (string type) {
 		switch (type) {
 		case "swipe":
+		case "stab":
 			return 5;
 		case "leech":
 			return 8;

@@ -248,6 +248,8 @@ public class customResultController : MonoBehaviour {
 			int currentScore = int.Parse(www.text);
 			if(currentScore<finalScore) {
 				StartCoroutine(CoUploadScore("update"));
+			} else {
+				StartCoroutine(CoDisplayHighscore());
 			}
 		}
 

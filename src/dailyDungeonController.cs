@@ -102,7 +102,7 @@ public class dailyDungeonController : MonoBehaviour {
 						if (fixedDailyTime.Date != serverTime.Date) {
 							
 							if (String.IsNullOrEmpty (ObscuredPrefs.GetString ("username")) && String.IsNullOrEmpty (ObscuredPrefs.GetString ("ID"))) {
-								
+								ObscuredPrefs.SetString ("fixedDailyTime", serverTime.ToString ());
 								StartCoroutine (LoadUsernameMenu ());
 								
 							} else {
@@ -163,7 +163,6 @@ public class dailyDungeonController : MonoBehaviour {
 			
 			StartCoroutine(HideOverlay());
 			StartCoroutine(CoDisplayDailyErrorMenu ("inetError", new DateTime()));
-			ObscuredPrefs.SetBool("hasDoneDailyDeck",false);
 			ObscuredPrefs.Save();
 		}
 
@@ -408,6 +407,7 @@ public class dailyDungeonController : MonoBehaviour {
 				string idString = www.text;
 				string newIdString = Regex.Replace (idString, @"\s+", string.Empty);
 				ObscuredPrefs.SetString ("ID", newIdString);
+				ObscuredPrefs.SetBool ("hasID", true);
 				ObscuredPrefs.Save ();
 				print ("New ID: " + ObscuredPrefs.GetString ("ID"));
 				

@@ -1244,7 +1244,7 @@ public class gameCenterController : MonoBehaviour
             {
                 GPLeaderBoard leaderBoard = GooglePlayManager.instance.GetLeaderBoard(selectedLeaderBoardAndroid);
 
-                if(leaderBoard != null)
+                if(leaderBoard != null && leaderBoard.GetScore(1, GPBoardTimeSpan.ALL_TIME, selectedTypeAndroid) != null)
                 {
                     int x = 180;
                     int y = -190;

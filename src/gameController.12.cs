@@ -711,9 +711,14 @@ public partial class gameController : MonoBehaviour {
 			keeper.PlayAnimation ("idle");
 		}
 
-		// The tutorial's deal at step 2 only brings the hero in; its first room is dealt at step 7,
-		// after the hands, the backpack and the four slots have been shown empty (steps 3 to 6).
+		// The tutorial's deal at step 2 only brings the hero in and shows the step 3 bubble about him
+		// (0.6 s after the last bubble began to fade, as NextTutorialStep waits), which step 3 takes
+		// away; its first room is dealt at step 7, after the hands, the backpack and the four slots
+		// have been shown empty (steps 3 to 6).
 		if (ObscuredPrefs.GetString ("gameMode") == "tutorial" && tutorialStep == 2) {
+			yield return new WaitForSeconds (.1f);
+			CreateTutorialBubble (LanguageManager.GetText ("tutorial.step3"), 0, -212);
+			GA.API.Design.NewEvent ("tutorial:Step3");
 			tutorialStep = 3;
 			canAdvancedTutorial = true;
 		} else {

@@ -1131,7 +1131,7 @@ public partial class gameController : MonoBehaviour
                                             UpdateDeckDisplay();
                                             StartCoroutine(CoCheckPlayer());
                                         }
-                                        else if (selectedPlayCard.GetComponent<cardData>().specialCard && selectedPlayCard == leftHand || selectedPlayCard == rightHand)
+                                        else if (selectedPlayCard.GetComponent<cardData>().specialCard && (selectedPlayCard == leftHand || selectedPlayCard == rightHand))
                                         {
                                             activeMagicHand = selectedPlayCard;
                                             canTap = false;
@@ -1218,7 +1218,7 @@ public partial class gameController : MonoBehaviour
                                                 UpdateDeckDisplay();
                                                 StartCoroutine(CoCheckPlayerHand(drop, "left"));
                                             }
-                                            else if (selectedPlayCard.GetComponent<cardData>().specialCard && selectedPlayCard == leftHand || selectedPlayCard == rightHand)
+                                            else if (selectedPlayCard.GetComponent<cardData>().specialCard && (selectedPlayCard == leftHand || selectedPlayCard == rightHand))
                                             {
                                                 canTap = false;
                                                 string type = selectedPlayCard.GetComponent<cardData>().cardType;
@@ -1433,7 +1433,7 @@ public partial class gameController : MonoBehaviour
                                                 UpdateDeckDisplay();
                                                 StartCoroutine(CoCheckPlayerHand(drop, "right"));
                                             }
-                                            else if (selectedPlayCard.GetComponent<cardData>().specialCard && selectedPlayCard == leftHand || selectedPlayCard == rightHand)
+                                            else if (selectedPlayCard.GetComponent<cardData>().specialCard && (selectedPlayCard == leftHand || selectedPlayCard == rightHand))
                                             {
                                                 canTap = false;
                                                 string type = selectedPlayCard.GetComponent<cardData>().cardType;
@@ -1668,7 +1668,7 @@ public partial class gameController : MonoBehaviour
                                             {
                                                 StartCoroutine(MoveCardToOrgPosition(selectedPlayCard, playCardOrgPosX, playCardOrgPosY));
                                             }
-                                            else if (selectedPlayCard.GetComponent<cardData>().specialCard && selectedPlayCard == leftHand || selectedPlayCard == rightHand)
+                                            else if (selectedPlayCard.GetComponent<cardData>().specialCard && (selectedPlayCard == leftHand || selectedPlayCard == rightHand))
                                             {
                                                 canTap = false;
                                                 string type = selectedPlayCard.GetComponent<cardData>().cardType;
@@ -1848,7 +1848,7 @@ public partial class gameController : MonoBehaviour
                                     }
                                     else if (drop == leftHand || drop == rightHand)
                                     {
-                                        if (selectedPlayCard.GetComponent<cardData>().specialCard && selectedPlayCard == leftHand || selectedPlayCard == rightHand)
+                                        if (selectedPlayCard.GetComponent<cardData>().specialCard && (selectedPlayCard == leftHand || selectedPlayCard == rightHand))
                                         {
                                             canTap = false;
                                             string type = selectedPlayCard.GetComponent<cardData>().cardType;
@@ -2016,7 +2016,7 @@ public partial class gameController : MonoBehaviour
 
                                             }
                                         }
-                                        else if (selectedPlayCard.GetComponent<cardData>().cardType == "S" && selectedPlayCard == leftHand || selectedPlayCard == rightHand)
+                                        else if (selectedPlayCard.GetComponent<cardData>().cardType == "S" && (selectedPlayCard == leftHand || selectedPlayCard == rightHand))
                                         {
                                             if (drop.GetComponent<cardData>().cardType == "M")
                                             {
@@ -2079,7 +2079,7 @@ public partial class gameController : MonoBehaviour
                                     }
                                     else if (drop == equip)
                                     {
-                                        if (selectedPlayCard.GetComponent<cardData>().specialCard && selectedPlayCard == leftHand || selectedPlayCard == rightHand)
+                                        if (selectedPlayCard.GetComponent<cardData>().specialCard && (selectedPlayCard == leftHand || selectedPlayCard == rightHand))
                                         {
                                             canTap = false;
                                             string type = selectedPlayCard.GetComponent<cardData>().cardType;
@@ -2247,7 +2247,7 @@ public partial class gameController : MonoBehaviour
 
                                             }
                                         }
-                                        else if (selectedPlayCard.GetComponent<cardData>().cardType == "S" && selectedPlayCard == leftHand || selectedPlayCard == rightHand)
+                                        else if (selectedPlayCard.GetComponent<cardData>().cardType == "S" && (selectedPlayCard == leftHand || selectedPlayCard == rightHand))
                                         {
                                             if (drop.GetComponent<cardData>().cardType == "M")
                                             {

@@ -812,6 +812,10 @@ public partial class gameController : MonoBehaviour {
 				// no card is returned to the pool twice.
 				if(!playedCardsToRemove.Contains(card)) {
 					PoolManager.Pools["Pool"].Despawn(card.transform, scalerObj.transform);
+					// A despawned card no longer fills its hand or the backpack.
+					if(card == leftHand) leftHand = null;
+					if(card == rightHand) rightHand = null;
+					if(card == equip) equip = null;
 				}
 			}
 		}

@@ -32,9 +32,9 @@ public class resultController : MonoBehaviour {
 
 	private long newHighscore;
 	private long newStreakHighscore;
-	private string leaderboardIDNormal = "GOOGLE_PLAY_LEADERBOARD_ID_NORMAL";
-	private string leaderboardIDConstructed = "GOOGLE_PLAY_LEADERBOARD_ID_CONSTRUCTED";
-	private string leaderboardIDStreak = "GOOGLE_PLAY_LEADERBOARD_ID_STREAK";
+	private string leaderboardIDNormal = "YOUR_NORMAL_LEADERBOARD_ID";
+	private string leaderboardIDConstructed = "YOUR_CONSTRUCTED_LEADERBOARD_ID";
+	private string leaderboardIDStreak = "YOUR_STREAK_LEADERBOARD_ID";
 	private string amazonLeaderboardNormal = "goldNormalMode";
 	private string amazonLeaderboardConstructed = "goldConstructedMode";
 	private string amazonLeaderboardStreak = "goldStreakMode";

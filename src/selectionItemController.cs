@@ -229,8 +229,7 @@ public class selectionItemController : MonoBehaviour {
 
 	IEnumerator RequestID()
     {
-        // When "hasID" is already true, nothing happens, so the menu has slid away but no level
-        // loads.
+        // A player who already has an ID ("hasID") keeps it, so the scores stay under it.
         if (!ObscuredPrefs.GetBool("hasID")) {
 			
 	        string url = "http://api.example/daily/getID.php";
@@ -242,6 +241,7 @@ public class selectionItemController : MonoBehaviour {
 	            // is stored.
 	            string newIdString = System.Text.RegularExpressions.Regex.Replace(idString, @"\s+", string.Empty);
 	            ObscuredPrefs.SetString("ID", newIdString);
+	            ObscuredPrefs.SetBool("hasID", true);
 	            ObscuredPrefs.Save();
 				
 				GameObject.Find("MusicTrader").GetComponent<sharedAudio>().FadeOut();
@@ -252,6 +252,9 @@ public class selectionItemController : MonoBehaviour {
 	            // stays unset, so the next Play asks for a name again.
 	            StartCoroutine(HideOverlay());
 	        }
+		} else {
+			GameObject.Find("MusicTrader").GetComponent<sharedAudio>().FadeOut();
+			StartCoroutine(CoLoadLevel( "ConstructedScene" ));
 		}
     }
 	

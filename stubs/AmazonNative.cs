@@ -68,9 +68,14 @@ public class SA_AmazonBillingManager : AMN_Singleton<SA_AmazonBillingManager> {
 	// The products the player owns on this Amazon account: none, unless a test says otherwise.
 	static readonly HashSet<string> owned = new HashSet<string>();
 
+	// a new world is a fresh install on a fresh account
+	static SA_AmazonBillingManager() {
+		Engine.WorldReset += owned.Clear;
+	}
+
 	public List<SA_AmazonReceipt> listReceipts = new List<SA_AmazonReceipt>();
 
-	// For tests only: the Amazon account owns this product from now on.
+	// For tests only: the Amazon account owns this product from now on (until the world is reset).
 	public static void SetOwnedForTest(string sku) {
 		owned.Add(sku);
 	}

@@ -84,10 +84,15 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 	// The products the player owns on this Google account: none, unless a test says otherwise.
 	internal static readonly HashSet<string> owned = new HashSet<string>();
 
+	// a new world is a fresh install on a fresh account, whose scripts subscribe afresh
+	static AndroidInAppPurchaseManager() {
+		Engine.WorldReset += () => { owned.Clear(); ActionBillingSetupFinished = null; ActionRetrieveProducsFinished = null; ActionProductPurchased = null; };
+	}
+
 	public AndroidInventory inventory = new AndroidInventory();
 	readonly List<string> registered = new List<string>();
 
-	// For tests only: the Google account owns this product from now on.
+	// For tests only: the Google account owns this product from now on (until the world is reset).
 	public static void SetOwnedForTest(string sku) {
 		owned.Add(sku);
 	}
@@ -167,8 +172,13 @@ public class GPLeaderBoard {
 }
 
 public class GooglePlayConnection : SA_Singleton<GooglePlayConnection> {
-	public static GPConnectionState State;
+	// The device's Google account is signed in to Play Games when the game starts.
+	public static GPConnectionState State = GPConnectionState.STATE_CONNECTED;
 	public static event Action<GooglePlayConnectionResult> ActionConnectionResultReceived;
+
+	static GooglePlayConnection() {
+		Engine.WorldReset += () => { State = GPConnectionState.STATE_CONNECTED; ActionConnectionResultReceived = null; };
+	}
 
 	// The player signs in with the device's Google account.
 	public void Connect() {
@@ -192,6 +202,15 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager> {
 	static readonly Dictionary<string, GPAchievement> achievementList = new[] {
 		"ACHIEVEMENT_ID_VICTORY", "ACHIEVEMENT_ID_WIN80", "ACHIEVEMENT_ID_WIN100", "ACHIEVEMENT_ID_EASY", "ACHIEVEMENT_ID_CLOSE", "ACHIEVEMENT_ID_PURE"
 	}.ToDictionary(id => id, id => new GPAchievement { id = id, state = GPAchievementState.STATE_REVEALED });
+
+	// A new world starts with empty leaderboards, no achievement unlocked and no listeners.
+	static GooglePlayManager() {
+		Engine.WorldReset += () => {
+			leaderBoards.Clear();
+			foreach (GPAchievement a in achievementList.Values) a.state = GPAchievementState.STATE_REVEALED;
+			ActionScoresListLoaded = null; ActionAchievementsLoaded = null; ActionScoreSubmited = null;
+		};
+	}
 
 	public GooglePlayerTemplate player { get { return GooglePlayConnection.State == GPConnectionState.STATE_CONNECTED ? localPlayer : null; } }
 

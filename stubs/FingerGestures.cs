@@ -115,14 +115,18 @@ public static class FingerGestures
 		Send<FingerUpDetector>("OnFingerUp", new FingerUpEvent { Selection = Hit(to), Position = end });
 	}
 
+	// The finger stays down on the object until SimulateFingerUp.
 	public static void SimulateLongPress(GameObject target)
 	{
 		Vector2 at = target.transform.position;
 		Send<FingerDownDetector>("OnFingerDown", new FingerDownEvent { Selection = Hit(target), Position = at });
 		Engine.Step();
 		Send<LongPressRecognizer>("OnLongPress", new LongPressGesture { Selection = Hit(target), Position = at, State = GestureRecognitionState.Ended });
-		Engine.Step();
-		Send<FingerUpDetector>("OnFingerUp", new FingerUpEvent { Selection = Hit(target), Position = at });
+	}
+
+	public static void SimulateFingerUp(GameObject target)
+	{
+		Send<FingerUpDetector>("OnFingerUp", new FingerUpEvent { Selection = target ? Hit(target) : null, Position = target ? (Vector2)target.transform.position : Vector2.zero });
 	}
 
 	// What the raycaster would hit at the object: the object itself while it is shown and its

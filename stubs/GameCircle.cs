@@ -78,6 +78,11 @@ public static class AGSClient {
 
 	public static bool IsServiceReady() { return ready; }
 
+	// A new world starts before the service does; its listeners subscribe afresh.
+	static AGSClient() {
+		Engine.WorldReset += () => { ready = false; ServiceReadyEvent = null; ServiceNotReadyEvent = null; };
+	}
+
 	// The service starts and signs the player in.
 	public static void Init() {
 		AGSCallbacks.Later(() => {
@@ -93,6 +98,10 @@ public static class AGSPlayerClient {
 
 	public static event Action<AGSRequestPlayerResponse> RequestLocalPlayerCompleted;
 
+	static AGSPlayerClient() {
+		Engine.WorldReset += () => { RequestLocalPlayerCompleted = null; };
+	}
+
 	public static void RequestLocalPlayer(int userData = 0) {
 		AGSCallbacks.Later(() => { if (RequestLocalPlayerCompleted != null) RequestLocalPlayerCompleted(new AGSRequestPlayerResponse { player = localPlayer }); });
 	}
@@ -104,6 +113,11 @@ public static class AGSLeaderboardsClient {
 
 	public static event Action<AGSRequestScoresResponse> RequestScoresCompleted;
 	public static event Action<AGSSubmitScoreResponse> SubmitScoreCompleted;
+
+	// A new world starts with empty leaderboards.
+	static AGSLeaderboardsClient() {
+		Engine.WorldReset += () => { leaderboards.Clear(); RequestScoresCompleted = null; SubmitScoreCompleted = null; };
+	}
 
 	static Dictionary<AGSPlayer, long> Board(string leaderboardId) {
 		if (!leaderboards.ContainsKey(leaderboardId)) leaderboards[leaderboardId] = new Dictionary<AGSPlayer, long>();
@@ -133,6 +147,14 @@ public static class AGSAchievementsClient {
 	static readonly Dictionary<string, bool> unlocked = new[] { "victory", "win80", "win100", "easy", "close", "pure" }.ToDictionary(id => id, id => false);
 
 	public static event Action<AGSRequestAchievementsForPlayerResponse> RequestAchievementsForPlayerCompleted;
+
+	// A new world starts with none unlocked.
+	static AGSAchievementsClient() {
+		Engine.WorldReset += () => {
+			foreach (string id in unlocked.Keys.ToList()) unlocked[id] = false;
+			RequestAchievementsForPlayerCompleted = null;
+		};
+	}
 
 	public static void RequestAchievementsForPlayer(string playerId, int userData = 0) {
 		AGSCallbacks.Later(() => {

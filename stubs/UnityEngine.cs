@@ -290,6 +290,7 @@ namespace UnityEngine
 					invokes.RemoveAll(e => e.owner == mb);
 				}
 				comp.gameObject.components.Remove(comp);
+				comp.gameObject.removed.Add(comp.GetType());
 			}
 			o.destroyed = true;
 		}
@@ -403,6 +404,7 @@ namespace UnityEngine
 		{
 			GameObject go = new GameObject(source.name);
 			go.placeholder = source.placeholder;
+			go.removed.UnionWith(source.removed);
 			go.tag = source.tag;
 			go.layer = source.layer;
 			go.activeFlag = source.activeFlag;
@@ -492,6 +494,8 @@ namespace UnityEngine
 	{
 		internal readonly List<Component> components = new List<Component>();
 		internal bool activeFlag = true, wasActive, placeholder, isAsset, keep;
+		// components the scripts destroyed: the missing art no longer carries them
+		internal readonly HashSet<Type> removed = new HashSet<Type>();
 		readonly Transform trans;
 		string tagName = "Untagged";
 
@@ -547,7 +551,7 @@ namespace UnityEngine
 		{
 			foreach (Component c in components) if (type.IsInstanceOfType(c)) return c;
 			// the missing art would have carried the engine's and plugins' components
-			if (placeholder && typeof(Component).IsAssignableFrom(type) && Engine.IsEngineType(type) && !type.IsAbstract)
+			if (placeholder && typeof(Component).IsAssignableFrom(type) && Engine.IsEngineType(type) && !type.IsAbstract && !removed.Contains(type))
 				return AddComponent(type);
 			return null;
 		}
@@ -1262,8 +1266,9 @@ namespace UnityEngine
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
 		public void Pause() { isPlaying = false; }
-		public void PlayOneShot(AudioClip clip) { }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { }
+		// A sound effect is heard as a line of the log.
+		public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
+		public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null) Debug.Log("(sound " + clip.name + ")"); }
 	}
 
 	public class Camera : Behaviour

@@ -1,0 +1,230 @@
+// The trophy screen's leaderboards, the settings menu with its statistics, the back key, the
+// sound and music settings, and the Amazon build of these.
+using System;
+using System.IO;
+using CodeStage.AntiCheat.ObscuredTypes;
+using UnityEngine;
+using Xunit;
+
+public class TrophySettingsTests : GameTest
+{
+	const string Row = "scrollList/Content/";
+	readonly StringWriter log = new StringWriter();
+
+	// A player past the tutorial, named Bob, with what earlier runs left; then the game starts.
+	void BootPlayer(bool amazon = false, Action prefs = null)
+	{
+		Engine.Reset(1);
+		Engine.PrefsPath = PrefsPath;
+		ObscuredPrefs.SetBool("tutrialDone", true);
+		ObscuredPrefs.SetString("username", "Bob");
+		if (prefs != null) prefs();
+		Boot(amazon);
+		Engine.Log = log;
+	}
+
+	// A normal run from the main menu, dealt a sword, a monster, a coin and a potion first, that
+	// the player wins with 3 gold; it ends at the result book.
+	gameController PlayAWonRun()
+	{
+		Run("tap Normal");
+		gameController gc = Host.Find("GameController").GetComponent<gameController>();
+		gc.deck.Clear();
+		gc.deck.AddRange(new[] { "S/4", "M/4", "D/3", "H/2" });
+		Run("wait 5", "drag @slot0 playerLeftHandButton", "drag @slot1 @playerLeftHandButton", "wait 1", "drag @slot2 playerButton",
+			"drag @slot3 playerButton", "wait 4");
+		return gc;
+	}
+
+	static void AllCardsUnlocked()
+	{
+		ObscuredPrefs.SetString("specialCardUnlocked", "1" + new string('x', 39).Replace("x", ",1"));
+	}
+
+	static string Card(string row, int icon)
+	{
+		return GameObject.Find(row + "/cardIcon" + icon).GetComponent<tk2dSprite>().spriteName;
+	}
+
+	[Fact]
+	public void TheTrophyScreenListsTheWonRunsOnItsSixBoards()
+	{
+		// with every ability card unlocked a win also starts a streak
+		BootPlayer(false, AllCardsUnlocked);
+		gameController gc = PlayAWonRun();
+		Run("tap btnQuit", "tap Trophy");
+		string screen = Screen();
+		Assert.Contains(Row + "TrophyListItemFriends(Clone)/userRank: 1", screen);
+		Assert.Contains(Row + "TrophyListItemFriends(Clone)/userGold: 3", screen);
+		Assert.Contains(Row + "TrophyListItemFriends(Clone)/userName: Player", screen);
+		Assert.Equal(specialCardTypes.cardTypes[gc.specialCardsList[0]], Card("TrophyListItemFriends(Clone)", 1));
+		Assert.Equal(specialCardTypes.cardTypes[gc.specialCardsList[4]], Card("TrophyListItemFriends(Clone)", 5));
+
+		// a swipe right at the first board, or down, stays; each swipe left shows the next board
+		Run("drag dragArea gcButton", "drag dragArea dailyButton");
+		Assert.Contains("TrophyListItemFriends(Clone)/userRank: 1", Screen());
+		string[] boards = { "TrophyListItemStreak(Clone)/userGold: $3 in 1 game", "errorText: No scores yet.",
+			"TrophyListItem(Clone)/userGold: 3", "TrophyListItemStreak(Clone)/userRank: 1", "errorText: No scores yet." };
+		foreach (string board in boards)
+		{
+			Run("drag dragArea closeButton");
+			Assert.Contains(board, Screen());
+		}
+		Assert.Equal(Color.white, GameObject.Find("trophyGlass5(Clone)/banner/text").GetComponent<tk2dTextMesh>().color);
+
+		Run("tap gcButton", "tap dailyButton");
+		Assert.Contains("Google Play achievements: ACHIEVEMENT_ID_VICTORY STATE_UNLOCKED", log.ToString());
+		Assert.Contains("dailyHighscoreMenu/topText: Daily Dungeon", Screen());
+		Run("tap dailyHighscoreMenu/button", "tap closeButton");
+		Assert.StartsWith("scene: StartScene", Screen());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void SignedOutOrNamelessPlayersGetNoBoardsAchievementsOrDailyWinners()
+	{
+		BootPlayer(false, () => ObscuredPrefs.SetString("username", ""));
+		GooglePlayConnection.State = GPConnectionState.STATE_DISCONNECTED;
+		Run("tap Trophy");
+		Assert.Contains("errorText: Sign in to see the leaderboards.", Screen());
+		Assert.Null(GameObject.Find("gcButton"));
+		Assert.Null(GameObject.Find("dailyButton"));
+		Assert.Null(GameObject.Find("gameCircleLogo"));
+
+		// no username: the settings offer no renaming
+		Run("tap closeButton", "tap btnSettings");
+		Assert.Null(GameObject.Find("btnUsername"));
+		Assert.Equal(0f, GameObject.Find("btnEnergy").transform.localPosition.x);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void SettingsSwitchSoundMusicAndEnergySavingDeleteTheSaveRenameAndReplayTheTutorial()
+	{
+		BootPlayer(false, () => { ObscuredPrefs.SetBool("gameStateSavednormal", true); ObscuredPrefs.SetInt("streakScore", 40); });
+		Run("tap btnSettings", "tap btnSound", "tap btnMusic", "tap btnEnergy", "tap btnDeleteSave");
+		string screen = Screen();
+		Assert.Contains("settingsMenu/btnSound/text: Sound: Off", screen);
+		Assert.Contains("settingsMenu/btnMusic/text: Music: Off", screen);
+		Assert.Contains("settingsMenu/btnEnergy/text: Energy Saving: On", screen);
+		Assert.False(ObscuredPrefs.GetBool("sound") || ObscuredPrefs.GetBool("music"));
+		Assert.True(ObscuredPrefs.GetBool("energySave"));
+		Assert.Equal(30, Application.targetFrameRate);
+		Assert.False(ObscuredPrefs.GetBool("gameStateSavednormal"));
+		Assert.Equal(0, ObscuredPrefs.GetInt("streakScore"));
+
+		Run("tap btnUsername");
+		Assert.Contains("usernameMenu(Clone)/TextInput/pretext: Bob", Screen());
+		Run("type TextInput Al ice!", "tap usernameMenu(Clone)/button", "tap btnClose");
+		Assert.Equal("Alice", ObscuredPrefs.GetString("username"));
+		Assert.DoesNotContain("settingsMenu", Screen());
+		Assert.True(GameObject.Find("UI/btnSettings").GetComponent<BoxCollider>().enabled);
+
+		Run("tap btnSettings", "tap btnTutorial");
+		Assert.Equal("tutorial", ObscuredPrefs.GetString("gameMode"));
+		Assert.StartsWith("scene: GameScene", Screen());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void StatisticsShowTheGamesPlayedWonAndLostPerMode()
+	{
+		BootPlayer();
+		PlayAWonRun();
+		// a won run, and one given up from the pause menu
+		Run("tap btnQuit", "wait 1", "tap Normal", "wait 1", "key escape", "tap pauseMenu/btnQuit", "wait 1");
+		// other runs as the game records them
+		statisticTracker.UpdateStatistic("daily", false);
+		statisticTracker.UpdateStatistic("tutorial", true);
+		Run("tap btnSettings", "tap btnStatistic");
+		string screen = Screen();
+		Assert.Contains("statisticMenu/gamesPlayed: All games: 4 (2/2)", screen);
+		Assert.Contains("statisticMenu/normalPlayed: Normal: 2 (1/1)", screen);
+		Assert.Contains("statisticMenu/normalRatio: Won/lost %: 50/50", screen);
+		Assert.Contains("statisticMenu/constructedRatio: Won/lost %: 0/0", screen);
+		Assert.Contains("statisticMenu/dailyPlayed: Daily: 1 (0/1)", screen);
+		Run("tap statisticMenu/btnClose");
+		Assert.DoesNotContain("statisticMenu", Screen());
+		Assert.True(GameObject.Find("btnSettings").GetComponent<BoxCollider>().enabled);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheBackKeyClosesTheOpenMenuOrGoesBackASceneOrQuits()
+	{
+		// a player who has the constructed mode and the dungeon builder
+		BootPlayer(false, () => { ObscuredPrefs.SetInt("totalWins", 20); ObscuredPrefs.SetString("specialCardUnlocked", "1,1,1,1,1,1,1,1" + new string('x', 32).Replace("x", ",0")); });
+		Run("tap btnSettings", "key escape");
+		Assert.DoesNotContain("settingsMenu", Screen());
+		Run("tap btnSettings", "tap btnStatistic", "key escape");
+		Assert.DoesNotContain("statisticMenu", Screen());
+
+		Run("tap Trophy", "tap dailyButton", "key escape");
+		Assert.StartsWith("scene: TrophyScene", Screen());
+		Assert.DoesNotContain("dailyHighscoreMenu", Screen());
+		// (a key or tap in the 0.6 s after a scene has loaded stops the next load: mainController)
+		foreach (string scene in new[] { "Trophy", "Quests", "Collection", "btnConstructed", "btnDungeonBuilder" })
+		{
+			if (scene != "Trophy") Run("wait 1", "tap " + scene);
+			Run("wait 1", "key escape");
+			Assert.StartsWith("scene: StartScene", Screen());
+		}
+
+		// at the table the key opens and closes the pause menu, and leaves the result book
+		Run("wait 1", "tap Normal", "wait 1", "key escape");
+		Assert.Contains("pauseMenu/topText: Paused", Screen());
+		Run("key escape");
+		Assert.DoesNotContain("pauseMenu", Screen());
+		Run("key escape", "tap pauseMenu/btnQuit", "wait 1");
+		Assert.StartsWith("scene: StartScene", Screen());
+		PlayAWonRun();
+		Run("key escape", "wait 1");
+		Assert.StartsWith("scene: StartScene", Screen());
+		Run("key escape");
+		Assert.True(Engine.QuitRequested);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void EffectsAndMusicFollowTheSoundAndMusicSettings()
+	{
+		BootPlayer();
+		// the first start plays the intro's music
+		AudioSource intro = GameObject.Find("Intro").GetComponent<AudioSource>(), tavern = GameObject.Find("TaverneAtmo").GetComponent<AudioSource>();
+		Assert.Equal(1f, intro.volume);
+		Run("tap btnSettings", "tap btnMusic", "tap btnSound", "tap btnClose");
+		Assert.Equal(0f, intro.volume);
+		Assert.Contains("(sound menuAppear)", log.ToString());
+		log.GetStringBuilder().Clear();
+		Run("tap Trophy");
+		Assert.DoesNotContain("(sound", log.ToString());
+		// music stays off in the next scene; the sound toggle turns the effects back on
+		Assert.Equal(0f, tavern.volume);
+		Run("tap closeButton", "tap soundToggle", "tap btnSettings");
+		Assert.Contains("(sound menuAppear)", log.ToString());
+		Run("tap btnMusic");
+		Assert.Equal(1.0, tavern.volume, 3);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheAmazonBuildUsesGameCircleAndItsOwnSettingsMenu()
+	{
+		BootPlayer(true, AllCardsUnlocked);
+		Assert.Null(GameObject.Find("AndroidStoreManager"));
+		gameController gc = PlayAWonRun();
+		Run("tap btnQuit", "tap Trophy", "tap gcButton");
+		Assert.Contains(Row + "TrophyListItemFriends(Clone)/userGold: 3", Screen());
+		Assert.Equal(specialCardTypes.cardTypes[gc.specialCardsList[1]], Card("TrophyListItemFriends(Clone)", 2));
+		Assert.Contains("GameCircle achievements: victory", log.ToString());
+		Assert.NotNull(GameObject.Find("gameCircleLogo"));
+		Run("drag dragArea closeButton");
+		Assert.Contains(Row + "TrophyListItemStreak(Clone)/userGold: $3 in 1 game", Screen());
+
+		Run("tap closeButton", "tap btnSettings", "tap btnMoreGames");
+		Assert.Contains("OpenURL: http://www.gamestudio.example/games/", log.ToString());
+		Run("key escape");
+		Assert.DoesNotContain("settingsMenu", Screen());
+		Assert.Empty(Engine.Errors);
+	}
+}
