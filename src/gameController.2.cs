@@ -324,6 +324,7 @@ public partial class gameController : MonoBehaviour {
 							}
 							cD.cardType = refactorCode;
 							cD.SetupCard(string.Empty);
+							if(bool.Parse((string)dict3["isTrapped"])) cD.Trap();
 							UpdateDeckDisplay();
 							if(card.GetComponent<cardData>().cardType == "headhunt"){
 								card.GetComponent<cardData>().UpdateHeadHuntAmount();
@@ -506,9 +507,9 @@ public partial class gameController : MonoBehaviour {
 		json += "\",";
 
 		json += "\"streak\":\"";
-		// streak, layer, isTrapped, amount and maxAmount are written here, but CreateGameState
-		// does not read them back. Cards are rebuilt from the card code alone.
-		json += ObscuredPrefs.GetInt("currentStreak");
+		// streak, layer, amount and maxAmount are written here, but CreateGameState does not read
+		// them back. Cards are rebuilt from the card code alone.
+		json += ObscuredPrefs.GetInt("streak");
 		json += "\",";
 
 		json += "\"redraw\":\"";
