@@ -3,29 +3,9 @@
 // the plugin's callbacks do. Billing answers unpaid: the Amazon account has no purchase of the
 // player's, and a purchase does not go through.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-
-// Runs the plugin's callbacks one frame later, on an object of its own that outlives scene loads
-// (made again if the world was reset).
-class AMN_Callbacks : MonoBehaviour {
-	static AMN_Callbacks runner;
-
-	public static void Later(Action callback) {
-		if (runner == null) {
-			runner = new GameObject("AMN_Callbacks").AddComponent<AMN_Callbacks>();
-			DontDestroyOnLoad(runner.gameObject);
-		}
-		runner.StartCoroutine(Run(callback));
-	}
-
-	static IEnumerator Run(Action callback) {
-		yield return null;
-		callback();
-	}
-}
 
 public class AMN_Singleton<T> : MonoBehaviour where T : MonoBehaviour {
 	static T _instance;
@@ -81,12 +61,12 @@ public class SA_AmazonBillingManager : AMN_Singleton<SA_AmazonBillingManager> {
 	}
 
 	public void Initialize() {
-		AMN_Callbacks.Later(() => { if (OnGetProductDataReceived != null) OnGetProductDataReceived(new AMN_GetProductDataResponse { isSuccess = true }); });
+		Engine.Later(() => { if (OnGetProductDataReceived != null) OnGetProductDataReceived(new AMN_GetProductDataResponse { isSuccess = true }); });
 	}
 
 	// The account's receipts: one for each product it owns.
 	public void GetProductUpdates() {
-		AMN_Callbacks.Later(() => {
+		Engine.Later(() => {
 			listReceipts = owned.Select(sku => new SA_AmazonReceipt { Sku = sku }).ToList();
 			if (OnGetPurchaseProductsUpdatesReceived != null) OnGetPurchaseProductsUpdatesReceived(new AMN_GetPurchaseProductsUpdateResponse { isSuccess = true });
 		});
@@ -94,6 +74,6 @@ public class SA_AmazonBillingManager : AMN_Singleton<SA_AmazonBillingManager> {
 
 	public void Purchase(string sku) {
 		Debug.Log("Amazon purchase: " + sku + " - the payment did not go through");
-		AMN_Callbacks.Later(() => { if (OnPurchaseProductReceived != null) OnPurchaseProductReceived(new AMN_PurchaseResponse { isSuccess = false, Sku = sku }); });
+		Engine.Later(() => { if (OnPurchaseProductReceived != null) OnPurchaseProductReceived(new AMN_PurchaseResponse { isSuccess = false, Sku = sku }); });
 	}
 }

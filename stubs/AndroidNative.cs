@@ -5,29 +5,9 @@
 // unpaid: the store has no purchase of the player's, and a purchase does not go through. The
 // plugin's enums are the ones in src/AN__EnumDecs.cs, compiled into this library.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-
-// Runs the plugin's callbacks one frame later, on an object of its own that outlives scene loads
-// (made again if the world was reset).
-class AN_Callbacks : MonoBehaviour {
-	static AN_Callbacks runner;
-
-	public static void Later(Action callback) {
-		if (runner == null) {
-			runner = new GameObject("AN_Callbacks").AddComponent<AN_Callbacks>();
-			DontDestroyOnLoad(runner.gameObject);
-		}
-		runner.StartCoroutine(Run(callback));
-	}
-
-	static IEnumerator Run(Action callback) {
-		yield return null;
-		callback();
-	}
-}
 
 public class SA_Singleton<T> : MonoBehaviour where T : MonoBehaviour {
 	static T _instance;
@@ -102,12 +82,12 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 	}
 
 	public void LoadStore() {
-		AN_Callbacks.Later(() => { if (ActionBillingSetupFinished != null) ActionBillingSetupFinished(new BillingResult { isSuccess = true }); });
+		Engine.Later(() => { if (ActionBillingSetupFinished != null) ActionBillingSetupFinished(new BillingResult { isSuccess = true }); });
 	}
 
 	// The Play Store lists each registered product at its price.
 	public void RetrieveProducDetails() {
-		AN_Callbacks.Later(() => {
+		Engine.Later(() => {
 			foreach (string sku in registered) {
 				inventory.products[sku] = new GoogleProductTemplate { SKU = sku, price = "$1.99", priceCurrencyCode = "USD" };
 			}
@@ -117,7 +97,7 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
 
 	public void Purchase(string sku) {
 		Debug.Log("Google Play purchase: " + sku + " - the payment did not go through");
-		AN_Callbacks.Later(() => { if (ActionProductPurchased != null) ActionProductPurchased(new BillingResult { isSuccess = false, purchase = new GooglePurchaseTemplate { SKU = sku } }); });
+		Engine.Later(() => { if (ActionProductPurchased != null) ActionProductPurchased(new BillingResult { isSuccess = false, purchase = new GooglePurchaseTemplate { SKU = sku } }); });
 	}
 }
 
@@ -183,7 +163,7 @@ public class GooglePlayConnection : SA_Singleton<GooglePlayConnection> {
 	// The player signs in with the device's Google account.
 	public void Connect() {
 		State = GPConnectionState.STATE_CONNECTING;
-		AN_Callbacks.Later(() => {
+		Engine.Later(() => {
 			State = GPConnectionState.STATE_CONNECTED;
 			if (ActionConnectionResultReceived != null) ActionConnectionResultReceived(new GooglePlayConnectionResult { code = GP_ConnectionResultCode.SUCCESS });
 		});
@@ -225,12 +205,12 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager> {
 		GPLeaderBoard board = Board(leaderboardId);
 		long best;
 		if (!board.best.TryGetValue(localPlayer.playerId, out best) || score > best) board.best[localPlayer.playerId] = score;
-		AN_Callbacks.Later(() => { if (ActionScoreSubmited != null) ActionScoreSubmited(new GP_LeaderboardResult { isSuccess = true }); });
+		Engine.Later(() => { if (ActionScoreSubmited != null) ActionScoreSubmited(new GP_LeaderboardResult { isSuccess = true }); });
 	}
 
 	public void LoadTopScores(string leaderboardId, GPBoardTimeSpan timeSpan, GPCollectionType collection, int maxResults) {
 		Board(leaderboardId);
-		AN_Callbacks.Later(() => { if (ActionScoresListLoaded != null) ActionScoresListLoaded(new GooglePlayResult { isSuccess = true }); });
+		Engine.Later(() => { if (ActionScoresListLoaded != null) ActionScoresListLoaded(new GooglePlayResult { isSuccess = true }); });
 	}
 
 	public GPLeaderBoard GetLeaderBoard(string leaderboardId) {
@@ -244,7 +224,7 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager> {
 	}
 
 	public void LoadAchievements() {
-		AN_Callbacks.Later(() => { if (ActionAchievementsLoaded != null) ActionAchievementsLoaded(new GooglePlayResult { isSuccess = true }); });
+		Engine.Later(() => { if (ActionAchievementsLoaded != null) ActionAchievementsLoaded(new GooglePlayResult { isSuccess = true }); });
 	}
 
 	public GPAchievement GetAchievement(string achievementId) {
@@ -280,7 +260,7 @@ public class AndroidRateUsPopUp {
 	public static AndroidRateUsPopUp Create(string title, string message, string url, string yes, string later, string no) {
 		Debug.Log("Android rate pop-up: " + title + " - " + message + " [" + yes + "] [" + later + "] [" + no + "]");
 		AndroidRateUsPopUp popup = new AndroidRateUsPopUp();
-		AN_Callbacks.Later(() => {
+		Engine.Later(() => {
 			AndroidDialogResult result = answer;
 			if (result == AndroidDialogResult.RATED) Application.OpenURL(url);
 			if (popup.ActionComplete != null) popup.ActionComplete(result);

@@ -4,29 +4,9 @@
 // Amazon account; the service keeps the leaderboards and achievements for the run; its answers
 // arrive on a later frame, as the plugin's callbacks do.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-
-// Runs the service's callbacks one frame later, on an object of its own that outlives scene loads
-// (made again if the world was reset).
-class AGSCallbacks : MonoBehaviour {
-	static AGSCallbacks runner;
-
-	public static void Later(Action callback) {
-		if (runner == null) {
-			runner = new GameObject("AGSCallbacks").AddComponent<AGSCallbacks>();
-			DontDestroyOnLoad(runner.gameObject);
-		}
-		runner.StartCoroutine(Run(callback));
-	}
-
-	static IEnumerator Run(Action callback) {
-		yield return null;
-		callback();
-	}
-}
 
 public enum LeaderboardScope {
 	GlobalAllTime,
@@ -85,7 +65,7 @@ public static class AGSClient {
 
 	// The service starts and signs the player in.
 	public static void Init() {
-		AGSCallbacks.Later(() => {
+		Engine.Later(() => {
 			ready = true;
 			if (ServiceReadyEvent != null) ServiceReadyEvent();
 		});
@@ -103,7 +83,7 @@ public static class AGSPlayerClient {
 	}
 
 	public static void RequestLocalPlayer(int userData = 0) {
-		AGSCallbacks.Later(() => { if (RequestLocalPlayerCompleted != null) RequestLocalPlayerCompleted(new AGSRequestPlayerResponse { player = localPlayer }); });
+		Engine.Later(() => { if (RequestLocalPlayerCompleted != null) RequestLocalPlayerCompleted(new AGSRequestPlayerResponse { player = localPlayer }); });
 	}
 }
 
@@ -128,13 +108,13 @@ public static class AGSLeaderboardsClient {
 		Dictionary<AGSPlayer, long> board = Board(leaderboardId);
 		long best;
 		if (!board.TryGetValue(AGSPlayerClient.localPlayer, out best) || score > best) board[AGSPlayerClient.localPlayer] = score;
-		AGSCallbacks.Later(() => { if (SubmitScoreCompleted != null) SubmitScoreCompleted(new AGSSubmitScoreResponse()); });
+		Engine.Later(() => { if (SubmitScoreCompleted != null) SubmitScoreCompleted(new AGSSubmitScoreResponse()); });
 	}
 
 	// Best first, ranked from 1. Every score of the run is an all-time one, and the local player
 	// is among the friends too.
 	public static void RequestScores(string leaderboardId, LeaderboardScope scope, int userData = 0) {
-		AGSCallbacks.Later(() => {
+		Engine.Later(() => {
 			List<AGSScore> scores = Board(leaderboardId).OrderByDescending(s => s.Value)
 				.Select((s, i) => new AGSScore { scoreValue = s.Value, rank = i + 1, player = s.Key }).ToList();
 			if (RequestScoresCompleted != null) RequestScoresCompleted(new AGSRequestScoresResponse { scores = scores });
@@ -157,7 +137,7 @@ public static class AGSAchievementsClient {
 	}
 
 	public static void RequestAchievementsForPlayer(string playerId, int userData = 0) {
-		AGSCallbacks.Later(() => {
+		Engine.Later(() => {
 			List<AGSAchievement> achievements = unlocked.Select(a => new AGSAchievement { id = a.Key, isUnlocked = a.Value }).ToList();
 			if (RequestAchievementsForPlayerCompleted != null) RequestAchievementsForPlayerCompleted(new AGSRequestAchievementsForPlayerResponse { achievements = achievements });
 		});

@@ -6,28 +6,8 @@
 // Answers arrive on a later frame, as the plugin's callbacks do. The plugin's enums are the ones
 // in src/AN__EnumDecs.cs, compiled into this library.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-
-// Runs the plugin's callbacks one frame later, on an object of its own that outlives scene loads
-// (made again if the world was reset).
-class ISN_Callbacks : MonoBehaviour {
-	static ISN_Callbacks runner;
-
-	public static void Later(Action callback) {
-		if (runner == null) {
-			runner = new GameObject("ISN_Callbacks").AddComponent<ISN_Callbacks>();
-			DontDestroyOnLoad(runner.gameObject);
-		}
-		runner.StartCoroutine(Run(callback));
-	}
-
-	static IEnumerator Run(Action callback) {
-		yield return null;
-		callback();
-	}
-}
 
 public class ISN_Result {
 	public bool IsSucceeded;
@@ -104,7 +84,7 @@ public static class GameCenterManager {
 
 	// Refused: the player is signed out.
 	public static void ReportScore(long score, string leaderboardId) {
-		ISN_Callbacks.Later(() => { if (OnScoreSubmitted != null) OnScoreSubmitted(new ISN_Result { IsSucceeded = false }); });
+		Engine.Later(() => { if (OnScoreSubmitted != null) OnScoreSubmitted(new ISN_Result { IsSucceeded = false }); });
 	}
 
 	// A signed-out player has no leaderboard and no other player loaded.
@@ -117,7 +97,7 @@ public static class GameCenterManager {
 	}
 
 	public static void LoadLeaderboardInfo(string leaderboardId) {
-		ISN_Callbacks.Later(() => { if (OnLeadrboardInfoLoaded != null) OnLeadrboardInfoLoaded(new GK_LeaderboardResult { IsSucceeded = false }); });
+		Engine.Later(() => { if (OnLeadrboardInfoLoaded != null) OnLeadrboardInfoLoaded(new GK_LeaderboardResult { IsSucceeded = false }); });
 	}
 
 	public static void IssueLeaderboardChallenge(string leaderboardId, string message, string playerId) {

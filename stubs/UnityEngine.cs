@@ -75,6 +75,9 @@ namespace UnityEngine
 
 		public static void PressKey(KeyCode key) { keys.Add(key); }
 
+		/// <summary>Runs a plugin's callback at the start of the next frame, as a device's answer arrives.</summary>
+		internal static void Later(Action callback) { nextFrame.Add(callback); }
+
 		public static void Run(float seconds)
 		{
 			int frames = Mathf.CeilToInt(seconds / FrameTime - 0.001f);

@@ -1,7 +1,6 @@
 // The dungeon builder and the online dungeons: the drafts, building a dungeon, its playtest, its
 // upload, and the dungeons that other players uploaded (their list, a run and its result).
 using System;
-using System.IO;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
@@ -9,21 +8,12 @@ using Xunit;
 
 public class BuilderTests : GameTest
 {
-	readonly StringWriter log = new StringWriter();
-
-	// A player with 20 wins who owns the full game and has five ability cards picked (the saved
-	// progress), with these flags set besides; then the game starts.
-	void BootPlayer(params string[] flags)
+	// A player with 20 wins who has five ability cards picked (the saved progress, with these prefs
+	// besides); then the game starts and the player buys the full game.
+	void BootPlayer(params object[] prefs)
 	{
-		Engine.Reset(1);
-		Engine.PrefsPath = PrefsPath;
-		ObscuredPrefs.SetBool("tutrialDone", true);
-		ObscuredPrefs.SetInt("totalWins", 20);
-		ObscuredPrefs.SetBool("androidIsUnlocked", true);
-		ObscuredPrefs.SetString("specialCardsSelected", "0,1,2,3,4");
-		foreach (string flag in flags) ObscuredPrefs.SetBool(flag, true);
-		Boot();
-		Engine.Log = log;
+		BootWith(false, new object[] { "tutrialDone", true, "totalWins", 20, "specialCardsSelected", "0,1,2,3,4" }.Concat(prefs).ToArray());
+		BuyFullGame();
 	}
 
 	// A saved draft of monsters worth 2 and coins worth 1, as the builder saves it.
@@ -43,6 +33,12 @@ public class BuilderTests : GameTest
 		new WWW("http://www.dungeonhost.example/CardCrawl/dungeons/" + file + "?info=" + crypt.EncryptRJ256(info));
 	}
 
+	// Eve's upload of a dungeon of 25 coins of 1 for a hero of 13.
+	static void UploadDungeon(string name)
+	{
+		Upload("uploadDungeon.php", name + "#Eve#empty-empty-empty-empty-" + string.Join(",", Enumerable.Repeat("D/1", 25)) + "#13#25");
+	}
+
 	static readonly string[] ClearTheDeck = Enumerable.Range(0, 64).Select(i => "drag @slot" + i % 4 + " discard").ToArray();
 	static readonly string[] MonstersOnTheHero = Enumerable.Range(0, 4).Select(i => "drag @slot" + i + " playerButton").Concat(new[] { "wait 3" }).ToArray();
 	const string OpenFirstDraft = "tap draftButton";
@@ -51,14 +47,22 @@ public class BuilderTests : GameTest
 	// a second first.
 	void OpenDrafts() { Run("tap btnDungeonBuilder", "tap builderButton"); }
 
+	// A player past the builder's tutorial playtests a saved first draft (as SavedDraft).
+	void Playtest(int monsters, int coins, int health)
+	{
+		BootPlayer("hasDoneBuilderTutorial", true);
+		SavedDraft(0, monsters, coins, health);
+		OpenDrafts();
+		Run(OpenFirstDraft, "wait 1", "tap builderButton", "wait 1", "tap playButton", "wait 3");
+	}
+
 	[Fact]
 	public void DraftsShowThreeSlotsBehindTheCarpetAndOpenInTheBuilder()
 	{
-		BootPlayer("hasDoneBuilderTutorial");
+		BootPlayer("hasDoneBuilderTutorial", true);
 		SavedDraft(1, 0, 30, 13);
 		OpenDrafts();
-		Assert.Equal(new[] { "Empty slot", "0", "New", "Dungeon 2", "30", "Edit", "Empty slot", "0", "New" },
-			Screen().Split('\n').Where(l => l.Contains("draftItem")).Select(l => l.Substring(l.IndexOf(": ") + 2)).ToArray());
+		Assert.Equal(new[] { "Empty slot", "0", "New", "Dungeon 2", "30", "Edit", "Empty slot", "0", "New" }, Texts("draftItem"));
 		Run("tap closeBtnDraft");
 		Assert.DoesNotContain("draftItem", Screen());
 		Run("tap builderButton", "tap draftButton#2");
@@ -96,7 +100,7 @@ public class BuilderTests : GameTest
 	[Fact]
 	public void TheMainButtonPlaytestsFrom25To100Cards()
 	{
-		BootPlayer("hasDoneBuilderTutorial");
+		BootPlayer("hasDoneBuilderTutorial", true);
 		SavedDraft(0, 0, 24, 13);
 		SavedDraft(1, 0, 101, 13);
 		OpenDrafts();
@@ -116,10 +120,7 @@ public class BuilderTests : GameTest
 	[Fact]
 	public void APlaytestThatClearsTheWholeDeckFinishesTheDraftForSharing()
 	{
-		BootPlayer("hasDoneBuilderTutorial");
-		SavedDraft(0, 0, 25, 13);
-		OpenDrafts();
-		Run(OpenFirstDraft, "wait 1", "tap builderButton", "wait 1", "tap playButton", "wait 1");
+		Playtest(0, 25, 13);
 		Assert.Contains("playerCard/numberTop: 13/13", Screen());
 		Run(ClearTheDeck);
 		Assert.Contains("playtestMenu/stateText: Your dungeon is finished. / You can share it now.", Screen());
@@ -136,10 +137,7 @@ public class BuilderTests : GameTest
 	[Fact]
 	public void ALostPlaytestOffersRetryAndEdit()
 	{
-		BootPlayer("hasDoneBuilderTutorial");
-		SavedDraft(0, 25, 1, 1);
-		OpenDrafts();
-		Run(OpenFirstDraft, "wait 1", "tap builderButton", "wait 1", "tap playButton", "wait 3");
+		Playtest(25, 1, 1);
 		Run(MonstersOnTheHero);
 		Assert.Contains("playtestMenu/stateText: Win the playtest / to finish your dungeon.", Screen());
 		Run("tap btnRetry", "wait 5");
@@ -155,7 +153,7 @@ public class BuilderTests : GameTest
 	[Fact]
 	public void SharingUploadsTheFinishedDungeonUnderCleanedNamesAndFreesTheDraft()
 	{
-		BootPlayer("hasDoneBuilderTutorial", "isComplete0");
+		BootPlayer("hasDoneBuilderTutorial", true, "isComplete0", true);
 		SavedDraft(0, 0, 25, 13);
 		OpenDrafts();
 		Run(OpenFirstDraft, "tap builderButton", "type dungeonNameInput My  Dungeon!", "tap dungeonNameMenu(Clone)/button");
@@ -165,7 +163,7 @@ public class BuilderTests : GameTest
 		Assert.Contains("uploadCompleteMenu(Clone)/idText: 1", Screen());
 		Assert.False(ObscuredPrefs.GetBool("hasDraft0"));
 		Run("tap tweetButton");
-		Assert.Contains("Android share: Card Crawl - Check out my new Dungeon Deck for @CardCrawl with this ID: 1", log.ToString());
+		Assert.Contains("Android share: Card Crawl - Check out my new Dungeon Deck for @CardCrawl with this ID: 1", Log.ToString());
 		Run("tap uploadCompleteMenu(Clone)/closeButton");
 		string screen = Screen();
 		Assert.Contains("selectionItem(Clone)/nameText: My Dungeon\n", screen);
@@ -178,23 +176,23 @@ public class BuilderTests : GameTest
 	public void OnlineDungeonsComeTenAtATimeAndPlayAsksForANameOnce()
 	{
 		BootPlayer();
-		for (int i = 1; i <= 11; i++) Upload("uploadDungeon.php", "Cave_" + i + "#Eve#empty-empty-empty-empty-" + string.Join(",", Enumerable.Repeat("D/1", 25)) + "#13#25");
+		for (int i = 1; i <= 11; i++) UploadDungeon("Cave_" + i);
 		Run("tap btnDungeonBuilder");
-		string[] names = Screen().Split('\n').Where(l => l.Contains("nameText")).ToArray();
+		string[] names = Texts("nameText");
 		Assert.Equal(10, names.Length);
-		Assert.EndsWith(": Cave 11", names[0]);
+		Assert.Equal("Cave 11", names[0]);
 		Run("tap loadButton");
-		Assert.Equal(11, Screen().Split('\n').Count(l => l.Contains("nameText")));
+		Assert.Equal(11, Texts("nameText").Length);
 		Assert.DoesNotContain("Load more", Screen());
 
 		// a name of symbols only is stored empty, so the next Play asks again, keeping the ID
 		Run("tap playButton", "type TextInput !!!", "tap usernameMenu(Clone)/button");
 		Assert.StartsWith("scene: ConstructedScene", Screen());
 		Assert.Equal("1", ObscuredPrefs.GetString("ID"));
-		Run("tap closeButton", "wait 1", "tap playButton", "type TextInput Bob  the_3rd!", "tap usernameMenu(Clone)/button");
+		Run("wait 1", "tap closeButton", "wait 1", "tap playButton", "type TextInput Bob  the_3rd!", "tap usernameMenu(Clone)/button");
 		Assert.Equal("Bobthe3rd", ObscuredPrefs.GetString("username"));
 		Assert.Equal("1", ObscuredPrefs.GetString("ID"));
-		Run("tap closeButton", "wait 1", "tap playButton");
+		Run("wait 1", "tap closeButton", "wait 1", "tap playButton");
 		Assert.StartsWith("scene: ConstructedScene", Screen());
 		Assert.Equal("11/Cave 11/custom", ObscuredPrefs.GetString("dungeonID") + "/" + ObscuredPrefs.GetString("dungeonName") + "/" + ObscuredPrefs.GetString("gameMode"));
 		Assert.Empty(Engine.Errors);
@@ -204,7 +202,7 @@ public class BuilderTests : GameTest
 	public void TheIDThatTheDailyDungeonGotIsKeptForTheOnlineDungeons()
 	{
 		BootPlayer();
-		Upload("uploadDungeon.php", "Cave#Eve#empty-empty-empty-empty-" + string.Join(",", Enumerable.Repeat("D/1", 25)) + "#13#25");
+		UploadDungeon("Cave");
 		Run("tap btnDaily", "wait 2", "type TextInput !!!", "tap usernameMenu(Clone)/button", "wait 3", "key escape", "tap btnQuit", "wait 3");
 		Assert.Equal("1", ObscuredPrefs.GetString("ID"));
 		Run("tap btnDungeonBuilder", "tap playButton", "type TextInput Bob", "tap usernameMenu(Clone)/button");
@@ -215,20 +213,17 @@ public class BuilderTests : GameTest
 	[Fact]
 	public void AnOnlineRunEndsInItsResultWithLikeHighScoresRetryAndClose()
 	{
-		BootPlayer("hasID");
-		ObscuredPrefs.SetString("username", "Bob");
-		ObscuredPrefs.SetString("ID", "5");
-		Upload("uploadDungeon.php", "Cave#Eve#empty-empty-empty-empty-" + string.Join(",", Enumerable.Repeat("D/1", 25)) + "#13#25");
+		BootPlayer("hasID", true, "username", "Bob", "ID", "5");
+		UploadDungeon("Cave");
 		Upload("uploadScoreForDungeon.php", "1#9#Eve#3#5,6,7,8,9#new");
 		Run("tap btnDungeonBuilder", "wait 1", "tap playButton", "wait 1", "tap playButton", "wait 1");
 		Run(ClearTheDeck);
 		string screen = Screen();
 		Assert.Contains("customResultMenu/topText: Cave\n", screen);
 		Assert.Contains("customResultMenu/resultText: You won: $0\n", screen);
-		Assert.Equal(new[] { "Eve", "$3", "1.", "Bob", "$0", "2." },
-			screen.Split('\n').Where(l => l.Contains("customScoreItem")).Select(l => l.Substring(l.IndexOf(": ") + 2)).ToArray());
+		Assert.Equal(new[] { "Eve", "$3", "1.", "Bob", "$0", "2." }, Texts("customScoreItem"));
 		Run("tap btnLike", "tap btnTweet");
-		Assert.Contains("Android share: Card Crawl - I survived and collected 0 gold in a Merchant Deck (1) for @CardCrawl", log.ToString());
+		Assert.Contains("Android share: Card Crawl - I survived and collected 0 gold in a Merchant Deck (1) for @CardCrawl", Log.ToString());
 		// a retry that does not beat the score still lists the high scores
 		Run("tap btnRetry", "wait 5");
 		Run(ClearTheDeck);

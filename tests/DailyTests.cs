@@ -2,7 +2,6 @@
 // today's deck, once a day, the video offer without the full game, the daily result, and today's
 // winners on the trophy screen.
 using System;
-using System.IO;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
@@ -11,27 +10,12 @@ using Xunit;
 public class DailyTests : GameTest
 {
 	const string Prompt = "usernameMenu(Clone)/";
-	readonly StringWriter log = new StringWriter();
 
-	// A player past the tutorial with 10 wins and these saved strings; the server's clock at `now`.
-	void BootPlayer(DateTime now, params string[] saved)
+	// A player past the tutorial with 10 wins and these saved prefs; the server's clock at `now`.
+	void BootPlayer(DateTime now, params object[] prefs)
 	{
-		Engine.Reset(1);
-		Engine.PrefsPath = PrefsPath;
-		ObscuredPrefs.SetBool("tutrialDone", true);
-		ObscuredPrefs.SetInt("totalWins", 10);
-		for (int i = 0; i < saved.Length; i += 2) ObscuredPrefs.SetString(saved[i], saved[i + 1]);
 		GameServer.Now = now;
-		Boot();
-		Engine.Log = log;
-	}
-
-	// The full game bought (already owned on the account) through the offer that the quests open.
-	void BuyFullGame()
-	{
-		AndroidInAppPurchaseManager.SetOwnedForTest(androidStoreManager.UNLOCK);
-		Run("tap Quests", "wait 1", "tap unlockButton", "tap closeButton");
-		Assert.True(ObscuredPrefs.GetBool("androidIsUnlocked"));
+		BootWith(false, new object[] { "tutrialDone", true, "totalWins", 10 }.Concat(prefs).ToArray());
 	}
 
 	string FirstDaily()
@@ -72,8 +56,7 @@ public class DailyTests : GameTest
 	public void TheDailyIsPlayedOnceADayAndNeedsTheServer()
 	{
 		BootPlayer(new DateTime(2026, 4, 6, 20, 30, 15), "username", "Ann", "ID", "5",
-			"fixedDailyTime", new DateTime(2026, 4, 6, 9, 0, 0).ToString());
-		ObscuredPrefs.SetBool("hasDoneDailyDeck", true);
+			"fixedDailyTime", new DateTime(2026, 4, 6, 9, 0, 0).ToString(), "hasDoneDailyDeck", true);
 		string screen = Run("tap btnDaily", "show");
 		Assert.Contains("dailyErrorMenu/text: You have played today's dungeon. / The next one starts in:", screen);
 		Assert.Contains("dailyErrorMenu/timeText: 3h 29m 44s", screen);
@@ -104,7 +87,7 @@ public class DailyTests : GameTest
 		Assert.True(Host.Find("btnDaily").GetComponent<BoxCollider>().enabled);
 
 		Run("tap btnDaily", "tap dailyAdsMenu(Clone)/okBtn", "wait 5");
-		Assert.Contains("Chartboost: rewarded video played", log.ToString());
+		Assert.Contains("Chartboost: rewarded video played", Log.ToString());
 		Assert.StartsWith("champion,4D,8D,3M,", ObscuredPrefs.GetString("dailyDeck"));
 		Assert.True(ObscuredPrefs.GetBool("hasDoneDailyDeck"));
 		Assert.Contains("card(Clone)/nameText: Champion", Screen());
@@ -123,12 +106,12 @@ public class DailyTests : GameTest
 		Assert.Contains("content/dailyResultListItem(Clone)/userScore: 8", screen);
 		Assert.Contains("dailyResultMenu/userScoreItem/userRank: 1", screen);
 		Assert.Equal(new[] { "potionMorph", "killingBlow", "reflect", "feast", "champion" },
-			Enumerable.Range(0, 5).Select(i => Host.Find("cardIcon" + i).GetComponent<tk2dSprite>().spriteName));
+			Enumerable.Range(0, 5).Select(i => Sprite("cardIcon" + i)));
 		Assert.Equal(8, ObscuredPrefs.GetInt("totalGold"));
 		Assert.Equal(11, ObscuredPrefs.GetInt("totalWins"));
 
 		Run("tap dailyResultMenu/buttonTweet");
-		Assert.Contains("I survived todays Daily Dungeon and collected 8 gold", log.ToString());
+		Assert.Contains("I survived todays Daily Dungeon and collected 8 gold", Log.ToString());
 		Assert.Contains("StartController/textGold: $8", Run("tap dailyResultMenu/button", "show"));
 		Assert.Empty(Engine.Errors);
 	}
@@ -160,7 +143,7 @@ public class DailyTests : GameTest
 		Server("insertDailyDeckHighscore", "id=98&username=Cid&score=50&date=2026-4-6&result=loose");
 		string screen = Run("tap Trophy", "tap dailyButton", "wait 2", "show");
 		Assert.Contains("dailyHighscoreMenu/timeText: 06/04/2026", screen);
-		Assert.Equal(new[] { "1", "30", "Bob", "2", "12", "Ann" }, screen.Split('\n').Where(l => l.Contains("dailyResultListItem")).Select(l => l.Split(' ').Last().Trim()));
+		Assert.Equal(new[] { "1", "30", "Bob", "2", "12", "Ann" }, Texts("dailyResultListItem"));
 		Assert.Contains("dailyHighscoreMenu/userRank: 2", screen);
 		Assert.DoesNotContain("dailyHighscoreMenu", Run("tap dailyHighscoreMenu/button", "show"));
 

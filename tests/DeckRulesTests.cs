@@ -1,9 +1,7 @@
 // The rules the decks and the card unlocks rest on: how a deck is mixed, and when an ability
 // card can be unlocked.
-using System.IO;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
-using UnityEngine;
 using Xunit;
 
 public class DeckRulesTests : GameTest
@@ -37,8 +35,6 @@ public class DeckRulesTests : GameTest
 	[Fact]
 	public void AnAbilityCardCanBeUnlockedByWinsOrGoldOnly()
 	{
-		Engine.Reset(1);
-		Engine.PrefsPath = PrefsPath;
 		Unlocked(-1, 99, 9999);
 		Assert.False(checkCardUnlockAvailable.CheckIfCardUnlockAvailable());
 		Unlocked(6, 1, 9999);

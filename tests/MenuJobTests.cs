@@ -1,7 +1,6 @@
 // The menu jobs that the main menu opens: constructed mode, the shop, the quests, and the
 // full-game offer in front of them (the store answers unpaid unless the test's account owns the
 // product).
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using CodeStage.AntiCheat.ObscuredTypes;
@@ -10,28 +9,13 @@ using Xunit;
 
 public class MenuJobTests : GameTest
 {
-	readonly StringWriter log = new StringWriter();
-
 	// A player past the tutorial with this much gold and these wins, whose first `cards` ability
-	// cards are unlocked and who has the first dealer and avatar; then the game starts.
-	void BootPlayer(int gold, int wins, int cards, bool amazon = false, params string[] flags)
+	// cards are unlocked and who has the first dealer and avatar, with these prefs besides; then the
+	// game starts.
+	void BootPlayer(int gold, int wins, int cards, bool amazon = false, params object[] prefs)
 	{
-		Engine.Reset(1);
-		Engine.PrefsPath = PrefsPath;
-		ObscuredPrefs.SetBool("tutrialDone", true);
-		ObscuredPrefs.SetInt("totalGold", gold);
-		ObscuredPrefs.SetInt("totalWins", wins);
-		ObscuredPrefs.SetString("specialCardUnlocked", string.Join(",", Enumerable.Range(0, 40).Select(i => i < cards ? "1" : "0")));
-		ObscuredPrefs.SetString("unlockedDealers", "1,0,0");
-		ObscuredPrefs.SetString("unlockedAvatars", "1,0,0,0");
-		foreach (string flag in flags) ObscuredPrefs.SetBool(flag, true);
-		Boot(amazon);
-		Engine.Log = log;
-	}
-
-	static void OwnFullGame()
-	{
-		AndroidInAppPurchaseManager.SetOwnedForTest(androidStoreManager.UNLOCK);
+		BootWith(amazon, new object[] { "tutrialDone", true, "totalGold", gold, "totalWins", wins, "specialCardUnlocked", Cards(cards),
+			"unlockedDealers", "1,0,0", "unlockedAvatars", "1,0,0,0" }.Concat(prefs).ToArray());
 	}
 
 	// Swipes up the shop's list to the next card, `count` times.
@@ -102,8 +86,7 @@ public class MenuJobTests : GameTest
 	[Fact]
 	public void QuestsAskForTheFullGameThenUnlockADealerWhoseQuestsAreDone()
 	{
-		BootPlayer(0, 0, 5, false, "dealerQuestTopDone1", "dealerQuestBottomDone1");
-		ObscuredPrefs.SetInt("gamesWonWithoutAbility", 3);
+		BootPlayer(0, 0, 5, false, "dealerQuestTopDone1", true, "dealerQuestBottomDone1", true, "gamesWonWithoutAbility", 3);
 		Run("tap Quests", "wait 1");
 		Assert.Contains("androidUnlockMenu/headerText: Quests", Screen());
 		// the quests stay behind the offer
@@ -127,10 +110,8 @@ public class MenuJobTests : GameTest
 	{
 		ObscuredPrefs.SetInt("androidUnlockCounter", 4);
 		Run("tap Normal");
-		gameController gc = Host.Find("GameController").GetComponent<gameController>();
-		gc.deck.Clear();
-		gc.deck.AddRange(new[] { "M/10", "M/10", "M/10", "M/10" });
-		Run("wait 5", "drag @slot0 playerButton", "drag @slot1 playerButton", "wait 7");
+		Deal("M/10", "M/10", "M/10", "M/10");
+		Run("drag @slot0 playerButton", "drag @slot1 playerButton", "wait 7");
 	}
 
 	[Fact]
@@ -140,13 +121,13 @@ public class MenuJobTests : GameTest
 		LoseTheFifthGame();
 		Assert.Contains("androidUnlockMenu/unlockButton/text: Unlock for 1.99 USD", Screen());
 		Run("tap androidUnlockMenu/unlockButton");
-		Assert.Contains("Purchase failed", log.ToString());
+		Assert.Contains("Purchase failed", Log.ToString());
 		Assert.Contains("androidUnlockMenu/headerText: Full Game", Screen());
 
 		OwnFullGame();
 		Run("tap androidUnlockMenu/unlockButton");
 		Assert.True(ObscuredPrefs.GetBool("androidIsUnlocked"));
-		Assert.Contains("Purchase restored", log.ToString());
+		Assert.Contains("Purchase restored", Log.ToString());
 		Assert.Contains("resultMenu/score: You died", Screen());
 		Assert.Empty(Engine.Errors);
 	}
@@ -165,7 +146,7 @@ public class MenuJobTests : GameTest
 		Assert.Contains("androidUnlockMenu/unlockButton/text: Unlock\n", Screen().Replace("\r", ""));
 		Run("tap androidUnlockMenu/unlockButton");
 		Assert.True(ObscuredPrefs.GetBool("androidIsUnlocked"));
-		Assert.Contains("Purchase restored", log.ToString());
+		Assert.Contains("Purchase restored", Log.ToString());
 		Assert.Contains("resultMenu/score: You died", Screen());
 		Assert.Empty(Engine.Errors);
 	}

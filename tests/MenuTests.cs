@@ -8,19 +8,6 @@ using Xunit;
 
 public class MenuTests : GameTest
 {
-	// A player's saved progress (key, value pairs: a string or an int), then the game starts.
-	void BootWith(bool amazon, params object[] prefs)
-	{
-		Engine.Reset(1);
-		Engine.PrefsPath = PrefsPath;
-		for (int i = 0; i < prefs.Length; i += 2)
-			if (prefs[i + 1] is string) ObscuredPrefs.SetString((string)prefs[i], (string)prefs[i + 1]);
-			else ObscuredPrefs.SetInt((string)prefs[i], (int)prefs[i + 1]);
-		Boot(amazon);
-	}
-
-	static string Cards(int unlocked) { return string.Join(",", Enumerable.Range(0, 40).Select(i => i < unlocked ? "1" : "0")); }
-	static float Volume(string track) { return GameObject.Find(track).GetComponent<AudioSource>().volume; }
 	static float ScalerY() { return GameObject.Find("StartScene/Scaler").transform.position.y; }
 
 	[Fact]
@@ -58,7 +45,7 @@ public class MenuTests : GameTest
 	public void ModesUnlockAtTheirThresholdsAndTheLockedOnesSayHow()
 	{
 		// 9 wins, 7 ability cards (2 past the 5 start cards), no gold, music off
-		BootWith(false, "tutrialDone", 1, "totalWins", 9, "specialCardUnlocked", Cards(7));
+		BootWith(false, "tutrialDone", true, "totalWins", 9, "specialCardUnlocked", Cards(7));
 		Assert.Equal("scene: StartScene\n"
 			+ "StartScene/Scaler/Normal: Normal\nStartScene/Scaler/btnConstructedLocked: 2/3\n"
 			+ "StartScene/Scaler/Collection: Shop\nStartScene/Scaler/Trophy: Scores\nStartScene/Scaler/Quests: Quests\n"
@@ -103,7 +90,7 @@ public class MenuTests : GameTest
 	[Fact]
 	public void EachModeButtonLoadsItsSceneBehindTheLoadingBannerWithATip()
 	{
-		BootWith(false, "tutrialDone", 1, "totalWins", 20, "specialCardUnlocked", Cards(8), "music", 1);
+		BootWith(false, "tutrialDone", true, "totalWins", 20, "specialCardUnlocked", Cards(8), "music", true);
 		Assert.Equal(1f, Volume("TaverneAtmo"), 3);
 
 		// the player's tap without the settle: the banner is down and the old scene gone
@@ -134,7 +121,7 @@ public class MenuTests : GameTest
 	{
 		GameServer.MessageDate = "2";
 		GameServer.Message = "Double gold this weekend!";
-		BootWith(false, "tutrialDone", 1, "specialCardUnlocked", Cards(5), "lastCheckedTime", "1");
+		BootWith(false, "tutrialDone", true, "specialCardUnlocked", Cards(5), "lastCheckedTime", "1");
 		Assert.Contains("StartScene/Scaler/messageMenu(Clone)/messageText: Double gold this weekend!", Run("tap Normal", "show"));
 		Assert.StartsWith("scene: StartScene", Run("tap closeButton", "show"));
 		Assert.DoesNotContain("messageMenu", Run("tap Quests", "wait 1", "key escape", "show"));
@@ -157,7 +144,7 @@ public class MenuTests : GameTest
 	[Fact]
 	public void ScoresLeftUnsyncedAreSubmittedFromTheMenuOnceThePlayerHasSignedIn()
 	{
-		BootWith(false, "tutrialDone", 1, "specialCardUnlocked", Cards(5),
+		BootWith(false, "tutrialDone", true, "specialCardUnlocked", Cards(5),
 			"lastHighscoreAndroidnormal", Won250, "lastHighscoreAndroidconstructed", Won90, "androidLastStreakHighscore", "4");
 		Assert.Null(GooglePlayManager.instance.GetLeaderBoard("YOUR_NORMAL_LEADERBOARD_ID"));
 
@@ -173,7 +160,7 @@ public class MenuTests : GameTest
 	[Fact]
 	public void OnAmazonTheSyncWaitsForGameCircleToStart()
 	{
-		BootWith(true, "tutrialDone", 1, "specialCardUnlocked", Cards(5), "playerAuthBefore", 1,
+		BootWith(true, "tutrialDone", true, "specialCardUnlocked", Cards(5), "playerAuthBefore", true,
 			"amazonLastHighscorenormal", Won250, "amazonLastHighscoreconstructed", Won90, "amazonLastStreakHighscore", "4");
 		Assert.True(AGSClient.IsServiceReady());
 		Assert.True(ObscuredPrefs.GetBool("amazonLastHighscoreSynchednormal") && ObscuredPrefs.GetBool("amazonLastHighscoreSynchedconstructed") && ObscuredPrefs.GetBool("amazonLastStreakHighscoreSynched"));

@@ -1,7 +1,5 @@
 // The end of a run (the result book), the pause menu, and a run left mid-way and resumed, each
 // started from the main menu; the deck is arranged before the first room is dealt.
-using System;
-using System.IO;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using pumpkin.display;
@@ -10,55 +8,31 @@ using Xunit;
 
 public class ResultPauseSaveTests : GameTest
 {
-	readonly StringWriter log = new StringWriter();
-	gameController gc;
-
-	// A player past the tutorial, with the prefs `arrange` sets, taps `button`; the cards are dealt first.
-	void Start(Action arrange, string button, params string[] cards)
+	// A player past the tutorial, with these saved prefs, taps `button`; the cards are dealt first.
+	void Start(object[] prefs, string button, params string[] cards)
 	{
-		Engine.Reset(1);
-		Engine.PrefsPath = PrefsPath;
-		ObscuredPrefs.SetBool("tutrialDone", button != "Play");
-		if (arrange != null) arrange();
-		Boot();
-		Engine.Log = log;
+		BootWith(false, new object[] { "tutrialDone", button != "Play" }.Concat(prefs).ToArray());
 		Run("tap " + button);
-		if (cards.Length == 0) return;
-		gc = Host.Find("GameController").GetComponent<gameController>();
-		gc.deck.Clear();
-		gc.deck.AddRange(cards);
-		Run("wait 5");
+		if (cards.Length > 0) Deal(cards);
 	}
 
-	void Normal(Action arrange, params string[] cards) { Start(arrange, "Normal", cards); }
+	void Normal(object[] prefs, params string[] cards) { Start(prefs, "Normal", cards); }
 
-	// A player of many games, with sound and music on, the first dealer and avatar, and the first `cards` ability cards.
-	static void Veteran(int cards)
+	// A player of many games, with sound and music on, the first dealer and avatar, and the first
+	// `cards` ability cards (the saved prefs, with these besides).
+	static object[] Veteran(int cards, params object[] prefs)
 	{
-		ObscuredPrefs.SetString("specialCardUnlocked", string.Join(",", Enumerable.Range(0, 40).Select(i => i < cards ? "1" : "0")));
-		ObscuredPrefs.SetString("unlockedDealers", "1,0,0");
-		ObscuredPrefs.SetString("unlockedAvatars", "1,0,0,0");
-		ObscuredPrefs.SetBool("sound", true);
-		ObscuredPrefs.SetBool("music", true);
+		return new object[] { "specialCardUnlocked", Cards(cards), "unlockedDealers", "1,0,0", "unlockedAvatars", "1,0,0,0", "sound", true, "music", true }.Concat(prefs).ToArray();
 	}
 
-	static void AllCardsUnlocked() { Veteran(40); }
-
-	// The card lying on a slot, a hand or the backpack, as "type/value".
-	string On(string spot)
-	{
-		GameObject card = Host.Find("@" + spot);
-		return card == null ? null : card.GetComponent<cardData>().cardType + "/" + card.GetComponent<cardData>().amount;
-	}
-
-	static string Text(string path) { return GameObject.Find(path).GetComponent<tk2dTextMesh>().text; }
+	static object[] AllCardsUnlocked(params object[] prefs) { return Veteran(40, prefs); }
 
 	static bool Unlocked(string achievement) { return GooglePlayManager.instance.GetAchievement("ACHIEVEMENT_ID_" + achievement).state == GPAchievementState.STATE_UNLOCKED; }
 
 	// Sells three swords of 10, takes the coin of 10 in the next room and sells three more: a win with 70 gold.
-	void WinWith70Gold(Action arrange)
+	void WinWith70Gold(params object[] prefs)
 	{
-		Normal(arrange, "S/10", "S/10", "S/10", "D/10", "S/10", "S/10", "S/10");
+		Normal(prefs, "S/10", "S/10", "S/10", "D/10", "S/10", "S/10", "S/10");
 		Run("drag @slot0 discard", "drag @slot1 discard", "drag @slot2 discard", "wait 1");
 		Run("drag @slot0 discard", "drag @slot1 discard", "drag @slot2 discard", "drag @slot3 playerButton", "wait 6");
 	}
@@ -67,7 +41,7 @@ public class ResultPauseSaveTests : GameTest
 	public void AWinShowsItsGoldBonusAndTotalsUnlocksAchievementsSharesAndRetries()
 	{
 		AndroidRateUsPopUp.answer = AndroidDialogResult.REMIND;
-		WinWith70Gold(() => { ObscuredPrefs.SetInt("totalGold", 10); ObscuredPrefs.SetInt("rateCounter", 29); });
+		WinWith70Gold("totalGold", 10, "rateCounter", 29);
 		string screen = Screen();
 		Assert.Contains("resultMenu/score: You won with 70 gold / Bonus: 32 gold / Unlock every ability card / to start a streak.", screen);
 		Assert.Contains("resultMenu/totalGoldText: ^1$^0^2112^0", screen);
@@ -81,12 +55,12 @@ public class ResultPauseSaveTests : GameTest
 		Assert.True(Unlocked("VICTORY") && Unlocked("EASY") && Unlocked("PURE"));
 		Assert.False(Unlocked("WIN80") || Unlocked("CLOSE"));
 		// the 30th game asks for a rating; "later" asks again 30 games on
-		Assert.Contains("Android rate pop-up: Rate the game", log.ToString());
+		Assert.Contains("Android rate pop-up: Rate the game", Log.ToString());
 		Assert.Equal(0, ObscuredPrefs.GetInt("rateCounter"));
 		Assert.False(ObscuredPrefs.GetBool("hasRated"));
 
 		Run("tap btnTweet");
-		Assert.Contains("I survived and collected 70 gold", log.ToString());
+		Assert.Contains("I survived and collected 70 gold", Log.ToString());
 		Run("tap btnRetry", "wait 7");
 		screen = Screen();
 		Assert.DoesNotContain("resultMenu", screen);
@@ -98,13 +72,7 @@ public class ResultPauseSaveTests : GameTest
 	[Fact]
 	public void ADeathShowsTheCardsLeftEndsTheStreakListsTheBestRunsAndQuits()
 	{
-		Normal(() =>
-		{
-			AllCardsUnlocked();
-			ObscuredPrefs.SetInt("streakScore", 100);
-			ObscuredPrefs.SetInt("streak", 2);
-			ObscuredPrefs.SetString("highscorenormal", "2070000001002003004");
-		}, "M/10", "M/9", "D/2", "D/3", "H/2", "H/3");
+		Normal(AllCardsUnlocked("streakScore", 100, "streak", 2, "highscorenormal", "2070000001002003004"), "M/10", "M/9", "D/2", "D/3", "H/2", "H/3");
 		Run("drag @slot0 playerButton", "drag @slot1 playerButton", "wait 10");
 		string screen = Screen();
 		Assert.Contains("resultMenu/score: You died. Cards left: 2 / Streak: 100 in 2 games", screen);
@@ -113,9 +81,9 @@ public class ResultPauseSaveTests : GameTest
 		Assert.Equal(new[] { 0, 0, 100, 0 }, new[] { "streakScore", "streak", "streakHighscore", "totalWins" }.Select(k => ObscuredPrefs.GetInt(k)));
 		// the earlier win is listed; this run joins the list below it
 		Assert.Contains("Content/resultItem(Clone)/scoreText: $70", screen);
-		Assert.Equal("H", GameObject.Find("resultItem(Clone)/icon").GetComponent<tk2dSprite>().spriteName);
-		Assert.Equal(specialCardTypes.cardTypes[4], GameObject.Find("resultItem(Clone)/cardIcon4").GetComponent<tk2dSprite>().spriteName);
-		Assert.Equal("M", GameObject.Find("playerItem/icon").GetComponent<tk2dSprite>().spriteName);
+		Assert.Equal("H", Sprite("resultItem(Clone)/icon"));
+		Assert.Equal(specialCardTypes.cardTypes[4], Sprite("resultItem(Clone)/cardIcon4"));
+		Assert.Equal("M", Sprite("playerItem/icon"));
 		Assert.StartsWith("2070000001002003004,1000", ObscuredPrefs.GetString("highscorenormal"));
 
 		Run("tap btnQuit", "wait 1");
@@ -129,14 +97,7 @@ public class ResultPauseSaveTests : GameTest
 	{
 		// (the player's answer to the rate pop-up is the host's setting)
 		AndroidRateUsPopUp.answer = AndroidDialogResult.RATED;
-		Normal(() =>
-		{
-			AllCardsUnlocked();
-			ObscuredPrefs.SetInt("streakScore", 495);
-			ObscuredPrefs.SetInt("streak", 4);
-			ObscuredPrefs.SetInt("gamesWonWithoutAbility", 9);
-			ObscuredPrefs.SetInt("rateCounter", 29);
-		}, "D/5");
+		Normal(AllCardsUnlocked("streakScore", 495, "streak", 4, "gamesWonWithoutAbility", 9, "rateCounter", 29), "D/5");
 		// the quest of ten wins without an ability card, then the streak's quest in the result
 		Run("drag @slot0 playerButton");
 		Assert.Contains("questBox(Clone)/text: Win 10/10 games / without playing an ability card.", Screen());
@@ -155,7 +116,7 @@ public class ResultPauseSaveTests : GameTest
 	[Fact]
 	public void PauseSwitchesSoundAndMusicClosesRestartsAndQuits()
 	{
-		Normal(AllCardsUnlocked, "M/2", "S/3", "C/4", "H/5", "D/2");
+		Normal(AllCardsUnlocked(), "M/2", "S/3", "C/4", "H/5", "D/2");
 		MovieClip bat = GameObject.Find("btnPause").GetComponent<MovieClipBehaviour>().movieClip;
 		Assert.Equal("pause", bat.getChildByName<MovieClip>("batIdle").getChildByName<MovieClip>("icon").currentLabel);
 		Run("tap btnPause");
@@ -167,7 +128,7 @@ public class ResultPauseSaveTests : GameTest
 		Run("tap pauseMenu/btnSound", "tap pauseMenu/btnMusic");
 		Assert.Equal(1f, GameObject.Find("SoundManager").GetComponent<SoundManager>().masterVolume);
 		Assert.Contains("pauseMenu/btnMusic/text: Music: Off", Screen());
-		Assert.Equal(0f, GameObject.Find("MusicGame").GetComponent<AudioSource>().volume, 3);
+		Assert.Equal(0f, Volume("MusicGame"), 3);
 		Assert.False(ObscuredPrefs.GetBool("music"));
 
 		Run("tap pauseMenu/btnClose");
@@ -189,7 +150,7 @@ public class ResultPauseSaveTests : GameTest
 	[Fact]
 	public void TheTutorialsPauseMenuOffersNoRestart()
 	{
-		Start(null, "Play");
+		Start(new object[0], "Play");
 		Run("wait 1", "key escape", "tap pauseMenu/btnRestart");
 		Assert.Contains("pauseMenu/topText: Paused", Screen());
 		Assert.Equal(0.3f, GameObject.Find("pauseMenu/btnRestart/text").GetComponent<tk2dTextMesh>().color.a, 3);
@@ -201,7 +162,7 @@ public class ResultPauseSaveTests : GameTest
 	[Fact]
 	public void ANormalRunLeftMidwayResumesWithItsCardsHandsGoldHealthAndAbilities()
 	{
-		Normal(() => ObscuredPrefs.SetInt("streak", 3), "revive", "M/2", "D/3", "S/5", "trap", "M/9", "C/4", "H/2", "D/4", "M/3");
+		Normal(new object[] { "streak", 3 }, "revive", "M/2", "D/3", "S/5", "trap", "M/9", "C/4", "H/2", "D/4", "M/3");
 		Run("drag @slot0 playerLeftHandButton", "drag @playerLeftHandButton playerButton", "drag @slot1 playerButton", "drag @slot2 playerButton",
 			"wait 1", "drag @slot0 playerLeftHandButton", "drag @playerLeftHandButton @slot1", "drag @slot2 playerRightHandButton",
 			"wait 1", "drag @slot3 playerEquipHandButton");
@@ -216,7 +177,7 @@ public class ResultPauseSaveTests : GameTest
 		Assert.Equal("11/13", Text("playerCard/numberTop"));
 		Assert.Equal("3", Text("playerCard/numberGold"));
 		Assert.Equal(new[] { "M/3" }, gc.deck);
-		Assert.Equal("statusrevive", GameObject.Find("playerCard/revive").GetComponent<tk2dSprite>().spriteName);
+		Assert.Equal("statusrevive", Sprite("playerCard/revive"));
 		// the trapped monster still does not hold the room: one more card taken deals the next
 		Run("drag @slot2 discard", "wait 1");
 		Assert.Equal("M/3", On("slot2"));
@@ -226,15 +187,13 @@ public class ResultPauseSaveTests : GameTest
 	[Fact]
 	public void AConstructedRunResumesOnceTheFullGameIsOwned()
 	{
-		Start(() => Veteran(9), "btnConstructed");
-		AndroidInAppPurchaseManager.SetOwnedForTest(androidStoreManager.UNLOCK);
-		Run("wait 1", "tap androidUnlockMenu/unlockButton");
+		BootWith(false, Veteran(9, "tutrialDone", true));
+		BuyFullGame();
+		Run("tap btnConstructed", "wait 1");
 		Run(Enumerable.Range(1, 5).Select(i => "drag constructedCard(Clone)#" + i + " slot").ToArray());
 		Run("tap playButton");
-		gc = Host.Find("GameController").GetComponent<gameController>();
-		gc.deck.Clear();
-		gc.deck.AddRange(new[] { "S/3", "M/4", "C/2", "H/5", "D/6", "M/7" });
-		Run("wait 5", "drag @slot0 playerLeftHandButton", "drag @slot2 playerRightHandButton");
+		Deal("S/3", "M/4", "C/2", "H/5", "D/6", "M/7");
+		Run("drag @slot0 playerLeftHandButton", "drag @slot2 playerRightHandButton");
 
 		Boot();
 		Run("tap btnConstructed", "wait 1");

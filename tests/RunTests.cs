@@ -7,31 +7,13 @@ using Xunit;
 
 public class RunTests : GameTest
 {
-	gameController gc;
-
 	// A player who has begun the tutorial once taps Normal; the given cards are dealt first.
 	void Normal(params string[] cards)
 	{
-		Engine.Reset(1);
-		Engine.PrefsPath = PrefsPath;
-		ObscuredPrefs.SetBool("tutrialDone", true);
-		Boot();
+		BootWith(false, "tutrialDone", true);
 		Run("tap Normal");
-		gc = Host.Find("GameController").GetComponent<gameController>();
-		Assert.Equal(49, gc.deck.Count);
-		gc.deck.Clear();
-		gc.deck.AddRange(cards);
-		Run("wait 5");
+		Assert.Equal(49, Deal(cards));
 	}
-
-	// The card lying on a slot, a hand or the backpack, as "type/value".
-	string On(string spot)
-	{
-		GameObject card = Host.Find("@" + spot);
-		return card == null ? null : card.GetComponent<cardData>().cardType + "/" + card.GetComponent<cardData>().amount;
-	}
-
-	static string Text(string path) { return GameObject.Find(path).GetComponent<tk2dTextMesh>().text; }
 
 	static string Hp() { return Text("playerCard/numberTop"); }
 
@@ -40,9 +22,8 @@ public class RunTests : GameTest
 	[Fact]
 	public void ANormalRunFromTheMenuEndsInTheResultBook()
 	{
-		Normal("S/4", "M/4", "D/3", "H/2");
-		Run("drag @slot0 playerLeftHandButton", "drag @slot1 @playerLeftHandButton", "wait 1", "drag @slot2 playerButton",
-			"drag @slot3 playerButton", "wait 4");
+		BootWith(false, "tutrialDone", true);
+		Assert.Equal(49, PlayAWonRun());
 		Assert.Contains("resultMenu/score: You won with 3 gold", Screen());
 		Assert.Empty(Engine.Errors);
 	}

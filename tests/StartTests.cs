@@ -14,7 +14,7 @@ public class StartTests : GameTest
 		Boot();
 		Assert.Equal(NewPlayerMenu, Screen().Replace("\r", ""));
 		Assert.Empty(Engine.Errors);
-		Assert.Equal("1,1,1,1,1" + new string(',', 35).Replace(",", ",0"), ObscuredPrefs.GetString("specialCardUnlocked"));
+		Assert.Equal(Cards(5), ObscuredPrefs.GetString("specialCardUnlocked"));
 
 		Run("tap Play");
 		Assert.Equal("tutorial", ObscuredPrefs.GetString("gameMode"));

@@ -1,7 +1,6 @@
 // The trophy screen's leaderboards, the settings menu with its statistics, the back key, the
 // sound and music settings, and the Amazon build of these.
-using System;
-using System.IO;
+using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Xunit;
@@ -9,56 +8,26 @@ using Xunit;
 public class TrophySettingsTests : GameTest
 {
 	const string Row = "scrollList/Content/";
-	readonly StringWriter log = new StringWriter();
 
-	// A player past the tutorial, named Bob, with what earlier runs left; then the game starts.
-	void BootPlayer(bool amazon = false, Action prefs = null)
+	// A player past the tutorial, named Bob, with what earlier runs left (these saved prefs); then the game starts.
+	void BootPlayer(bool amazon = false, params object[] prefs)
 	{
-		Engine.Reset(1);
-		Engine.PrefsPath = PrefsPath;
-		ObscuredPrefs.SetBool("tutrialDone", true);
-		ObscuredPrefs.SetString("username", "Bob");
-		if (prefs != null) prefs();
-		Boot(amazon);
-		Engine.Log = log;
-	}
-
-	// A normal run from the main menu, dealt a sword, a monster, a coin and a potion first, that
-	// the player wins with 3 gold; it ends at the result book.
-	gameController PlayAWonRun()
-	{
-		Run("tap Normal");
-		gameController gc = Host.Find("GameController").GetComponent<gameController>();
-		gc.deck.Clear();
-		gc.deck.AddRange(new[] { "S/4", "M/4", "D/3", "H/2" });
-		Run("wait 5", "drag @slot0 playerLeftHandButton", "drag @slot1 @playerLeftHandButton", "wait 1", "drag @slot2 playerButton",
-			"drag @slot3 playerButton", "wait 4");
-		return gc;
-	}
-
-	static void AllCardsUnlocked()
-	{
-		ObscuredPrefs.SetString("specialCardUnlocked", "1" + new string('x', 39).Replace("x", ",1"));
-	}
-
-	static string Card(string row, int icon)
-	{
-		return GameObject.Find(row + "/cardIcon" + icon).GetComponent<tk2dSprite>().spriteName;
+		BootWith(amazon, new object[] { "tutrialDone", true, "username", "Bob" }.Concat(prefs).ToArray());
 	}
 
 	[Fact]
 	public void TheTrophyScreenListsTheWonRunsOnItsSixBoards()
 	{
 		// with every ability card unlocked a win also starts a streak
-		BootPlayer(false, AllCardsUnlocked);
-		gameController gc = PlayAWonRun();
+		BootPlayer(false, "specialCardUnlocked", Cards(40));
+		PlayAWonRun();
 		Run("tap btnQuit", "tap Trophy");
 		string screen = Screen();
 		Assert.Contains(Row + "TrophyListItemFriends(Clone)/userRank: 1", screen);
 		Assert.Contains(Row + "TrophyListItemFriends(Clone)/userGold: 3", screen);
 		Assert.Contains(Row + "TrophyListItemFriends(Clone)/userName: Player", screen);
-		Assert.Equal(specialCardTypes.cardTypes[gc.specialCardsList[0]], Card("TrophyListItemFriends(Clone)", 1));
-		Assert.Equal(specialCardTypes.cardTypes[gc.specialCardsList[4]], Card("TrophyListItemFriends(Clone)", 5));
+		Assert.Equal(specialCardTypes.cardTypes[gc.specialCardsList[0]], Sprite("TrophyListItemFriends(Clone)/cardIcon1"));
+		Assert.Equal(specialCardTypes.cardTypes[gc.specialCardsList[4]], Sprite("TrophyListItemFriends(Clone)/cardIcon5"));
 
 		// a swipe right at the first board, or down, stays; each swipe left shows the next board
 		Run("drag dragArea gcButton", "drag dragArea dailyButton");
@@ -73,7 +42,7 @@ public class TrophySettingsTests : GameTest
 		Assert.Equal(Color.white, GameObject.Find("trophyGlass5(Clone)/banner/text").GetComponent<tk2dTextMesh>().color);
 
 		Run("tap gcButton", "tap dailyButton");
-		Assert.Contains("Google Play achievements: ACHIEVEMENT_ID_VICTORY STATE_UNLOCKED", log.ToString());
+		Assert.Contains("Google Play achievements: ACHIEVEMENT_ID_VICTORY STATE_UNLOCKED", Log.ToString());
 		Assert.Contains("dailyHighscoreMenu/topText: Daily Dungeon", Screen());
 		Run("tap dailyHighscoreMenu/button", "tap closeButton");
 		Assert.StartsWith("scene: StartScene", Screen());
@@ -83,7 +52,7 @@ public class TrophySettingsTests : GameTest
 	[Fact]
 	public void SignedOutOrNamelessPlayersGetNoBoardsAchievementsOrDailyWinners()
 	{
-		BootPlayer(false, () => ObscuredPrefs.SetString("username", ""));
+		BootPlayer(false, "username", "");
 		GooglePlayConnection.State = GPConnectionState.STATE_DISCONNECTED;
 		Run("tap Trophy");
 		Assert.Contains("errorText: Sign in to see the leaderboards.", Screen());
@@ -101,7 +70,7 @@ public class TrophySettingsTests : GameTest
 	[Fact]
 	public void SettingsSwitchSoundMusicAndEnergySavingDeleteTheSaveRenameAndReplayTheTutorial()
 	{
-		BootPlayer(false, () => { ObscuredPrefs.SetBool("gameStateSavednormal", true); ObscuredPrefs.SetInt("streakScore", 40); });
+		BootPlayer(false, "gameStateSavednormal", true, "streakScore", 40);
 		Run("tap btnSettings", "tap btnSound", "tap btnMusic", "tap btnEnergy", "tap btnDeleteSave");
 		string screen = Screen();
 		Assert.Contains("settingsMenu/btnSound/text: Sound: Off", screen);
@@ -153,7 +122,7 @@ public class TrophySettingsTests : GameTest
 	public void TheBackKeyClosesTheOpenMenuOrGoesBackASceneOrQuits()
 	{
 		// a player who has the constructed mode and the dungeon builder
-		BootPlayer(false, () => { ObscuredPrefs.SetInt("totalWins", 20); ObscuredPrefs.SetString("specialCardUnlocked", "1,1,1,1,1,1,1,1" + new string('x', 32).Replace("x", ",0")); });
+		BootPlayer(false, "totalWins", 20, "specialCardUnlocked", Cards(8));
 		Run("tap btnSettings", "key escape");
 		Assert.DoesNotContain("settingsMenu", Screen());
 		Run("tap btnSettings", "tap btnStatistic", "key escape");
@@ -194,14 +163,14 @@ public class TrophySettingsTests : GameTest
 		Assert.Equal(1f, intro.volume);
 		Run("tap btnSettings", "tap btnMusic", "tap btnSound", "tap btnClose");
 		Assert.Equal(0f, intro.volume);
-		Assert.Contains("(sound menuAppear)", log.ToString());
-		log.GetStringBuilder().Clear();
+		Assert.Contains("(sound menuAppear)", Log.ToString());
+		Log.GetStringBuilder().Clear();
 		Run("tap Trophy");
-		Assert.DoesNotContain("(sound", log.ToString());
+		Assert.DoesNotContain("(sound", Log.ToString());
 		// music stays off in the next scene; the sound toggle turns the effects back on
 		Assert.Equal(0f, tavern.volume);
 		Run("tap closeButton", "tap soundToggle", "tap btnSettings");
-		Assert.Contains("(sound menuAppear)", log.ToString());
+		Assert.Contains("(sound menuAppear)", Log.ToString());
 		Run("tap btnMusic");
 		Assert.Equal(1.0, tavern.volume, 3);
 		Assert.Empty(Engine.Errors);
@@ -210,19 +179,19 @@ public class TrophySettingsTests : GameTest
 	[Fact]
 	public void TheAmazonBuildUsesGameCircleAndItsOwnSettingsMenu()
 	{
-		BootPlayer(true, AllCardsUnlocked);
+		BootPlayer(true, "specialCardUnlocked", Cards(40));
 		Assert.Null(GameObject.Find("AndroidStoreManager"));
-		gameController gc = PlayAWonRun();
+		PlayAWonRun();
 		Run("tap btnQuit", "tap Trophy", "tap gcButton");
 		Assert.Contains(Row + "TrophyListItemFriends(Clone)/userGold: 3", Screen());
-		Assert.Equal(specialCardTypes.cardTypes[gc.specialCardsList[1]], Card("TrophyListItemFriends(Clone)", 2));
-		Assert.Contains("GameCircle achievements: victory", log.ToString());
+		Assert.Equal(specialCardTypes.cardTypes[gc.specialCardsList[1]], Sprite("TrophyListItemFriends(Clone)/cardIcon2"));
+		Assert.Contains("GameCircle achievements: victory", Log.ToString());
 		Assert.NotNull(GameObject.Find("gameCircleLogo"));
 		Run("drag dragArea closeButton");
 		Assert.Contains(Row + "TrophyListItemStreak(Clone)/userGold: $3 in 1 game", Screen());
 
 		Run("tap closeButton", "tap btnSettings", "tap btnMoreGames");
-		Assert.Contains("OpenURL: http://www.gamestudio.example/games/", log.ToString());
+		Assert.Contains("OpenURL: http://www.gamestudio.example/games/", Log.ToString());
 		Run("key escape");
 		Assert.DoesNotContain("settingsMenu", Screen());
 		Assert.Empty(Engine.Errors);

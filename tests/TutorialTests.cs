@@ -10,7 +10,7 @@ public class TutorialTests : GameTest
 	// The tutorial's bubble now.
 	string Bubble()
 	{
-		return Screen().Replace("\r", "").Split('\n').Where(l => l.Contains("tutorialBubble/text: ")).Select(l => l.Substring(l.IndexOf(": ") + 2)).SingleOrDefault();
+		return Texts("tutorialBubble/text: ").SingleOrDefault();
 	}
 
 	[Fact]
