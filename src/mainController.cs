@@ -120,6 +120,6 @@ public class mainController : MonoBehaviour {
 		canLoad = true;
 		
 		yield return new WaitForSeconds(0.6f);
-		camera.SetActive(false);
+		if(canLoad) camera.SetActive(false);
 	}
 }

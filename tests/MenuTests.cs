@@ -117,6 +117,14 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void ALoadStartedJustAfterTheLastOneEndedStillArrives()
+	{
+		BootWith(false, "tutrialDone", true);
+		Assert.StartsWith("scene: StartScene", Run("tap Quests", "key escape", "wait 1", "show"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
 	public void TheServersAnnouncementShowsOncePerNewDateAndNotWhenEmpty()
 	{
 		GameServer.MessageDate = "2";
