@@ -4,7 +4,6 @@
 // reward; with nothing cached there, it raises didFailToLoadRewardedVideo with NoAdFound. The
 // Chartboost component (on the "Chartboost" prefab, or made when first needed) runs the events.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -61,12 +60,12 @@ namespace ChartboostSDK
 
 		public static void showRewardedVideo(CBLocation location)
 		{
-			Instance.StartCoroutine(Instance.Play(location));
+			Chartboost chartboost = Instance;
+			Engine.Later(() => chartboost.Play(location));
 		}
 
-		IEnumerator Play(CBLocation location)
+		void Play(CBLocation location)
 		{
-			yield return null;
 			if (cached.Contains(location)) {
 				Debug.Log("Chartboost: rewarded video played at " + location);
 				if (didCompleteRewardedVideo != null)

@@ -145,11 +145,10 @@ namespace Holoville.HOTween.Plugins
 
 		internal void Apply(object target, float t)
 		{
-			if (start is Color) {
-				Color a = (Color)start, b = (Color)end;
-				Set(target, new Color(a.r * (1 - t) + b.r * t, a.g * (1 - t) + b.g * t, a.b * (1 - t) + b.b * t, a.a * (1 - t) + b.a * t));
-			} else
-				Set(target, (float)start * (1 - t) + (float)end * t);
+			if (start is Color)
+				Set(target, Color.Lerp((Color)start, (Color)end, t));
+			else
+				Set(target, Mathf.Lerp((float)start, (float)end, t));
 		}
 
 		object Get(object target)

@@ -144,11 +144,11 @@ namespace UnityEngine
 			Log.WriteLine("Exception: " + e);
 		}
 
-		static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+		static readonly Dictionary<(Type, string, bool), MethodInfo> methodCache = new Dictionary<(Type, string, bool), MethodInfo>();
 
 		internal static MethodInfo FindMethod(Type type, string name, bool withArg)
 		{
-			string key = type.FullName + ":" + name + ":" + withArg;
+			(Type, string, bool) key = (type, name, withArg);
 			MethodInfo found;
 			if (methodCache.TryGetValue(key, out found)) return found;
 			for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)

@@ -114,18 +114,18 @@ public class iTween : MonoBehaviour
 		switch (method) {
 		case "moveto":
 			if (local)
-				transform.localPosition = Mix(from, to, e);
+				transform.localPosition = Vector3.LerpUnclamped(from, to, e);
 			else
-				transform.position = Mix(from, to, e);
+				transform.position = Vector3.LerpUnclamped(from, to, e);
 			break;
 		case "scaleto":
-			transform.localScale = Mix(from, to, e);
+			transform.localScale = Vector3.LerpUnclamped(from, to, e);
 			break;
 		case "rotateto":
 			if (local)
-				transform.localRotation = Quaternion.Euler(Mix(from, to, e));
+				transform.localRotation = Quaternion.Euler(Vector3.LerpUnclamped(from, to, e));
 			else
-				transform.rotation = Quaternion.Euler(Mix(from, to, e));
+				transform.rotation = Quaternion.Euler(Vector3.LerpUnclamped(from, to, e));
 			break;
 		case "rotateby":
 			now = to * e;
@@ -162,11 +162,6 @@ public class iTween : MonoBehaviour
 	{
 		state = 2;
 		Destroy(this);
-	}
-
-	static Vector3 Mix(Vector3 a, Vector3 b, float e)
-	{
-		return a * (1 - e) + b * e;
 	}
 
 	// the signed shortest turn from one angle to another, in degrees
