@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using PathologicalGames;
+using CodeStage.AntiCheat.ObscuredTypes;
 
 /// <summary>
 /// One flying coin of gameController.CreateMovingCoinFloater (pooled "coinParticleMove"): it flies
@@ -46,6 +47,8 @@ public class coinParticleController : MonoBehaviour
 
         GC.gold += 1;
         GC.UpdateMainDisplay();
+        // The run's save (CoCheckIfRoomIsComplete) was written before the coins landed: it gets the gold too.
+        if (ObscuredPrefs.GetBool("gameStateSaved" + ObscuredPrefs.GetString("gameMode"))) {GC.SendMessage("SaveGameState");}
 
         Holoville.HOTween.HOTween.To(sprite, 0.1f, new Holoville.HOTween.TweenParms().Prop("color", new Color(sprite.color.r, sprite.color.g, sprite.color.b, 0)));
 

@@ -177,7 +177,7 @@ public class GooglePlayManager : SA_Singleton<GooglePlayManager> {
 
 	// The device's Google account, and what the Play Games service keeps for the run: the
 	// leaderboards, and the achievements the game's Play Games configuration defines.
-	static readonly GooglePlayerTemplate localPlayer = new GooglePlayerTemplate { playerId = "local-player", name = "Player" };
+	static readonly GooglePlayerTemplate localPlayer = new GooglePlayerTemplate { playerId = "local-player", name = "Player", icon = new Texture2D(96, 96) };
 	static readonly Dictionary<string, GPLeaderBoard> leaderBoards = new Dictionary<string, GPLeaderBoard>();
 	static readonly Dictionary<string, GPAchievement> achievementList = new[] {
 		"ACHIEVEMENT_ID_VICTORY", "ACHIEVEMENT_ID_WIN80", "ACHIEVEMENT_ID_WIN100", "ACHIEVEMENT_ID_EASY", "ACHIEVEMENT_ID_CLOSE", "ACHIEVEMENT_ID_PURE"

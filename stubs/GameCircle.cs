@@ -73,8 +73,8 @@ public static class AGSClient {
 }
 
 public static class AGSPlayerClient {
-	// The device's Amazon account (no avatar).
-	internal static readonly AGSPlayer localPlayer = new AGSPlayer { playerId = "local-player", alias = "Player", avatarUrl = "" };
+	// The device's Amazon account; its avatar is a blank picture that the game server stand-in serves.
+	internal static readonly AGSPlayer localPlayer = new AGSPlayer { playerId = "local-player", alias = "Player", avatarUrl = "http://avatars.example/local-player.png" };
 
 	public static event Action<AGSRequestPlayerResponse> RequestLocalPlayerCompleted;
 

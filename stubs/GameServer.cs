@@ -1,7 +1,7 @@
 // Stands in for the game's backend, the web scripts behind the made-up hosts in the game's URLs
 // (server time, announcement, daily deck, player IDs, daily scores, dungeons, likes, plays,
-// dungeon scores, share images): a small HTTP server on 127.0.0.1 that answers each path from what
-// it was sent, kept in memory. The engine stand-in's WWW sends every URL here.
+// dungeon scores, share images, players' pictures): a small HTTP server on 127.0.0.1 that answers
+// each path from what it was sent, kept in memory. The engine stand-in's WWW sends every URL here.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -20,6 +20,9 @@ public static class GameServer
 	const string Key = "YOUR_32_BYTE_DECRYPTION_KEY_HERE";
 	const string IV = "YOUR_32_BYTE_DECRYPTION_IV_HERE_";
 	const int PageSize = 10;
+	// The share images and the players' pictures: a blank 1024 x 512 PNG (the renderer is not here).
+	const string Picture = "picture";
+	static readonly byte[] BlankPng = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAABAAAAAIAAQAAAAA0tiMUAAABGUlEQVR42u3OIQEAAAACIP+f1hkWWEB6FgEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBAQEBgXdg4/gO8ixeXggAAAAASUVORK5CYII=");
 
 	// The special cards' names, the game's specialCardTypes.cardTypes.
 	static readonly string[] SpecialCards = {
@@ -108,9 +111,9 @@ public static class GameServer
 						}
 					string body;
 					lock (gate) body = Answer(path, query);
-					byte[] content = Encoding.UTF8.GetBytes(body ?? "not found");
+					byte[] content = body == Picture ? BlankPng : Encoding.UTF8.GetBytes(body ?? "not found");
 					byte[] head = Encoding.ASCII.GetBytes((body == null ? "HTTP/1.1 404 Not Found" : "HTTP/1.1 200 OK")
-						+ "\r\nContent-Type: text/plain\r\nContent-Length: " + content.Length + "\r\nConnection: close\r\n\r\n");
+						+ "\r\nContent-Type: " + (body == Picture ? "image/png" : "text/plain") + "\r\nContent-Length: " + content.Length + "\r\nConnection: close\r\n\r\n");
 					stream.Write(head, 0, head.Length);
 					stream.Write(content, 0, content.Length);
 				}
@@ -126,7 +129,7 @@ public static class GameServer
 		if (path == "/time") return (Now ?? DateTime.Now).ToString("ddMMyyyyHHmmss", CultureInfo.InvariantCulture);
 		if (path.EndsWith("/message/index.php"))
 			return JsonConvert.SerializeObject(new { message = new[] { new { data = new[] { new { date = MessageDate, message = Message } } } } });
-		if (path.Contains("TwitterImage")) return "no image";
+		if (path.Contains("TwitterImage") || path.EndsWith(".png")) return Picture;
 		try
 		{
 			switch (path.Substring(path.LastIndexOf('/') + 1))

@@ -30,7 +30,7 @@ public class BuilderTests : GameTest
 	// Another player's upload of a dungeon or of a score, encrypted as the game sends it.
 	static void Upload(string file, string info)
 	{
-		new WWW("http://www.dungeonhost.example/CardCrawl/dungeons/" + file + "?info=" + crypt.EncryptRJ256(info));
+		new WWW("http://www.dungeonhost.example/dungeons/" + file + "?info=" + crypt.EncryptRJ256(info));
 	}
 
 	// Eve's upload of a dungeon of 25 coins of 1 for a hero of 13.
@@ -163,7 +163,7 @@ public class BuilderTests : GameTest
 		Assert.Contains("uploadCompleteMenu(Clone)/idText: 1", Screen());
 		Assert.False(ObscuredPrefs.GetBool("hasDraft0"));
 		Run("tap tweetButton");
-		Assert.Contains("Android share: Card Crawl - Check out my new Dungeon Deck for @CardCrawl with this ID: 1", Log.ToString());
+		Assert.Matches("Android share: .* - Check out my new Dungeon Deck for @.* with this ID: 1 \\(image 1024x512\\)", Log.ToString());
 		Run("tap uploadCompleteMenu(Clone)/closeButton");
 		string screen = Screen();
 		Assert.Contains("selectionItem(Clone)/nameText: My Dungeon\n", screen);
@@ -223,7 +223,7 @@ public class BuilderTests : GameTest
 		Assert.Contains("customResultMenu/resultText: You won: $0\n", screen);
 		Assert.Equal(new[] { "Eve", "$3", "1.", "Bob", "$0", "2." }, Texts("customScoreItem"));
 		Run("tap btnLike", "tap btnTweet");
-		Assert.Contains("Android share: Card Crawl - I survived and collected 0 gold in a Merchant Deck (1) for @CardCrawl", Log.ToString());
+		Assert.Matches("Android share: .* - I survived and collected 0 gold in a Merchant Deck \\(1\\) for @.* \\(image 1024x512\\)", Log.ToString());
 		// a retry that does not beat the score still lists the high scores
 		Run("tap btnRetry", "wait 5");
 		Run(ClearTheDeck);

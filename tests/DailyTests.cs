@@ -111,7 +111,7 @@ public class DailyTests : GameTest
 		Assert.Equal(11, ObscuredPrefs.GetInt("totalWins"));
 
 		Run("tap dailyResultMenu/buttonTweet");
-		Assert.Contains("I survived todays Daily Dungeon and collected 8 gold", Log.ToString());
+		Assert.Matches("I survived todays Daily Dungeon and collected 8 gold .* \\(image 1024x512\\)", Log.ToString());
 		Assert.Contains("StartController/textGold: $8", Run("tap dailyResultMenu/button", "show"));
 		Assert.Empty(Engine.Errors);
 	}

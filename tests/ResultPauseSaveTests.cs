@@ -60,7 +60,7 @@ public class ResultPauseSaveTests : GameTest
 		Assert.False(ObscuredPrefs.GetBool("hasRated"));
 
 		Run("tap btnTweet");
-		Assert.Contains("I survived and collected 70 gold", Log.ToString());
+		Assert.Matches("I survived and collected 70 gold .* \\(image 1024x512\\)", Log.ToString());
 		Run("tap btnRetry", "wait 7");
 		screen = Screen();
 		Assert.DoesNotContain("resultMenu", screen);
@@ -165,17 +165,18 @@ public class ResultPauseSaveTests : GameTest
 		Normal(new object[] { "streak", 3 }, "revive", "M/2", "D/3", "S/5", "trap", "M/9", "C/4", "H/2", "D/4", "M/3");
 		Run("drag @slot0 playerLeftHandButton", "drag @playerLeftHandButton playerButton", "drag @slot1 playerButton", "drag @slot2 playerButton",
 			"wait 1", "drag @slot0 playerLeftHandButton", "drag @playerLeftHandButton @slot1", "drag @slot2 playerRightHandButton",
-			"wait 1", "drag @slot3 playerEquipHandButton");
+			"wait 1", "drag @slot3 playerEquipHandButton", "wait 1", "drag @playerEquipHandButton discard");
 		Assert.Contains("\"streak\":\"3\"", ObscuredPrefs.GetString("gameStatenormal"));
 
 		// the app is closed and started again
 		Boot();
 		Run("tap Normal", "wait 1");
 		gc = Host.Find("GameController").GetComponent<gameController>();
-		Assert.Equal(new[] { null, "C/4", "S/5", "H/2", "M/9", "D/4", null },
+		Assert.Equal(new[] { null, "C/4", null, "H/2", "M/9", "D/4", null },
 			new[] { "playerLeftHandButton", "playerRightHandButton", "playerEquipHandButton", "slot0", "slot1", "slot2", "slot3" }.Select(On));
 		Assert.Equal("11/13", Text("playerCard/numberTop"));
-		Assert.Equal("3", Text("playerCard/numberGold"));
+		// the gold of the sword sold last, whose coins landed after the room's save
+		Assert.Equal("8", Text("playerCard/numberGold"));
 		Assert.Equal(new[] { "M/3" }, gc.deck);
 		Assert.Equal("statusrevive", Sprite("playerCard/revive"));
 		// the trapped monster still does not hold the room: one more card taken deals the next

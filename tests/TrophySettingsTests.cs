@@ -28,6 +28,7 @@ public class TrophySettingsTests : GameTest
 		Assert.Contains(Row + "TrophyListItemFriends(Clone)/userName: Player", screen);
 		Assert.Equal(specialCardTypes.cardTypes[gc.specialCardsList[0]], Sprite("TrophyListItemFriends(Clone)/cardIcon1"));
 		Assert.Equal(specialCardTypes.cardTypes[gc.specialCardsList[4]], Sprite("TrophyListItemFriends(Clone)/cardIcon5"));
+		Assert.NotNull(GameObject.Find("TrophyListItemFriends(Clone)/userImg/SpriteFromTexture"));
 
 		// a swipe right at the first board, or down, stays; each swipe left shows the next board
 		Run("drag dragArea gcButton", "drag dragArea dailyButton");
@@ -185,6 +186,7 @@ public class TrophySettingsTests : GameTest
 		Run("tap btnQuit", "tap Trophy", "tap gcButton");
 		Assert.Contains(Row + "TrophyListItemFriends(Clone)/userGold: 3", Screen());
 		Assert.Equal(specialCardTypes.cardTypes[gc.specialCardsList[1]], Sprite("TrophyListItemFriends(Clone)/cardIcon2"));
+		Assert.NotNull(GameObject.Find("TrophyListItemFriends(Clone)/userImg/SpriteFromTexture"));
 		Assert.Contains("GameCircle achievements: victory", Log.ToString());
 		Assert.NotNull(GameObject.Find("gameCircleLogo"));
 		Run("drag dragArea closeButton");
