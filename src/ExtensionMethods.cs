@@ -12,14 +12,14 @@ public static class ExtensionMethods
 		T[] arrayMix = mix.ToArray();
 		
 		int totalItems = source.Count() + mix.Count();
-		int appearMixRatio = (source.Count() / mix.Count()) + 1;
+		int appearMixRatio = (source.Count() / Mathf.Max(1, mix.Count())) + 1;
 		
 		int n = 0, m = 0;
 		List<T> result = new List<T>();
 		for (int i = 0; i < totalItems; ++i)
 		{
 			int seq = i + 1;
-			if (seq % appearMixRatio == 0)
+			if ((seq % appearMixRatio == 0 && m < arrayMix.Length) || n == arraySource.Length)
 			{
 				result.Add(arrayMix[m]);
 				++m;

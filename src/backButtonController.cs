@@ -26,7 +26,7 @@ public class backButtonController : MonoBehaviour
 				// with none open the app quits.
 				if(GameObject.Find("androidUnlockMenu"))
 				{
-					GameObject.Find("androidUnlockMenu").GetComponent<androidUnlockMenuController>().Close();
+					GameObject.Find("androidUnlockMenu").SendMessage("Close");
 				}
 				else if(GameObject.Find("settingsMenu"))
 				{
@@ -51,7 +51,7 @@ public class backButtonController : MonoBehaviour
 			case "ShopScene":
 				if(GameObject.Find("androidUnlockMenu"))
 				{
-					GameObject.Find("androidUnlockMenu").GetComponent<androidUnlockMenuController>().Close();
+					GameObject.Find("androidUnlockMenu").SendMessage("Close");
 				}
 				else
 				{
@@ -73,7 +73,11 @@ public class backButtonController : MonoBehaviour
 				break;
 			case "GameScene":
 				{
-					if(GameObject.Find("pauseMenu"))
+					if(GameObject.Find("androidUnlockMenu"))
+					{
+						GameObject.Find("androidUnlockMenu").SendMessage("Close");
+					}
+					else if(GameObject.Find("pauseMenu"))
 					{
 						print("close pause");
 						GameObject.Find("pauseMenu").GetComponent<pauseController>().Close();

@@ -1198,9 +1198,9 @@ public class builderController : MonoBehaviour
 			
 			WWW www = new WWW(url);
 			yield return www;
-			// The server replies with the literal "error" on failure. Any other body is taken as
-			// the new dungeon ID.
-			if(www.text != "error")
+			// A failed request, or the server's literal "error", is a failure. Any other body is
+			// taken as the new dungeon ID.
+			if(www.error == null && www.text != "error")
 			{
 				dungeonID = www.text;
 				uploadComplete = true;
@@ -1244,6 +1244,7 @@ public class builderController : MonoBehaviour
 		yield return new WaitForSeconds(0.71f);
 		
 		Destroy(dungeonNameMenu);
+		Destroy(uploadMenu);
 		
 		Resources.UnloadUnusedAssets();
 		

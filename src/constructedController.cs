@@ -140,8 +140,7 @@ public class constructedController : MonoBehaviour {
 	 void Close() {
 		if(CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("gameMode") == "playtest") {
 			StartCoroutine(CoLoadLevel("BuilderBuilderScene"));
-		}
-		if(CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("gameMode") == "custom") {
+		} else if(CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("gameMode") == "custom") {
 			GameObject.Find("MusicTrader").GetComponent<sharedAudio>().FadeIn();
 			StartCoroutine(CoLoadLevel("BuilderSelectionScene"));
 		} else {

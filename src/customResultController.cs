@@ -156,7 +156,7 @@ public class customResultController : MonoBehaviour {
 		yield return www;
 		print("check liked");
 		print(www.text);
-		if(www.text!="empty") {
+		if(www.error == null && www.text!="empty") {
 			btnLike.GetComponent<BoxCollider>().enabled = false;
 			btnLike.transform.FindChild("icon").gameObject.GetComponent<tk2dSprite>().color = new Color32(73,61,49,255);
 		} else {
@@ -173,7 +173,7 @@ public class customResultController : MonoBehaviour {
 
 		WWW www = new WWW(url);
 		yield return www;
-		if(www.text!="error") {
+		if(www.error == null && www.text!="error") {
 			btnLike.GetComponent<BoxCollider>().enabled = false;
 			btnLike.transform.FindChild("icon").gameObject.GetComponent<tk2dSprite>().color = new Color32(73,61,49,255);
 		} else {
@@ -270,7 +270,7 @@ public class customResultController : MonoBehaviour {
 
 		WWW www = new WWW(url);
 		yield return www;
-		if(www.text!="error") {
+		if(www.error == null && www.text!="error") {
 			StartCoroutine(CoDisplayHighscore());
 		}
 		else {
@@ -282,7 +282,7 @@ public class customResultController : MonoBehaviour {
 		string url = "http://www.studio.example/CardCrawl/dungeons/getHighscoreForDungeon.php?dungeonID="+(string)ObscuredPrefs.GetString("dungeonID");
 		WWW www = new WWW(url);
 		yield return www;
-		if(www.text!="error") {
+		if(www.text!="error" && Json.Deserialize(www.text) is Dictionary<string,object>) {
 			errorText.SetActive(false);
 			string scoreJson = www.text;
 			var dict = Json.Deserialize(scoreJson) as Dictionary<string,object>;

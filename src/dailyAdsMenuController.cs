@@ -68,8 +68,10 @@ public class dailyAdsMenuController : MonoBehaviour {
 
     void Watch() {
         print("watch");
-        // Handlers are added per tap and removed in both outcomes so repeat taps do not stack
-        // rewards.
+        // Handlers are added per tap, replacing those of an earlier tap, and removed in both
+        // outcomes or when the panel is destroyed, so repeat taps do not stack rewards.
+        Chartboost.didFailToLoadRewardedVideo -= didFailToLoadRewardedVideo;
+        Chartboost.didCompleteRewardedVideo -= didCompleteRewardedVideo;
         Chartboost.didFailToLoadRewardedVideo += didFailToLoadRewardedVideo;
         Chartboost.didCompleteRewardedVideo += didCompleteRewardedVideo;
         Chartboost.showRewardedVideo(CBLocation.Default);
@@ -138,5 +140,10 @@ public class dailyAdsMenuController : MonoBehaviour {
             button.GetComponent<BoxCollider>().enabled = true;
         }
         Destroy(this.gameObject);
+    }
+
+    void OnDestroy() {
+        Chartboost.didFailToLoadRewardedVideo -= didFailToLoadRewardedVideo;
+        Chartboost.didCompleteRewardedVideo -= didCompleteRewardedVideo;
     }
 }

@@ -377,7 +377,7 @@ public class dailyDungeonController : MonoBehaviour {
 	{
 		usernameInput = usernameMenu.transform.FindChild("TextInput").gameObject.GetComponent<tk2dUITextInput>().Text;
 		
-		if(!String.IsNullOrEmpty(usernameInput))
+		if(!String.IsNullOrEmpty(Regex.Replace(usernameInput, @"[^0-9a-zA-Z]+", string.Empty)))
 		{
 			print (usernameInput);
 			string usernameWithoutWhiteSpaces = Regex.Replace(usernameInput, @"\s+", string.Empty);

@@ -212,7 +212,7 @@ public class dailyResultController : MonoBehaviour
 			DateTime d=new DateTime();
 			d=Convert.ToDateTime(ObscuredPrefs.GetString("fixedDailyTime"));
 			string url=String.Empty;
-			url="http://game-server.example/CardCrawl/Daily/insertDailyDeckHighscore.php?id="+ObscuredPrefs.GetString("ID")+"&username="+ObscuredPrefs.GetString("username")+"&score="+finalScore+"&date="+d.Year+"-"+d.Month+"-"+d.Day+"&result="+result;
+			url="http://game-server.example/CardCrawl/Daily/insertDailyDeckHighscore.php?id="+ObscuredPrefs.GetString("ID")+"&username="+Uri.EscapeDataString(ObscuredPrefs.GetString("username"))+"&score="+finalScore+"&date="+d.Year+"-"+d.Month+"-"+d.Day+"&result="+result;
 			ObscuredPrefs.SetInt("dailyHighscore",finalScore);
 			ObscuredPrefs.Save();
 			WWW www = new WWW(url);

@@ -52,7 +52,7 @@ public class floatingCardController : MonoBehaviour {
 				card.transform.localScale =  new Vector3(1, 1, 1);
 				card.GetComponent<tk2dSprite>().SortingOrder = 57 - cards.Count;
 				card.transform.localPosition = new Vector3(cards.Count*8, 0, 0);
-				gameObject.transform.localPosition = new Vector3(cards.Count* -3.84f, - 530f, 0);
+				gameObject.transform.localPosition = new Vector3((cards.Count + 1)* -3.84f, - 530f, 0);
 				cards.Add(card);
 				// After the first deal each new card starts bobbing on its own after a second; on
 				// the first deal all cards are started together below.

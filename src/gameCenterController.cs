@@ -1057,6 +1057,10 @@ public class gameCenterController : MonoBehaviour
                             if (highscoreType == "normalMode" || highscoreType == "constructedMode")
                             {
                                 string score = result.scores[j].scoreValue.ToString();
+                                if (score.Length < 14 || score.StartsWith("-"))
+                                {
+                                    continue;
+                                }
 
                                 bool correctLongFormat = true;
 
@@ -1260,6 +1264,10 @@ public class gameCenterController : MonoBehaviour
                             if (highscoreType == "normalMode" || highscoreType == "constructedMode")
                             {
                                 string longScore = score.LongScore.ToString();
+                                if (longScore.Length < 19 || longScore.StartsWith("-"))
+                                {
+                                    continue;
+                                }
                                 bool correctLongFormat = true;
 
                                 int level = int.Parse(longScore[0].ToString());
@@ -1451,6 +1459,10 @@ public class gameCenterController : MonoBehaviour
                             {
                                 string scoreRaw = score.LongScore.ToString();
                                 string longScore = scoreRaw.Replace(",", string.Empty);
+                                if (longScore.Length < 19 || longScore.StartsWith("-"))
+                                {
+                                    continue;
+                                }
                                 bool correctLongFormat = true;
 
                                 int level = int.Parse(longScore[0].ToString());

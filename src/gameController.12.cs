@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using PathologicalGames;
 using UnityEngine.SceneManagement;
@@ -230,7 +231,7 @@ public partial class gameController : MonoBehaviour {
 				// In the tutorial, highlight children are returned to the pool separately, so they
 				// are not carried along with the card when it is despawned.
 				if (ObscuredPrefs.GetString ("gameMode") == "tutorial") {
-					foreach (Transform child in selectedPlayCard.transform) {
+					foreach (Transform child in selectedPlayCard.transform.Cast<Transform>().ToList()) {
 						if (child.tag == "highlight") {
 							PoolManager.Pools["Pool"].Despawn (child, scalerObj.transform);
 						}

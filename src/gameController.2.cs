@@ -813,7 +813,7 @@ public partial class gameController : MonoBehaviour {
 					));
 				}else{
 					iTween.MoveTo(statusIcons[i],iTween.Hash(
-						"x",statusIcons[i-1].transform.localPosition.x + 35,
+						"x",-105 + i * 35,
 						"y",171,
 						"islocal",true,
 						"easeType", iTween.EaseType.easeOutCirc,

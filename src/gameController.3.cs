@@ -665,6 +665,7 @@ public partial class gameController : MonoBehaviour {
 	}
 	
 	IEnumerator CoRemoveToolTip() {
+		GameObject fadingTooltip = tooltip;
 		GetComponent<DragRecognizer>().MoveTolerance = 0.15f;
 		tk2dSlicedSprite toolTipSprite = tooltip.GetComponent<tk2dSlicedSprite> ();
 		tk2dTextMesh tooltipText = tooltip.transform.FindChild ("text").GetComponent<tk2dTextMesh> ();
@@ -675,6 +676,6 @@ public partial class gameController : MonoBehaviour {
 		// Destruction waits for the 0.5 second fade to finish.
 		yield return new WaitForSeconds (0.5f);
 		
-		Destroy(tooltip);
+		Destroy(fadingTooltip);
 	}
 }

@@ -578,9 +578,9 @@ public partial class gameController : MonoBehaviour {
 
 	private void OnFingerUp (FingerUpEvent e)
 	{
-		// Only the exact value 1 is reset to 0.15. The 0.3 set in OnFingerDown for special cards
-		// is kept until something else changes it.
-		if (gameObject.GetComponent<DragRecognizer>().MoveTolerance == 1) {
+		// A raised tolerance (1 while a tooltip is open, 0.3 from OnFingerDown on a special card)
+		// goes back to 0.15.
+		if (gameObject.GetComponent<DragRecognizer>().MoveTolerance > 0.15f) {
 			gameObject.GetComponent<DragRecognizer>().MoveTolerance = 0.15f;
 		}
 		if (canTap) {

@@ -1242,6 +1242,10 @@ public partial class gameController : MonoBehaviour
                                                                     abilityCardUsed = true;
                                                                     StartCoroutine(CoBuff());
                                                                 }
+                                                                else
+                                                                {
+                                                                    StartCoroutine(MoveCardToOrgPosition(selectedPlayCard, playCardOrgPosX, playCardOrgPosY));
+                                                                }
                                                             }
                                                             else
                                                             {
@@ -1451,6 +1455,10 @@ public partial class gameController : MonoBehaviour
                                                                     selectedPlayCard = rightHand;
                                                                     abilityCardUsed = true;
                                                                     StartCoroutine(CoBuff());
+                                                                }
+                                                                else
+                                                                {
+                                                                    StartCoroutine(MoveCardToOrgPosition(selectedPlayCard, playCardOrgPosX, playCardOrgPosY));
                                                                 }
                                                             }
                                                             else
@@ -1687,6 +1695,10 @@ public partial class gameController : MonoBehaviour
                                                                     abilityCardUsed = true;
                                                                     StartCoroutine(CoBuff());
                                                                 }
+                                                                else
+                                                                {
+                                                                    StartCoroutine(MoveCardToOrgPosition(selectedPlayCard, playCardOrgPosX, playCardOrgPosY));
+                                                                }
                                                             }
                                                             else
                                                             {
@@ -1866,6 +1878,10 @@ public partial class gameController : MonoBehaviour
                                                                 selectedPlayCard = drop;
                                                                 abilityCardUsed = true;
                                                                 StartCoroutine(CoBuff());
+                                                            }
+                                                            else
+                                                            {
+                                                                StartCoroutine(MoveCardToOrgPosition(selectedPlayCard, playCardOrgPosX, playCardOrgPosY));
                                                             }
                                                         }
                                                         else
@@ -2097,6 +2113,10 @@ public partial class gameController : MonoBehaviour
                                                                 selectedPlayCard = drop;
                                                                 abilityCardUsed = true;
                                                                 StartCoroutine(CoBuff());
+                                                            }
+                                                            else
+                                                            {
+                                                                StartCoroutine(MoveCardToOrgPosition(selectedPlayCard, playCardOrgPosX, playCardOrgPosY));
                                                             }
                                                         }
                                                         else
@@ -2500,6 +2520,10 @@ public partial class gameController : MonoBehaviour
                                                                     selectedPlayCard = drop;
                                                                     abilityCardUsed = true;
                                                                     StartCoroutine(CoBuff());
+                                                                }
+                                                                else
+                                                                {
+                                                                    StartCoroutine(MoveCardToOrgPosition(selectedPlayCard, playCardOrgPosX, playCardOrgPosY));
                                                                 }
                                                             }
                                                             else

@@ -537,7 +537,7 @@ public partial class gameController : MonoBehaviour {
 			// Example: values {5,3,8} can come out as {8,5,3}, and index 0 then becomes the new
 			// health.
 			for(int i = 0; i < values.Count; i++) {
-				tempValues.Insert(UnityEngine.Random.Range(0, tempValues.Count), values[i]);
+				tempValues.Insert(UnityEngine.Random.Range(0, tempValues.Count + 1), values[i]);
 			}
 			
 			values = new List<int>(tempValues);

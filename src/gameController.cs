@@ -617,21 +617,21 @@ public partial class gameController : MonoBehaviour {
 						{
 							if(i == 0)
 							{
-								// Monster entries are appended without a separator, so each
-								// "cards" value is expected to carry its own commas.
+								// Monster entries after the first are joined with a comma.
+								if(monstersString != string.Empty)
+								{
+									monstersString += ",";
+								}
 								monstersString += ((string)data2["cards"]);
 							}
 							else
 							{
 								deckString += ((string)data2["cards"]);
 
-								// Category index 4 (coins) gets no trailing comma. If coins are
-								// absent, the previous category's comma is removed further down
-								// instead.
-								if(i != 4)
-								{
-									deckString += ",";
-								}
+								// Every entry ends with a comma, so the entries of several
+								// categories and drafts stay apart; the last comma is removed
+								// further down.
+								deckString += ",";
 							}
 						}
 					}
@@ -639,9 +639,9 @@ public partial class gameController : MonoBehaviour {
 			}
 		}
 		
-		// Drops the comma left after the last non-coin category, e.g. "a,b,c," becomes "a,b,c"
-		// when the coin entry had amount 0. This indexes the last character, so an empty
-		// deckString (no draft entries with amount above zero) throws here.
+		// Drops the comma left after the last entry, e.g. "a,b,c," becomes "a,b,c". This indexes
+		// the last character, so an empty deckString (no draft entries with amount above zero)
+		// throws here.
 		if(deckString[deckString.Length-1].ToString() == ",")
 		{
 			string tempStr = deckString.Remove(deckString.Length-1);

@@ -307,7 +307,7 @@ public class pauseController : MonoBehaviour {
 			smokePuff.transform.localPosition = new Vector3 (x+Random.Range (-200,200),-1900, 1);
 			smokePuff.transform.localScale = new Vector3 (1, 1, 1);
 	
-			smokePuff.GetComponent<SortingLayerExposed> ().order = GC.GetNextHighestSortLayer () + 14;
+			smokePuff.GetComponent<SortingLayerExposed> ().order = Mathf.Max (GC.GetNextHighestSortLayer (), 60) + 14;
 			smokePuff.GetComponent<SortingLayerExposed> ().UpdateOrder ();
 			yield return new WaitForSeconds (0.4f);
 		}

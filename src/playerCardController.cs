@@ -39,9 +39,8 @@ public class playerCardController : MonoBehaviour {
 			avatarString += CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetInt ("activeAvatar").ToString ();
 		}
 
-		// The Android suffix is appended again here, so when both checks pass the name ends in
-		// "AndroidAndroid".
-		if(ObscuredPrefs.GetInt ("activeAvatar") == 0 && ObscuredPrefs.GetBool("androidActive")){
+		// Avatar 0 takes the Android suffix here unless the locked fallback above already added it.
+		if(!isAndroid && ObscuredPrefs.GetInt ("activeAvatar") == 0 && ObscuredPrefs.GetBool("androidActive")){
 			avatarString += "Android";
 			isAndroid = true;
 		}

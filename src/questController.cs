@@ -375,10 +375,10 @@ public class questController : MonoBehaviour {
 					toggleCards[1].transform.localPosition = new Vector3(frontX, frontY, -1f);
 					toggleCards[0].transform.localPosition = new Vector3(backX, backY, -1f);
 				}else{
-					SetLayerForCard(toggleCards[0], 4, 5, 6);
-					SetLayerForCard(toggleCards[1], 1, 2, 3);
-					toggleCards[0].transform.localPosition = new Vector3(frontX, frontY, -1f);
-					toggleCards[1].transform.localPosition = new Vector3(backX, backY, -1f);
+					SetLayerForCard(toggleCards[1], 4, 5, 6);
+					SetLayerForCard(toggleCards[0], 1, 2, 3);
+					toggleCards[1].transform.localPosition = new Vector3(frontX, frontY, -1f);
+					toggleCards[0].transform.localPosition = new Vector3(backX, backY, -1f);
 				}
 			}else{
 				if(ObscuredPrefs.GetInt("activeAvatar") == 0){
@@ -387,10 +387,10 @@ public class questController : MonoBehaviour {
 					toggleCards[0].transform.localPosition = new Vector3(frontX, frontY, -1f);
 					toggleCards[1].transform.localPosition = new Vector3(backX, backY, -1f);
 				}else{
-					SetLayerForCard(toggleCards[1], 4, 5, 6);
-					SetLayerForCard(toggleCards[0], 1, 2, 3);
-					toggleCards[1].transform.localPosition = new Vector3(frontX, frontY, -1f);
-					toggleCards[0].transform.localPosition = new Vector3(backX, backY, -1f);
+					SetLayerForCard(toggleCards[0], 4, 5, 6);
+					SetLayerForCard(toggleCards[1], 1, 2, 3);
+					toggleCards[0].transform.localPosition = new Vector3(frontX, frontY, -1f);
+					toggleCards[1].transform.localPosition = new Vector3(backX, backY, -1f);
 				}
 			}
 		}else{

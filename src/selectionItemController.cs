@@ -204,13 +204,13 @@ public class selectionItemController : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// An empty input is ignored and the menu stays open. Whitespace and then any non-alphanumeric
-	/// characters are stripped, so "Ann Lee!" becomes "AnnLee", and that result may be empty.
+	/// An input without a letter or digit is ignored and the menu stays open. Whitespace and then
+	/// any non-alphanumeric characters are stripped, so "Ann Lee!" becomes "AnnLee".
 	/// </summary>
 	void SaveUserName() {
 		
 		usernameInput = usernameMenu.transform.FindChild("TextInput").gameObject.GetComponent<tk2dUITextInput>().Text;
-		if (!string.IsNullOrEmpty(usernameInput)) {
+		if (!string.IsNullOrEmpty(System.Text.RegularExpressions.Regex.Replace(usernameInput, @"[^0-9a-zA-Z]+", string.Empty))) {
 			
 			string newUserNameString = System.Text.RegularExpressions.Regex.Replace(usernameInput, @"\s+", string.Empty);
 	        newUserNameString = System.Text.RegularExpressions.Regex.Replace(newUserNameString, @"[^0-9a-zA-Z]+", string.Empty);

@@ -277,14 +277,14 @@ public class settingsController : MonoBehaviour {
 	
 	private void SaveUserName(){
 		usernameInput = usernameMenu.transform.FindChild("TextInput").gameObject.GetComponent<tk2dUITextInput>().Text;
-		if(string.IsNullOrEmpty(usernameInput)){
+		if(string.IsNullOrEmpty(Regex.Replace(usernameInput, "[^0-9a-zA-Z]+", string.Empty))){
 			usernameInput = oldUsername;
 		}
 		// If both the entry and the old name are empty nothing is saved and the dialog stays open.
 		if(!string.IsNullOrEmpty(usernameInput)){
 			print(usernameInput);
 			// Strips whitespace and then anything not an ASCII letter or digit, so " Ab c_1!"
-			// becomes "Abc1". The result can be empty and is still saved.
+			// becomes "Abc1". An entry without a letter or digit kept the old name above.
 			string cleanName = Regex.Replace(usernameInput, "\\s+", string.Empty);
 			cleanName = Regex.Replace(cleanName, "[^0-9a-zA-Z]+", string.Empty);
 			print(cleanName);

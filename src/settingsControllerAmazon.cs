@@ -350,9 +350,9 @@ public class settingsControllerAmazon : MonoBehaviour
 		// may not have fired for the final edit.
 		usernameInput = usernameMenu.transform.FindChild("TextInput").gameObject.GetComponent<tk2dUITextInput>().Text;
 		
-		// An empty entry keeps the old name. If both are empty, nothing is saved and the dialog
-		// stays open.
-		if(string.IsNullOrEmpty(usernameInput))
+		// An entry without a letter or digit keeps the old name. If the old name is empty too,
+		// nothing is saved and the dialog stays open.
+		if(string.IsNullOrEmpty(System.Text.RegularExpressions.Regex.Replace(usernameInput, @"[^0-9a-zA-Z]+", "")))
 		{
 			usernameInput = oldUsername;
 		}
@@ -362,8 +362,7 @@ public class settingsControllerAmazon : MonoBehaviour
 			print (usernameInput);
 			
 			// Whitespace is stripped and then every non-ASCII-alphanumeric character is removed.
-			// For example, "Tom Äx-1" becomes "Tomx1". The result can be empty, which would then
-			// hide the username button on the next open.
+			// For example, "Tom Äx-1" becomes "Tomx1".
 			string result = System.Text.RegularExpressions.Regex.Replace(usernameInput, @"\s+", "");
 			result = System.Text.RegularExpressions.Regex.Replace(result, @"[^0-9a-zA-Z]+", "");
 			

@@ -328,15 +328,14 @@ public class settingsControllerAndroid : MonoBehaviour
 		usernameInput = usernameMenu.transform.FindChild("TextInput").GetComponent<tk2dUITextInput>().Text;
 	}
 	/// <summary>
-	/// Empty input keeps the old name. Whitespace and every non-alphanumeric character are removed,
-	/// so "Bo b!" is saved as "Bob". The result can still be empty, for example when the input is
-	/// only punctuation.
+	/// Input without a letter or digit keeps the old name. Whitespace and every non-alphanumeric
+	/// character are removed, so "Bo b!" is saved as "Bob".
 	/// </summary>
 	void SaveUserName()
 	{
 		usernameInput = usernameMenu.transform.FindChild("TextInput").gameObject.GetComponent<tk2dUITextInput>().Text;
 
-		if(string.IsNullOrEmpty(usernameInput))
+		if(string.IsNullOrEmpty(Regex.Replace(usernameInput, @"[^0-9a-zA-Z]+", string.Empty)))
 		{
 			usernameInput = oldUsername;
 		}

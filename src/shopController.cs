@@ -584,7 +584,7 @@ public class shopController : MonoBehaviour
 	{
 		// A tap without a drag unlocks the current card. The key collider is off whenever the card
 		// cannot be paid for, so a tap only reaches here when an unlock is allowed.
-		if (e.Selection == key && !isDragging)
+		if (e.Selection == key && !isDragging && !interactionPhaseActive)
 		{
 			canRelease = false;
 			canDrag = false;
@@ -830,12 +830,13 @@ public class shopController : MonoBehaviour
 		iTween.MoveTo(key, iTween.Hash("x", x, "y", y, "islocal", true, "easeType", iTween.EaseType.easeInOutQuad, "time", 0.3f));
 		iTween.ScaleTo(key, iTween.Hash("x", 1, "y", 1, "islocal", true, "easeType", iTween.EaseType.easeInOutQuad, "time", 0.3f));
 		
-		// Waits for the 0.3-second return tweens to finish before drag input is re-enabled.
+		// Waits for the 0.3-second return tweens to finish before drag input is re-enabled; while
+		// the unlock menu is open it stays off until KeyAndPack(true).
 		yield return new WaitForSeconds(0.30f);
 		
 		GameObject.Find("Sound").GetComponent<audioController>().PlaySound("shieldHit1");
 		
-		canDrag = true;
+		canDrag = !GameObject.Find("androidUnlockMenu");
 		canRelease = true;
 		dragDirection = "empty";
 		interactionPhaseActive = false;

@@ -693,10 +693,11 @@ public class startController : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Sends at most one mode score per call, normal first and then constructed. A successful
-	/// callback marks the mode as synched and calls this again, which moves the chain on to the
-	/// next mode. The streak score is tried in the same call. Stored scores are decimal strings; an
-	/// empty one is skipped, and a non-numeric one makes long.Parse throw.
+	/// Sends at most one score per call, normal first, then constructed, then the streak, so one
+	/// submit at a time is in flight on the shared completion event. A successful callback marks
+	/// the score as synched and calls this again, which moves the chain on to the next score.
+	/// Stored scores are decimal strings; an empty one is skipped, and a non-numeric one makes
+	/// long.Parse throw.
 	/// </summary>
 	void CheckHighscoreSynch()
 	{				
@@ -709,7 +710,7 @@ public class startController : MonoBehaviour {
 			// The pref key is "lastHighscoreSynchedAndroid" plus the mode, for example
 			// "lastHighscoreSynchedAndroidnormal". OnScoreSubmitedAndroid builds the same key from
 			// scoreType, so the two spellings must match.
-			if(!ObscuredPrefs.GetBool ("lastHighscoreSynchedAndroidnormal"))
+			if(!ObscuredPrefs.GetBool ("lastHighscoreSynchedAndroidnormal") && !string.IsNullOrEmpty(ObscuredPrefs.GetString("lastHighscoreAndroidnormal")))
 			{
 				GooglePlayManager.ActionScoreSubmited += OnScoreSubmitedAndroid;			
 				scoreType = "normal";
@@ -719,7 +720,7 @@ public class startController : MonoBehaviour {
 					long value = long.Parse (ObscuredPrefs.GetString("lastHighscoreAndroid" + scoreType));
 					GooglePlayManager.instance.SubmitScoreById(normal, value);
 				}
-			} else if(!ObscuredPrefs.GetBool ("lastHighscoreSynchedAndroidconstructed"))
+			} else if(!ObscuredPrefs.GetBool ("lastHighscoreSynchedAndroidconstructed") && !string.IsNullOrEmpty(ObscuredPrefs.GetString("lastHighscoreAndroidconstructed")))
 			{
 				GooglePlayManager.ActionScoreSubmited += OnScoreSubmitedAndroid;			
 				scoreType = "constructed";
@@ -729,9 +730,7 @@ public class startController : MonoBehaviour {
 					long value = long.Parse (ObscuredPrefs.GetString("lastHighscoreAndroid" + scoreType));
 					GooglePlayManager.instance.SubmitScoreById(constructed, value);
 				}
-			}
-			
-			if(!ObscuredPrefs.GetBool ("androidLastStreakHighscoreSynched"))
+			} else if(!ObscuredPrefs.GetBool ("androidLastStreakHighscoreSynched") && !string.IsNullOrEmpty(ObscuredPrefs.GetString("androidLastStreakHighscore")))
 			{
 				GooglePlayManager.ActionScoreSubmited += OnStreakScoreSubmitedAndroid;		
 				
@@ -749,7 +748,7 @@ public class startController : MonoBehaviour {
 
 			// The Amazon keys follow the same pattern: "amazonLastHighscoreSynched" plus the mode,
 			// set in OnScoreSubmitedAmazon.
-			if(!ObscuredPrefs.GetBool ("amazonLastHighscoreSynchednormal"))
+			if(!ObscuredPrefs.GetBool ("amazonLastHighscoreSynchednormal") && !string.IsNullOrEmpty(ObscuredPrefs.GetString("amazonLastHighscorenormal")))
 			{
 				AGSLeaderboardsClient.SubmitScoreCompleted += OnScoreSubmitedAmazon; 
 				scoreType = "normal";
@@ -759,7 +758,7 @@ public class startController : MonoBehaviour {
 					long value = long.Parse (ObscuredPrefs.GetString("amazonLastHighscore" + scoreType));
 					AGSLeaderboardsClient.SubmitScore(normal, value, 0);
 				}
-			} else if(!ObscuredPrefs.GetBool ("amazonLastHighscoreSynchedconstructed"))
+			} else if(!ObscuredPrefs.GetBool ("amazonLastHighscoreSynchedconstructed") && !string.IsNullOrEmpty(ObscuredPrefs.GetString("amazonLastHighscoreconstructed")))
 			{
 				AGSLeaderboardsClient.SubmitScoreCompleted += OnScoreSubmitedAmazon;		
 				scoreType = "constructed";
@@ -769,9 +768,7 @@ public class startController : MonoBehaviour {
 					long value = long.Parse (ObscuredPrefs.GetString("amazonLastHighscore" + scoreType));
 					AGSLeaderboardsClient.SubmitScore(constructed, value, 0);
 				}
-			}
-
-			if(!ObscuredPrefs.GetBool ("amazonLastStreakHighscoreSynched"))
+			} else if(!ObscuredPrefs.GetBool ("amazonLastStreakHighscoreSynched") && !string.IsNullOrEmpty(ObscuredPrefs.GetString("amazonLastStreakHighscore")))
 			{
 				AGSLeaderboardsClient.SubmitScoreCompleted += OnScoreSubmitedAmazonStreak;		
 				

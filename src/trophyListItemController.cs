@@ -120,11 +120,16 @@ public class trophyListItemController : MonoBehaviour {
 		}
 	}
 	
+	void OnDestroy () {
+		GameCenterManager.OnLeadrboardInfoLoaded -= OnLeadrboardInfoLoaded;
+	}
+	
 	IEnumerator CoDisplayPlayerInfo () {
 		
-		// Waits frame by frame until GetPlayerById has produced a player.
+		// Waits frame by frame until GetPlayerById has produced a player, looking it up again each frame.
 		while (player == null) {
 			yield return null;
+			player = GameCenterManager.GetPlayerById (score.PlayerId);
 		}
 		
 		

@@ -83,6 +83,10 @@ public class trophyListItemControllerAmazon : MonoBehaviour {
 		}
 	}
 	
+	void OnDestroy () {
+		AGSPlayerClient.RequestLocalPlayerCompleted -= HandleRequestLocalPlayerCompleted;
+	}
+	
 	IEnumerator CoDisplayPlayerInfo () {
 		// Waits a frame at a time until player is set; if it never is, the coroutine runs for the
 		// object's lifetime.

@@ -73,9 +73,11 @@ public class trophyListItemControllerAndroid : MonoBehaviour {
 	
 	IEnumerator CoDisplayPlayerInfo () {
 		
-		// Needed because player may still be null after the lookup in Display.
+		// Needed because player may still be null after the lookup in Display; it is looked up
+		// again each frame until the player has loaded.
 		while (player == null) {
 			yield return null;
+			player = SA_Singleton<GooglePlayManager>.instance.GetPlayerById(score.PlayerId);
 		}
 		
 		

@@ -63,9 +63,10 @@ public class trophyListItemStreakController : MonoBehaviour {
 	
 	IEnumerator CoDisplayPlayerInfo () {
 		
-		// Waits frame by frame for a non-null player.
+		// Waits frame by frame for a non-null player, looking it up again each frame.
 		while (player == null) {
 			yield return null;
+			player = GameCenterManager.GetPlayerById (score.PlayerId);
 		}
 		
 		

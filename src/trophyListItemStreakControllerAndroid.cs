@@ -66,9 +66,10 @@ public class trophyListItemStreakControllerAndroid : MonoBehaviour {
 	
 	IEnumerator CoDisplayPlayerInfo () {
 		
-		// Waits frame by frame for a non-null player.
+		// Waits frame by frame for a non-null player, looking it up again each frame.
 		while (player == null) {
 			yield return null;
+			player = SA_Singleton<GooglePlayManager>.instance.GetPlayerById(score.PlayerId);
 		}
 		
 		

@@ -32,6 +32,7 @@ public class userImageControllerAmazon : MonoBehaviour
 			pictureSprite.GetComponent<tk2dSlicedSprite>().SetBorder(0,0,0,0);
 			pictureSprite.GetComponent<tk2dSlicedSprite>().dimensions = new Vector2(150,150);
 		}
+		www.Dispose();
 		
 	}
 }

@@ -2,6 +2,9 @@
 // upload, and the dungeons that other players uploaded (their list, a run and its result).
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Xunit;
@@ -37,6 +40,15 @@ public class BuilderTests : GameTest
 	static void UploadDungeon(string name)
 	{
 		Upload("uploadDungeon.php", name + "#Eve#empty-empty-empty-empty-" + string.Join(",", Enumerable.Repeat("D/1", 25)) + "#13#25");
+	}
+
+	// A server on this machine that takes each connection and closes it unanswered: the network fails.
+	static string DeadServer()
+	{
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		new Thread(() => { while (true) listener.AcceptTcpClient().Close(); }) { IsBackground = true }.Start();
+		return "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
 	}
 
 	static readonly string[] ClearTheDeck = Enumerable.Range(0, 64).Select(i => "drag @slot" + i % 4 + " discard").ToArray();
@@ -115,6 +127,10 @@ public class BuilderTests : GameTest
 		Run("tap removeButton", "tap builderButton");
 		Assert.Equal("playtest", ObscuredPrefs.GetString("gameMode"));
 		Assert.StartsWith("scene: ConstructedScene", Screen());
+		// closing the card choice goes back to the builder, and loads nothing else
+		Run("wait 1", "tap closeButton", "wait 2");
+		Assert.StartsWith("scene: BuilderBuilderScene", Screen());
+		Assert.Equal("BuilderBuilderScene", ObscuredPrefs.GetString("levelToLoad"));
 	}
 
 	[Fact]
@@ -159,7 +175,15 @@ public class BuilderTests : GameTest
 		Run(OpenFirstDraft, "tap builderButton", "type dungeonNameInput My  Dungeon!", "tap dungeonNameMenu(Clone)/button");
 		// both names are needed
 		Assert.DoesNotContain("uploadMenu", Screen());
+		// an upload that the network fails keeps the draft
+		string server = Engine.ServerAddress;
+		Engine.ServerAddress = DeadServer();
 		Run("type creatorNameInput Ann-Lee 2", "tap dungeonNameMenu(Clone)/button", "wait 2");
+		Assert.Contains("uploadMenu(Clone)/statusText: The upload failed.", Screen());
+		Assert.True(ObscuredPrefs.GetBool("hasDraft0"));
+		Engine.ServerAddress = server;
+		Run("tap uploadMenu(Clone)/button", "wait 1", "tap builderButton", "type dungeonNameInput My  Dungeon!", "type creatorNameInput Ann-Lee 2",
+			"tap dungeonNameMenu(Clone)/button", "wait 2");
 		Assert.Contains("uploadCompleteMenu(Clone)/idText: 1", Screen());
 		Assert.False(ObscuredPrefs.GetBool("hasDraft0"));
 		Run("tap tweetButton");
@@ -185,11 +209,13 @@ public class BuilderTests : GameTest
 		Assert.Equal(11, Texts("nameText").Length);
 		Assert.DoesNotContain("Load more", Screen());
 
-		// a name of symbols only is stored empty, so the next Play asks again, keeping the ID
+		// a name of symbols only is refused: the prompt stays and no ID is asked for
 		Run("tap playButton", "type TextInput !!!", "tap usernameMenu(Clone)/button");
+		Assert.StartsWith("scene: BuilderSelectionScene", Screen());
+		Assert.NotNull(GameObject.Find("usernameMenu(Clone)"));
+		Assert.Equal("", ObscuredPrefs.GetString("username") + ObscuredPrefs.GetString("ID"));
+		Run("type TextInput Bob  the_3rd!", "tap usernameMenu(Clone)/button");
 		Assert.StartsWith("scene: ConstructedScene", Screen());
-		Assert.Equal("1", ObscuredPrefs.GetString("ID"));
-		Run("wait 1", "tap closeButton", "wait 1", "tap playButton", "type TextInput Bob  the_3rd!", "tap usernameMenu(Clone)/button");
 		Assert.Equal("Bobthe3rd", ObscuredPrefs.GetString("username"));
 		Assert.Equal("1", ObscuredPrefs.GetString("ID"));
 		Run("wait 1", "tap closeButton", "wait 1", "tap playButton");
@@ -203,11 +229,24 @@ public class BuilderTests : GameTest
 	{
 		BootPlayer();
 		UploadDungeon("Cave");
-		Run("tap btnDaily", "wait 2", "type TextInput !!!", "tap usernameMenu(Clone)/button", "wait 3", "key escape", "tap btnQuit", "wait 3");
+		Run("tap btnDaily", "wait 2", "type TextInput Ann", "tap usernameMenu(Clone)/button", "wait 3", "key escape", "tap btnQuit", "wait 3");
 		Assert.Equal("1", ObscuredPrefs.GetString("ID"));
-		Run("tap btnDungeonBuilder", "tap playButton", "type TextInput Bob", "tap usernameMenu(Clone)/button");
+		Run("tap btnDungeonBuilder", "tap playButton");
 		Assert.StartsWith("scene: ConstructedScene", Screen());
 		Assert.Equal("1", ObscuredPrefs.GetString("ID"));
+	}
+
+	[Fact]
+	public void AnOnlineRunLostWithoutTheServerSaysTheScoresCouldNotLoad()
+	{
+		BootPlayer("hasID", true, "username", "Bob", "ID", "5");
+		Upload("uploadDungeon.php", "Pit#Eve#empty-" + string.Join(",", Enumerable.Repeat("M/9", 25)) + "-empty-empty-empty#1#25");
+		Run("tap btnDungeonBuilder", "wait 1", "tap playButton", "wait 1", "tap playButton", "wait 1");
+		Engine.ServerAddress = "http://127.0.0.1:1";
+		Run(MonstersOnTheHero);
+		Run("wait 3");
+		Assert.Contains("customResultMenu/errorText: Scores could not be loaded.", Screen());
+		Assert.Empty(Engine.Errors);
 	}
 
 	[Fact]

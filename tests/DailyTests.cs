@@ -36,9 +36,9 @@ public class DailyTests : GameTest
 		BootPlayer(new DateTime(2026, 4, 6, 12, 0, 0), "fixedDailyTime", new DateTime(2026, 4, 5, 18, 0, 0).ToString());
 		BuyFullGame();
 		Assert.Contains(Prompt + "text: Enter your name / for the online scores:", Run("tap btnDaily", "show"));
-		// nothing typed: the prompt stays and no ID is asked for
-		Run("tap " + Prompt + "button");
-		Assert.Equal("", ObscuredPrefs.GetString("ID"));
+		// nothing typed, or no letter or digit: the prompt stays and no ID is asked for
+		Run("tap " + Prompt + "button", "type " + Prompt + "TextInput _ !", "tap " + Prompt + "button");
+		Assert.Equal("", ObscuredPrefs.GetString("username") + ObscuredPrefs.GetString("ID"));
 		Run("type " + Prompt + "TextInput Ann Lee_Zö 7!", "tap " + Prompt + "button", "wait 5");
 		Assert.Equal("AnnLeeZ7", ObscuredPrefs.GetString("username"));
 		Assert.Equal("1", ObscuredPrefs.GetString("ID"));

@@ -13,6 +13,9 @@ public class DeckRulesTests : GameTest
 		string[] mixed = deck.Mix(new[] { "X", "Y" }).ToArray();
 		// 10 cards and 2 to mix: every 6th place holds the next mixed card
 		Assert.Equal(new[] { "a", "b", "c", "d", "e", "X", "f", "g", "h", "i", "j", "Y" }, mixed);
+		// more cards to mix than the deck holds, or none, still gives every card once
+		Assert.Equal(new[] { "X", "Y", "Z", "a", "b" }, new[] { "a", "b" }.Mix(new[] { "X", "Y", "Z" }).ToArray());
+		Assert.Equal(new[] { "a", "b" }, new[] { "a", "b" }.Mix(new string[0]).ToArray());
 	}
 
 	[Fact]

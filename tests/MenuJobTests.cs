@@ -105,6 +105,27 @@ public class MenuJobTests : GameTest
 		Assert.Empty(Engine.Errors);
 	}
 
+	// The sorting order of the picture on the first avatar's Android card (6 in front, 3 behind).
+	static int AndroidCardOrder()
+	{
+		return Object.FindObjectsOfType<tk2dSprite>().Single(s => s.name == "image" && s.spriteName == "android").SortingOrder;
+	}
+
+	[Fact]
+	public void TheAndroidCardComesToTheFrontWhenChosenWhileAnotherAvatarIsActive()
+	{
+		BootPlayer(0, 0, 5, false, "unlockedAvatars", "1,1,0,0", "activeAvatar", 1);
+		BuyFullGame();
+		Run("tap Quests", "wait 1");
+		Assert.Equal(3, AndroidCardOrder());
+		Run("tap avatarItem(Clone)#1");
+		Assert.True(ObscuredPrefs.GetBool("androidActive"));
+		Assert.Equal(6, AndroidCardOrder());
+		Run("tap avatarItem(Clone)#1");
+		Assert.Equal(3, AndroidCardOrder());
+		Assert.Empty(Engine.Errors);
+	}
+
 	// The fifth game of a player without the full game: two monsters of 10 on the 13 health hero.
 	void LoseTheFifthGame()
 	{
@@ -129,6 +150,19 @@ public class MenuJobTests : GameTest
 		Assert.True(ObscuredPrefs.GetBool("androidIsUnlocked"));
 		Assert.Contains("Purchase restored", Log.ToString());
 		Assert.Contains("resultMenu/score: You died", Screen());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void TheBackKeyClosesTheOfferAfterTheFifthGameAndShowsTheResult()
+	{
+		BootPlayer(0, 0, 5);
+		LoseTheFifthGame();
+		Run("key escape");
+		string screen = Screen();
+		Assert.DoesNotContain("androidUnlockMenu", screen);
+		Assert.DoesNotContain("pauseMenu", screen);
+		Assert.Contains("resultMenu/score: You died", screen);
 		Assert.Empty(Engine.Errors);
 	}
 

@@ -166,6 +166,19 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void TheSyncSubmitsOneScoreAtATimeAndMarksOnlyTheOnesItSent()
+	{
+		BootWith(false, "tutrialDone", true, "specialCardUnlocked", Cards(5), "playerAuthBefore", true,
+			"lastHighscoreAndroidnormal", Won250, "androidLastStreakHighscore", "4");
+		Assert.Equal(long.Parse(Won250), Best("YOUR_NORMAL_LEADERBOARD_ID"));
+		Assert.Equal(4, Best("YOUR_STREAK_LEADERBOARD_ID"));
+		Assert.True(ObscuredPrefs.GetBool("lastHighscoreSynchedAndroidnormal") && ObscuredPrefs.GetBool("androidLastStreakHighscoreSynched"));
+		// no constructed score was stored, so none was sent
+		Assert.False(ObscuredPrefs.GetBool("lastHighscoreSynchedAndroidconstructed"));
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
 	public void OnAmazonTheSyncWaitsForGameCircleToStart()
 	{
 		BootWith(true, "tutrialDone", true, "specialCardUnlocked", Cards(5), "playerAuthBefore", true,

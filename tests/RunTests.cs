@@ -123,6 +123,16 @@ public class RunTests : GameTest
 		GameObject.Find("GameController").SendMessage("OnLongPress", new LongPressGesture { Selection = Host.Find("@slot0"), State = GestureRecognitionState.Ended });
 		Engine.Run(1f);
 		Assert.Contains("tooltip/text: Drag onto your hero: / stabs a random monster", Screen());
+		// a second press while the first tooltip fades shows a new one, and letting go removes both
+		GameObject stab = Host.Find("@slot0");
+		FingerGestures.SimulateFingerUp(stab);
+		Engine.Run(0.2f);
+		GameObject.Find("GameController").SendMessage("OnLongPress", new LongPressGesture { Selection = stab, State = GestureRecognitionState.Ended });
+		Engine.Run(1f);
+		Assert.Contains("tooltip/text: Drag onto your hero", Screen());
+		FingerGestures.SimulateFingerUp(stab);
+		Engine.Run(1f);
+		Assert.Null(GameObject.Find("tooltip"));
 		// stab hits the room's one monster for 5
 		Run("drag @slot0 playerLeftHandButton", "drag @playerLeftHandButton playerButton", "wait 2");
 		Assert.Null(On("slot3"));
@@ -132,6 +142,32 @@ public class RunTests : GameTest
 		// sap sends a card of the room to the bottom of the deck
 		Run("drag @slot1 playerLeftHandButton", "drag @playerLeftHandButton @slot2", "wait 2");
 		Assert.Equal(new[] { "D/4", "M/9" }, gc.deck.ToArray());
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ABuffOnAnAbilityCardWithoutValueGoesBackToItsHand()
+	{
+		Normal("buff", "sap", "M/2", "sap", "M/3", "M/4", "M/5", "M/6");
+		Run("drag @slot1 playerLeftHandButton", "drag @slot0 playerRightHandButton", "drag @playerRightHandButton @playerLeftHandButton");
+		Assert.Equal("buff/3", On("playerRightHandButton"));
+		Run("drag @playerRightHandButton @slot3");
+		Assert.Equal("buff/3", On("playerRightHandButton"));
+		Assert.True(gc.canTap);
+		Assert.Empty(Engine.Errors);
+	}
+
+	[Fact]
+	public void ChaosDealsTheHealthAndTheRoomsValuesOutAgain()
+	{
+		ObscuredPrefs.SetBool("tutrialDone", true);
+		Boot(false, 2);
+		Run("tap Normal");
+		Deal("chaos", "M/5", "S/2", "C/7", "M/6", "M/2", "M/3", "M/4");
+		Run("drag @slot0 playerLeftHandButton", "drag @playerLeftHandButton playerButton", "wait 3");
+		// this run's draw leaves the hero his own health
+		Assert.Equal("13/13", Hp());
+		Assert.Equal(new[] { "M/2", "S/7", "C/5" }, new[] { On("slot1"), On("slot2"), On("slot3") });
 		Assert.Empty(Engine.Errors);
 	}
 

@@ -89,6 +89,9 @@ public class TrophySettingsTests : GameTest
 		Assert.Equal("Alice", ObscuredPrefs.GetString("username"));
 		Assert.DoesNotContain("settingsMenu", Screen());
 		Assert.True(GameObject.Find("UI/btnSettings").GetComponent<BoxCollider>().enabled);
+		// a name without a letter or digit keeps the old one
+		Run("tap btnSettings", "tap btnUsername", "type TextInput !?", "tap usernameMenu(Clone)/button", "tap btnClose");
+		Assert.Equal("Alice", ObscuredPrefs.GetString("username"));
 
 		Run("tap btnSettings", "tap btnTutorial");
 		Assert.Equal("tutorial", ObscuredPrefs.GetString("gameMode"));
@@ -192,7 +195,8 @@ public class TrophySettingsTests : GameTest
 		Run("drag dragArea closeButton");
 		Assert.Contains(Row + "TrophyListItemStreak(Clone)/userGold: $3 in 1 game", Screen());
 
-		Run("tap closeButton", "tap btnSettings", "tap btnMoreGames");
+		Run("tap closeButton", "tap btnSettings", "tap btnUsername", "type TextInput Ö !", "tap usernameMenu(Clone)/button", "tap btnMoreGames");
+		Assert.Equal("Bob", ObscuredPrefs.GetString("username"));
 		Assert.Contains("OpenURL: http://www.gamestudio.example/games/", Log.ToString());
 		Run("key escape");
 		Assert.DoesNotContain("settingsMenu", Screen());
