@@ -282,10 +282,10 @@ public class customResultController : MonoBehaviour {
 		string url = "http://www.studio.example/CardCrawl/dungeons/getHighscoreForDungeon.php?dungeonID="+(string)ObscuredPrefs.GetString("dungeonID");
 		WWW www = new WWW(url);
 		yield return www;
-		if(www.text!="error" && Json.Deserialize(www.text) is Dictionary<string,object>) {
+		string scoreJson = www.text;
+		var dict = Json.Deserialize(scoreJson) as Dictionary<string,object>;
+		if(www.text!="error" && dict != null) {
 			errorText.SetActive(false);
-			string scoreJson = www.text;
-			var dict = Json.Deserialize(scoreJson) as Dictionary<string,object>;
 			List<object> scoreList = new List<object>();
 			object allData;
 			if(dict.TryGetValue("highscore", out allData)) {

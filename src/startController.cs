@@ -715,30 +715,21 @@ public class startController : MonoBehaviour {
 				GooglePlayManager.ActionScoreSubmited += OnScoreSubmitedAndroid;			
 				scoreType = "normal";
 				
-				if(!string.IsNullOrEmpty(ObscuredPrefs.GetString("lastHighscoreAndroid" + scoreType)))
-				{
-					long value = long.Parse (ObscuredPrefs.GetString("lastHighscoreAndroid" + scoreType));
-					GooglePlayManager.instance.SubmitScoreById(normal, value);
-				}
+				long value = long.Parse (ObscuredPrefs.GetString("lastHighscoreAndroid" + scoreType));
+				GooglePlayManager.instance.SubmitScoreById(normal, value);
 			} else if(!ObscuredPrefs.GetBool ("lastHighscoreSynchedAndroidconstructed") && !string.IsNullOrEmpty(ObscuredPrefs.GetString("lastHighscoreAndroidconstructed")))
 			{
 				GooglePlayManager.ActionScoreSubmited += OnScoreSubmitedAndroid;			
 				scoreType = "constructed";
 				
-				if(!string.IsNullOrEmpty(ObscuredPrefs.GetString("lastHighscoreAndroid" + scoreType)))
-				{
-					long value = long.Parse (ObscuredPrefs.GetString("lastHighscoreAndroid" + scoreType));
-					GooglePlayManager.instance.SubmitScoreById(constructed, value);
-				}
+				long value = long.Parse (ObscuredPrefs.GetString("lastHighscoreAndroid" + scoreType));
+				GooglePlayManager.instance.SubmitScoreById(constructed, value);
 			} else if(!ObscuredPrefs.GetBool ("androidLastStreakHighscoreSynched") && !string.IsNullOrEmpty(ObscuredPrefs.GetString("androidLastStreakHighscore")))
 			{
 				GooglePlayManager.ActionScoreSubmited += OnStreakScoreSubmitedAndroid;		
 				
-				if(!string.IsNullOrEmpty(ObscuredPrefs.GetString("androidLastStreakHighscore")))
-				{
-					long value = long.Parse (ObscuredPrefs.GetString("androidLastStreakHighscore"));
-					GooglePlayManager.instance.SubmitScoreById(streak, value);
-				}
+				long value = long.Parse (ObscuredPrefs.GetString("androidLastStreakHighscore"));
+				GooglePlayManager.instance.SubmitScoreById(streak, value);
 			}
 
 		} else {
@@ -753,30 +744,21 @@ public class startController : MonoBehaviour {
 				AGSLeaderboardsClient.SubmitScoreCompleted += OnScoreSubmitedAmazon; 
 				scoreType = "normal";
 				
-				if(!string.IsNullOrEmpty(ObscuredPrefs.GetString("amazonLastHighscore" + scoreType)))
-				{
-					long value = long.Parse (ObscuredPrefs.GetString("amazonLastHighscore" + scoreType));
-					AGSLeaderboardsClient.SubmitScore(normal, value, 0);
-				}
+				long value = long.Parse (ObscuredPrefs.GetString("amazonLastHighscore" + scoreType));
+				AGSLeaderboardsClient.SubmitScore(normal, value, 0);
 			} else if(!ObscuredPrefs.GetBool ("amazonLastHighscoreSynchedconstructed") && !string.IsNullOrEmpty(ObscuredPrefs.GetString("amazonLastHighscoreconstructed")))
 			{
 				AGSLeaderboardsClient.SubmitScoreCompleted += OnScoreSubmitedAmazon;		
 				scoreType = "constructed";
 				
-				if(!string.IsNullOrEmpty(ObscuredPrefs.GetString("amazonLastHighscore" + scoreType)))
-				{
-					long value = long.Parse (ObscuredPrefs.GetString("amazonLastHighscore" + scoreType));
-					AGSLeaderboardsClient.SubmitScore(constructed, value, 0);
-				}
+				long value = long.Parse (ObscuredPrefs.GetString("amazonLastHighscore" + scoreType));
+				AGSLeaderboardsClient.SubmitScore(constructed, value, 0);
 			} else if(!ObscuredPrefs.GetBool ("amazonLastStreakHighscoreSynched") && !string.IsNullOrEmpty(ObscuredPrefs.GetString("amazonLastStreakHighscore")))
 			{
 				AGSLeaderboardsClient.SubmitScoreCompleted += OnScoreSubmitedAmazonStreak;		
 				
-				if(!string.IsNullOrEmpty(ObscuredPrefs.GetString("amazonLastStreakHighscore")))
-				{
-					long value = long.Parse (ObscuredPrefs.GetString("amazonLastStreakHighscore"));
-					AGSLeaderboardsClient.SubmitScore(streak, value, 0);
-				}
+				long value = long.Parse (ObscuredPrefs.GetString("amazonLastStreakHighscore"));
+				AGSLeaderboardsClient.SubmitScore(streak, value, 0);
 			}
 		}
 	}
