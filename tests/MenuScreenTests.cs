@@ -1,4 +1,4 @@
-// The menu jobs that the main menu opens: constructed mode, the shop, the quests, and the
+// The menus that the main menu opens: constructed mode, the shop, the quests, and the
 // full-game offer in front of them (the store answers unpaid unless the test's account owns the
 // product).
 using System.Linq;
@@ -7,7 +7,7 @@ using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using Xunit;
 
-public class MenuJobTests : GameTest
+public class MenuScreenTests : GameTest
 {
 	// A player past the tutorial with this much gold and these wins, whose first `cards` ability
 	// cards are unlocked and who has the first dealer and avatar, with these prefs besides; then the
