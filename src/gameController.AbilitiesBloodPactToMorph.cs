@@ -20,18 +20,18 @@ public partial class gameController : MonoBehaviour {
 		CreateFloaterAtCard(selectedPlayCard, health.ToString(), 40);
 		CreateFloaterAtCard(selectedPlayCard, LanguageManager.GetText("cardtype."+activeMagicHand.GetComponent<cardData>().cardType), -20);
 		CreateFloaterAtCard(playerCard, selectedPlayCard.GetComponent<cardData>().amount.ToString());
-		// Swap the localHealth and the monster health. If the monster was 20hp, it becomes 20 health.
-		int localHealth = selectedPlayCard.GetComponent<cardData>().amount;
+		// Swap the player health and the monster health. If the monster was 20hp, it becomes 20 health.
+		int newHealth = selectedPlayCard.GetComponent<cardData>().amount;
 		// This is called before either value changes, so the player card sees the old and new
 		// health as a pair.
-		playerCard.GetComponent<playerCardController>().CheckPlayerHp(health, localHealth);
+		playerCard.GetComponent<playerCardController>().CheckPlayerHp(health, newHealth);
 		selectedPlayCard.GetComponent<cardData>().amount = health; 
 		// maxAmount is also set to the old player health, so the monster cannot later show or heal
 		// back above its swapped value.
 		selectedPlayCard.GetComponent<cardData>().maxAmount = health;
 		selectedPlayCard.GetComponent<cardData>().DisplayValues();
 		selectedPlayCard.GetComponent<cardData>().Hit();
-		health = localHealth;
+		health = newHealth;
 		playerCard.GetComponent<playerCardController>().Hit();
 		UpdateDeckDisplay();
 		UpdateMainDisplay();
@@ -199,8 +199,7 @@ public partial class gameController : MonoBehaviour {
 		selectedPlayCard.GetComponent<cardData>().Hit();
 		audioPlayer.PlaySound("ability/potionMorph");
 		CreateFloaterAtCard(selectedPlayCard, LanguageManager.GetText("game.potion")); 
-		string cardType = "H/" + Random.Range(1, 11);
-		selectedPlayCard.GetComponent<cardData>().cardType = cardType;
+		selectedPlayCard.GetComponent<cardData>().cardType = "H/" + Random.Range(1, 11);
 		selectedPlayCard.GetComponent<cardData>().SetupCard(string.Empty);
 		activeMagicHand.GetComponent<BoxCollider>().enabled = false;
 		yield return new WaitForSeconds(0.5f);
@@ -354,12 +353,11 @@ public partial class gameController : MonoBehaviour {
 		audioPlayer.PlaySound("ability/morph");
 		CreateFloaterAtCard(selectedPlayCard, LanguageManager.GetText("cardtype."+activeMagicHand.GetComponent<cardData>().cardType)); 
 		string[] values = {"2", "3", "4", "5", "6", "7", "8", "9", "10"};
-		string[] type = {"S", "C", "D", "H", "M"};
+		string[] types = {"S", "C", "D", "H", "M"};
 		
 		// The upper bounds of Random.Range are the array lengths, and ints exclude them, so every
 		// entry can be drawn and none is out of range.
-		string newType = type[Random.Range(0, type.Length)] + "/" + values[Random.Range(0, values.Length)];
-		selectedPlayCard.GetComponent<cardData>().cardType = newType;
+		selectedPlayCard.GetComponent<cardData>().cardType = types[Random.Range(0, types.Length)] + "/" + values[Random.Range(0, values.Length)];
 		selectedPlayCard.GetComponent<cardData>().SetupCard(string.Empty);
 		selectedPlayCard.GetComponent<cardData>().Hit();
 		yield return new WaitForSeconds(0.5f);

@@ -29,9 +29,8 @@ public partial class gameController : MonoBehaviour {
 		#endregion
 		// Waits for the 0.3s move so the floater shows up once the card is over its target.
 		yield return new WaitForSeconds(0.3f);
-		string floaterText = LanguageManager.GetText("cardtype."+activeMagicHand.GetComponent<cardData>().cardType);
 		// display the card value
-		CreateFloaterAtCard(selectedPlayCard,floaterText);
+		CreateFloaterAtCard(selectedPlayCard,LanguageManager.GetText("cardtype."+activeMagicHand.GetComponent<cardData>().cardType));
 		#region hotween shake
 		// shake the magic cards (for effect)
 		StartCoroutine(Shake(8f, 0.3f));
@@ -214,8 +213,8 @@ public partial class gameController : MonoBehaviour {
 			card.transform.localScale = new Vector3(0, 0, 0);
 			
 			// pick a card
-			int randomItem = Random.Range(0,itemsToPick.Count);
-			string nextCard = itemsToPick[randomItem];
+			int randomIndex = Random.Range(0,itemsToPick.Count);
+			string nextCard = itemsToPick[randomIndex];
 			// remove from the deck, so we don't use it again
 			deck.Remove(nextCard);
 			
@@ -606,20 +605,20 @@ public partial class gameController : MonoBehaviour {
 		// Each of the four slots gets a fresh scan of the deck. The previous draw has already been
 		// removed, so the same monster is never placed twice. If no monsters remain, the slot
 		// stays empty.
-		for( int i = 0; i < 4; i++ ) {
-			List<string> monsterCard = new List<string>();
-			List<int> monsterCardPos = new List<int>();
+		for( int i = 0; i < slots.Length; i++ ) {
+			List<string> monsterCards = new List<string>();
+			List<int> monsterCardIndices = new List<int>();
 			
 			// check to see if we have any monsters left in the deck 
 			for( int q = 0; q < deck.Count; q++ ) {
 				string[] cardDetail = deck[q].Split('/');
 				if( cardDetail[0] == "M" ) {
-					monsterCard.Add(deck[q]);
-					monsterCardPos.Add(q);
+					monsterCards.Add(deck[q]);
+					monsterCardIndices.Add(q);
 				}
 			}
 			
-			if( monsterCard.Count > 0 ) {
+			if( monsterCards.Count > 0 ) {
 				keeper.PlayAnimation("draw");
 				
 				hasDrawnMonster = true;
@@ -637,10 +636,10 @@ public partial class gameController : MonoBehaviour {
 				card.transform.localPosition = new Vector3(card.transform.localPosition.x,card.transform.localPosition.y-70,-1);
 				
 				// pick a card
-				int randomItem = Random.Range(0,monsterCard.Count);
-				string nextCard = monsterCard[randomItem];
+				int randomIndex = Random.Range(0,monsterCards.Count);
+				string nextCard = monsterCards[randomIndex];
 				// remove from the deck, so we don't use it again
-				deck.RemoveAt(monsterCardPos[randomItem]);
+				deck.RemoveAt(monsterCardIndices[randomIndex]);
 				
 				string[] cardDetails = nextCard.Split('/');
 				string cardType = string.Empty;

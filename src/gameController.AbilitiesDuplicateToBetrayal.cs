@@ -31,23 +31,20 @@ public partial class gameController : MonoBehaviour {
         card.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
         card.transform.localPosition = new Vector3(selectedPlayCard.transform.localPosition.x, selectedPlayCard.transform.localPosition.y + 100.0f, -1.0f);
 
-        string cardType = GetCardCodeForCard(selectedPlayCard);
+        string cardCode = GetCardCodeForCard(selectedPlayCard);
 
         // Random.Range with int arguments excludes the upper bound, so the copy never lands after
         // the last card; on an empty deck it goes in at index 0.
-        deck.Insert(Random.Range(0, deck.Count), cardType);
+        deck.Insert(Random.Range(0, deck.Count), cardCode);
 
         // Rules to create particular card based on card type string
-        string nextCard = cardType;
         // A code without '/' always gets the special particle; with '/', only when the part before
         // the first '/' is longer than one character. The full code, not the prefix, is assigned
         // as the card type below.
-        string[] cardDetails = nextCard.Split(new char[] { '/' });
-        cardType = string.Empty;
+        string[] cardDetails = cardCode.Split(new char[] { '/' });
         if (cardDetails.Length > 1)
         {
-            cardType = cardDetails[0];
-            if (cardType.Length > 1)
+            if (cardDetails[0].Length > 1)
             {
                 card.GetComponent<cardData>().specialParticle = true;
             }
@@ -57,7 +54,7 @@ public partial class gameController : MonoBehaviour {
             card.GetComponent<cardData>().specialParticle = true;
         }
 
-        card.GetComponent<cardData>().cardType = nextCard;
+        card.GetComponent<cardData>().cardType = cardCode;
         card.GetComponent<cardData>().SetupCard(string.Empty);
 
 

@@ -531,16 +531,16 @@ public partial class gameController : MonoBehaviour {
 			
 		// With only health in the pool there is nothing to swap, so the whole exchange is skipped.
 		if(values.Count > 1) {
-			List<int> tempValues = new List<int>();
+			List<int> shuffledValues = new List<int>();
 
 			// Random insertion shuffle: each value lands at a random index in the growing list.
 			// Example: values {5,3,8} can come out as {8,5,3}, and index 0 then becomes the new
 			// health.
 			for(int i = 0; i < values.Count; i++) {
-				tempValues.Insert(UnityEngine.Random.Range(0, tempValues.Count + 1), values[i]);
+				shuffledValues.Insert(UnityEngine.Random.Range(0, shuffledValues.Count + 1), values[i]);
 			}
 			
-			values = new List<int>(tempValues);
+			values = new List<int>(shuffledValues);
 
 			// Called with the old and new health before health is overwritten, so the player card
 			// can compare the two values.
@@ -567,8 +567,8 @@ public partial class gameController : MonoBehaviour {
 			
 			yield return new WaitForSeconds(0.3f);
 
-			foreach(GameObject c in allCards) {
-				cardData cardsData = c.GetComponent<cardData>();
+			foreach(GameObject card in allCards) {
+				cardData cardsData = card.GetComponent<cardData>();
 				
 				if(cardsData.specialCard) {
 					if(cardsData.amount > 0) {
@@ -583,7 +583,7 @@ public partial class gameController : MonoBehaviour {
 						StartCoroutine(CoSpawnSpecialCardParticleAtCard(cardsData.gameObject));
 						
 						cardsData.DisplayValues();
-						CreateFloaterAtCard(c, values[rand].ToString());
+						CreateFloaterAtCard(card, values[rand].ToString());
 						values.RemoveAt(rand);						
 					}
 				}
@@ -597,7 +597,7 @@ public partial class gameController : MonoBehaviour {
 					
 					cardsData.DisplayValues();
 					
-					CreateFloaterAtCard(c, values[rand].ToString());
+					CreateFloaterAtCard(card, values[rand].ToString());
 					values.RemoveAt(rand);
 				}
 				
@@ -686,32 +686,32 @@ public partial class gameController : MonoBehaviour {
 		}
 		
 		if(equip != null) {
-			GameObject hand = equip;
+			GameObject equipCard = equip;
 			
-			if(hand.GetComponent<cardData>().cardType == "D") {
+			if(equipCard.GetComponent<cardData>().cardType == "D") {
 
-				if(hand.GetComponent<cardData>().amount == 0) {
-					hand.GetComponent<cardData>().DeactivateCard();
+				if(equipCard.GetComponent<cardData>().amount == 0) {
+					equipCard.GetComponent<cardData>().DeactivateCard();
 				}
 				else {
-					hand.GetComponent<cardData>().DeactivateCard();
-					CreateFloaterAtCard(hand, "$+"+hand.GetComponent<cardData>().amount);
+					equipCard.GetComponent<cardData>().DeactivateCard();
+					CreateFloaterAtCard(equipCard, "$+"+equipCard.GetComponent<cardData>().amount);
 					audioPlayer.PlaySound("equipCoin");
 					
-					StartCoroutine(CreateCoinParticleAt(hand));
+					StartCoroutine(CreateCoinParticleAt(equipCard));
 					
-					if(hand == leftHand) {
-						StartCoroutine(CreateMovingCoinFloater(hand.GetComponent<cardData>().amount, "leftHand"));
+					if(equipCard == leftHand) {
+						StartCoroutine(CreateMovingCoinFloater(equipCard.GetComponent<cardData>().amount, "leftHand"));
 					}
-					else if(hand == rightHand) {
-						StartCoroutine(CreateMovingCoinFloater(hand.GetComponent<cardData>().amount, "rightHand"));
+					else if(equipCard == rightHand) {
+						StartCoroutine(CreateMovingCoinFloater(equipCard.GetComponent<cardData>().amount, "rightHand"));
 					}
-					else if(hand == equip) {
-						StartCoroutine(CreateMovingCoinFloater(hand.GetComponent<cardData>().amount, "equip"));
+					else if(equipCard == equip) {
+						StartCoroutine(CreateMovingCoinFloater(equipCard.GetComponent<cardData>().amount, "equip"));
 					}
 					
-					hand.GetComponent<cardData>().amount = 0;
-					hand.GetComponent<cardData>().DisplayValues();
+					equipCard.GetComponent<cardData>().amount = 0;
+					equipCard.GetComponent<cardData>().DisplayValues();
 				}
 			}
 		}
@@ -793,7 +793,6 @@ public partial class gameController : MonoBehaviour {
 		GameObject[] allCards = GameObject.FindGameObjectsWithTag("card");
 		
 		foreach(GameObject card in allCards) {
-			cardData cardsData = card.GetComponent<cardData>();
 
 			if(card != activeMagicHand) {
 

@@ -14,10 +14,9 @@ public partial class gameController : MonoBehaviour
 	/// </summary>
 	IEnumerator CoTrade ()
 	{
-		List<GameObject> playCardList = playCards.ToList();
 		// Skipping is blocked only when the traded card came from the room's play cards, not when
 		// it is one of the player's own slots.
-		if (playCardList.Contains(selectedPlayCard))
+		if (playCards.ToList().Contains(selectedPlayCard))
 		{
 			canSkip = false;
 		}
@@ -207,10 +206,10 @@ public partial class gameController : MonoBehaviour
 			}
 		}
 
-		// Random.Range with int bounds excludes the upper bound, so cardAmount is 1, 2 or 3.
-		int cardAmount =  UnityEngine.Random.Range(1,4);
+		// Random.Range with int bounds excludes the upper bound, so targetCount is 1, 2 or 3.
+		int targetCount =  UnityEngine.Random.Range(1,4);
 
-		switch (cardAmount) 
+		switch (targetCount) 
 		{
 		case 1:
 			
@@ -455,12 +454,12 @@ public partial class gameController : MonoBehaviour
 
 		StartCoroutine(ActivateSpecialCard(activeMagicHand));
 
-		bool weaponEquiped = false;
+		bool shieldEquipped = false;
 		string handOfShield = "";
 
 		if ( leftHand && leftHand.GetComponent<cardData> ().cardType == "C")
 		{
-			weaponEquiped = true;
+			shieldEquipped = true;
 			CreateFloaterAtCard (leftHand, LanguageManager.GetText ("cardtype." + activeMagicHand.GetComponent<cardData> ().cardType));
 			audioPlayer.PlaySound ("ability/bash");
 			handOfShield = "left";
@@ -468,14 +467,14 @@ public partial class gameController : MonoBehaviour
 		} 
 		if ( rightHand && rightHand.GetComponent<cardData> ().cardType == "C") 
 		{
-			weaponEquiped = true;
+			shieldEquipped = true;
 			CreateFloaterAtCard (rightHand, LanguageManager.GetText ("cardtype." + activeMagicHand.GetComponent<cardData> ().cardType));
 			audioPlayer.PlaySound ("ability/bash");
 			rightHand.transform.localPosition = new Vector3 (rightHand.transform.localPosition.x, rightHand.transform.localPosition.y, -1);
 			handOfShield = "right";
 		}
 
-		if (weaponEquiped) 
+		if (shieldEquipped) 
 		{
 			bashActive = bashActive + 1;
 
@@ -484,7 +483,7 @@ public partial class gameController : MonoBehaviour
 				AddStatusIcon ("bash");
 			}
 
-			// An empty handOfShield never reaches here, because weaponEquiped is only set together
+			// An empty handOfShield never reaches here, because shieldEquipped is only set together
 			// with a hand.
 			if (handOfShield == "left") {
 				playerLeftHandButton.GetComponent<BoxCollider> ().enabled = false;

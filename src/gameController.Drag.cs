@@ -16,19 +16,8 @@ public partial class gameController : MonoBehaviour
         #region variables
         Vector3 cursorPos;
         GameObject drop;
-        GameObject[] cardSlots;
-        GameObject[] cardSlots1;
-        GameObject[] cardSlots2;
-        GameObject[] cardSlots3;
-        GameObject[] cardSlots4;
-        GameObject[] cardSlots5;
-        GameObject[] cardSlots6;
-        GameObject[] cardSlots7;
-        GameObject[] cardSlots8;
-        GameObject[] cardSlots9;
         int currentSlotLayer;
-        GameObject[] cards;
-        List<GameObject> hands;
+        List<GameObject> allCards;
         #endregion
         if(ObscuredPrefs.GetString("gameMode") == "tutorial")
         {
@@ -162,10 +151,9 @@ public partial class gameController : MonoBehaviour
                                                         // Highlights are looked up by tag and removed one by
                                                         // one, so only objects tagged "highlight" are
                                                         // affected.
-                                                        cardSlots = GameObject.FindGameObjectsWithTag("highlight");
-                                                        foreach(var cardslot in cardSlots)
+                                                        foreach (var highlight in GameObject.FindGameObjectsWithTag("highlight"))
                                                         {
-                                                            StartCoroutine(CoDestroyHighlight(cardslot));
+                                                            StartCoroutine(CoDestroyHighlight(highlight));
                                                         }
                                                         // The step number is set before NextTutorialStep
                                                         // starts, so that coroutine sees the new step.
@@ -208,10 +196,9 @@ public partial class gameController : MonoBehaviour
 
 
 
-                                                        cardSlots1 = GameObject.FindGameObjectsWithTag("highlight");
-                                                        foreach (var cardslot in cardSlots1)
+                                                        foreach (var highlight in GameObject.FindGameObjectsWithTag("highlight"))
                                                         {
-                                                            StartCoroutine(CoDestroyHighlight(cardslot));
+                                                            StartCoroutine(CoDestroyHighlight(highlight));
                                                         }
                                                         tutorialStep = 11;
                                                         StartCoroutine(NextTutorialStep());
@@ -249,10 +236,9 @@ public partial class gameController : MonoBehaviour
 
 
 
-                                                        cardSlots2 = GameObject.FindGameObjectsWithTag("highlight");
-                                                        foreach (var cardslot in cardSlots2)
+                                                        foreach (var highlight in GameObject.FindGameObjectsWithTag("highlight"))
                                                         {
-                                                            StartCoroutine(CoDestroyHighlight(cardslot));
+                                                            StartCoroutine(CoDestroyHighlight(highlight));
                                                         }
                                                         tutorialStep = 12;
                                                         RemoveTutorialBubble();
@@ -292,10 +278,9 @@ public partial class gameController : MonoBehaviour
                                                             selectedPlayCard = drop;
                                                             StartCoroutine(CoAttackMonsterWithSword());
 
-                                                            cardSlots3 = GameObject.FindGameObjectsWithTag("highlight");
-                                                            foreach (var cardslot in cardSlots3)
+                                                            foreach (var highlight in GameObject.FindGameObjectsWithTag("highlight"))
                                                             {
-                                                                StartCoroutine(CoDestroyHighlight(cardslot));
+                                                                StartCoroutine(CoDestroyHighlight(highlight));
                                                             }
                                                             tutorialStep = 16;
                                                             RemoveTutorialBubble();
@@ -334,10 +319,9 @@ public partial class gameController : MonoBehaviour
                                                                 UpdateDeckDisplay();
                                                                 StartCoroutine(CoCheckPlayerHand(drop, "right"));
 
-                                                                cardSlots4 = GameObject.FindGameObjectsWithTag("highlight");
-                                                                foreach (var cardslot in cardSlots4)
+                                                                foreach (var highlight in GameObject.FindGameObjectsWithTag("highlight"))
                                                                 {
-                                                                    StartCoroutine(CoDestroyHighlight(cardslot));
+                                                                    StartCoroutine(CoDestroyHighlight(highlight));
                                                                 }
                                                                 RemoveTutorialBubble();
                                                                 tutorialStep = 18;
@@ -381,10 +365,9 @@ public partial class gameController : MonoBehaviour
                                                         UpdateDeckDisplay();
                                                         StartCoroutine(CoCheckPlayerHand(drop, "right"));
 
-                                                        cardSlots5 = GameObject.FindGameObjectsWithTag("highlight");
-                                                        foreach (var cardslot in cardSlots5)
+                                                        foreach (var highlight in GameObject.FindGameObjectsWithTag("highlight"))
                                                         {
-                                                            StartCoroutine(CoDestroyHighlight(cardslot));
+                                                            StartCoroutine(CoDestroyHighlight(highlight));
                                                         }
                                                         tutorialStep = 19;
                                                         RemoveTutorialBubble();
@@ -432,10 +415,9 @@ public partial class gameController : MonoBehaviour
                                                             StartCoroutine(CoCheckEquip());
                                                         }
 
-                                                        cardSlots6 = GameObject.FindGameObjectsWithTag("highlight");
-                                                        foreach (var cardslot in cardSlots6)
+                                                        foreach (var highlight in GameObject.FindGameObjectsWithTag("highlight"))
                                                         {
-                                                            StartCoroutine(CoDestroyHighlight(cardslot));
+                                                            StartCoroutine(CoDestroyHighlight(highlight));
                                                         }
                                                         RemoveTutorialBubble();
                                                         tutorialStep = 20;
@@ -473,10 +455,9 @@ public partial class gameController : MonoBehaviour
                                                         discardCounter++;
                                                         if (discardCounter == 3)
                                                         {
-                                                            cardSlots7 = GameObject.FindGameObjectsWithTag("highlight");
-                                                            foreach (var cardslot in cardSlots7)
+                                                            foreach (var highlight in GameObject.FindGameObjectsWithTag("highlight"))
                                                             {
-                                                                StartCoroutine(CoDestroyHighlight(cardslot));
+                                                                StartCoroutine(CoDestroyHighlight(highlight));
                                                             }
                                                             RemoveTutorialBubble();
                                                             tutorialStep = 29;
@@ -511,10 +492,9 @@ public partial class gameController : MonoBehaviour
                                                         UpdateDeckDisplay();
                                                         StartCoroutine(CoCheckPlayerHand(drop, "left"));
 
-                                                        cardSlots8 = GameObject.FindGameObjectsWithTag("highlight");
-                                                        foreach (var cardslot in cardSlots8)
+                                                        foreach (var highlight in GameObject.FindGameObjectsWithTag("highlight"))
                                                         {
-                                                            StartCoroutine(CoDestroyHighlight(cardslot));
+                                                            StartCoroutine(CoDestroyHighlight(highlight));
                                                         }
                                                         RemoveTutorialBubble();
                                                         tutorialStep = 34;
@@ -543,10 +523,9 @@ public partial class gameController : MonoBehaviour
                                                     selectedPlayCard = drop;
                                                     StartCoroutine(CoSap());
 
-                                                    cardSlots9 = GameObject.FindGameObjectsWithTag("highlight");
-                                                    foreach (var cardslot in cardSlots9)
+                                                    foreach (var highlight in GameObject.FindGameObjectsWithTag("highlight"))
                                                     {
-                                                        StartCoroutine(CoDestroyHighlight(cardslot));
+                                                        StartCoroutine(CoDestroyHighlight(highlight));
                                                     }
                                                     RemoveTutorialBubble();
                                                     tutorialStep = 35;
@@ -733,8 +712,7 @@ public partial class gameController : MonoBehaviour
                         {
                             if (leftHand == cardTapedOn || rightHand == cardTapedOn)
                             {
-                                cards = GameObject.FindGameObjectsWithTag("card");
-                                foreach (var card in cards)
+                                foreach (var card in GameObject.FindGameObjectsWithTag("card"))
                                 {
                                     if (card.GetComponent<cardData>().cardType == "M")
                                     {
@@ -809,7 +787,7 @@ public partial class gameController : MonoBehaviour
                         {
                             // Some abilities target hand and equipped cards, not only play cards,
                             // so all objects tagged "card" are collected here.
-                            hands = GameObject.FindGameObjectsWithTag("card").ToList();
+                            allCards = GameObject.FindGameObjectsWithTag("card").ToList();
                             string type = cardTapedOn.GetComponent<cardData>().cardType;
 
                             // Mapping card types to highlight actions
@@ -885,7 +863,7 @@ public partial class gameController : MonoBehaviour
                                 case 5:
                                     // Poison targets other cards of type "H" and never the dragged
                                     // card itself.
-                                    foreach (var h in hands)
+                                    foreach (var h in allCards)
                                     {
                                         if (h != cardTapedOn && h.GetComponent<cardData>().cardType == "H")
                                         {
@@ -932,7 +910,7 @@ public partial class gameController : MonoBehaviour
                                 case 10:
                                     // This ability targets non-special, non-monster cards both in
                                     // hand and on the table.
-                                    foreach (var h in hands)
+                                    foreach (var h in allCards)
                                     {
                                         if (h != cardTapedOn && h.GetComponent<cardData>().specialCard == false && h.GetComponent<cardData>().cardType != "M")
                                         {
@@ -984,7 +962,7 @@ public partial class gameController : MonoBehaviour
                                     }
                                     break;
                                 case 15:
-                                    foreach (var h in hands)
+                                    foreach (var h in allCards)
                                     {
                                         if (h != cardTapedOn && h.GetComponent<cardData>().cardType != "M")
                                         {
@@ -993,7 +971,7 @@ public partial class gameController : MonoBehaviour
                                     }
                                     break;
                                 case 16:
-                                    foreach (var h in hands)
+                                    foreach (var h in allCards)
                                     {
                                         if (h != cardTapedOn && h.GetComponent<cardData>().cardType == "M")
                                         {
@@ -1011,7 +989,7 @@ public partial class gameController : MonoBehaviour
                                     }
                                     break;
                                 case 18:
-                                    foreach (var h in hands)
+                                    foreach (var h in allCards)
                                     {
                                         if (h != cardTapedOn && h.GetComponent<cardData>().specialCard == false)
                                         {
@@ -1021,7 +999,7 @@ public partial class gameController : MonoBehaviour
                                     }
                                     break;
                                 case 19:
-                                    foreach (var h in hands)
+                                    foreach (var h in allCards)
                                     {
                                         if (h != cardTapedOn)
                                         {
@@ -1030,7 +1008,7 @@ public partial class gameController : MonoBehaviour
                                     }
                                     break;
                                 case 20:
-                                    foreach (var h in hands)
+                                    foreach (var h in allCards)
                                     {
                                         if (h != cardTapedOn)
                                         {
@@ -1052,7 +1030,7 @@ public partial class gameController : MonoBehaviour
                                     }
                                     break;
                                 case 21:
-                                    foreach (var h in hands)
+                                    foreach (var h in allCards)
                                     {
                                         if (h != cardTapedOn)
                                         {
@@ -1061,7 +1039,7 @@ public partial class gameController : MonoBehaviour
                                     }
                                     break;
                                 case 22:
-                                    foreach (var h in hands)
+                                    foreach (var h in allCards)
                                     {
                                         if (h != cardTapedOn && h.GetComponent<cardData>().amount > 0)
                                         {
@@ -1098,7 +1076,7 @@ public partial class gameController : MonoBehaviour
 //Drop goes to the position of the drop.
                 drop = gesture.Selection;
                 // A list copy of playCards is used for the Contains checks further down.
-                List<GameObject> play = playCards.ToList();
+                List<GameObject> playCardList = playCards.ToList();
                 if (selectedPlayCard)
                 {
                     if (selectedPlayCard.GetComponent<cardData>())
@@ -2285,11 +2263,11 @@ public partial class gameController : MonoBehaviour
                                             StartCoroutine(MoveCardToOrgPosition(selectedPlayCard, playCardOrgPosX, playCardOrgPosY));
                                         }
                                     }
-                                    else if (play.Contains(drop))
+                                    else if (playCardList.Contains(drop))
                                     {
                                         
 //All this commands here are for casting spells or attack cards on monster.
-                                        if (play.Contains(drop) && selectedPlayCard == leftHand || selectedPlayCard == rightHand)
+                                        if (playCardList.Contains(drop) && selectedPlayCard == leftHand || selectedPlayCard == rightHand)
                                         {
                                             if (selectedPlayCard.GetComponent<cardData>().cardType == "S")
                                             {

@@ -37,8 +37,7 @@ public partial class gameController : MonoBehaviour {
 		// Every kept slot appends a trailing comma. The last one is stripped so the split below
 		// yields no empty card code.
 		if(newDeck[newDeck.Length-1].ToString() == ","){
-			string removedLastChar = newDeck.Remove(newDeck.Length-1);
-			newDeck = removedLastChar;
+			newDeck = newDeck.Remove(newDeck.Length-1);
 		}
 
 		List<string> specialDeckTemp = new List<string>();
@@ -69,23 +68,23 @@ public partial class gameController : MonoBehaviour {
 		deck = ExtensionMethods.MixSpecial<string>(deck,specialDeckTemp).ToList();
 
 		//Take 11 cards from the ends of the deck and reinsert them randomly
-		List<string> first11= new List<string>();
+		List<string> endCards= new List<string>();
 		// The ends of the shuffled deck are scrambled again: 4 cards come off the front and 7 off
 		// the back, then each goes back at a random index. The deck must hold at least 11 cards
 		// here, or deck[0] throws.
 		for (int i = 0; i < 4; i++) {
-			first11.Add(deck[0]);
+			endCards.Add(deck[0]);
 			deck.RemoveAt(0);
 		}
 		for (int i = 0; i < 7; i++) {
-			first11.Add(deck[deck.Count-1]);
+			endCards.Add(deck[deck.Count-1]);
 			deck.RemoveAt(deck.Count-1);
 		}
 		for (int i = 0; i < 11; i++) {
 			// The integer Random.Range excludes its upper bound, so a reinserted card never lands
 			// at the very end. deck.Count grows by one with each insert, which widens the range
 			// for the next card.
-			deck.Insert(UnityEngine.Random.Range(0,deck.Count), first11[i]);
+			deck.Insert(UnityEngine.Random.Range(0,deck.Count), endCards[i]);
 		}
 		UpdateMainDisplay();
 		StartCoroutine(CoDealCards());
@@ -109,16 +108,16 @@ public partial class gameController : MonoBehaviour {
 	/// </summary>
 	string GetCardCodeForCard(GameObject card){
 		cardData cD = card.GetComponent<cardData> ();
-		string refactorCode = cD.cardType;
+		string cardCode = cD.cardType;
 		string value = cD.amount.ToString();
-		if(refactorCode.Length > 1){
+		if(cardCode.Length > 1){
 			if(int.Parse(value) > 0){
-				refactorCode = refactorCode + "/" + value;
+				cardCode = cardCode + "/" + value;
 			}
 		}else{
-			refactorCode = refactorCode + "/" + value;
+			cardCode = cardCode + "/" + value;
 		}
-		return refactorCode;
+		return cardCode;
 	}
 
 	/// <summary>
@@ -127,46 +126,46 @@ public partial class gameController : MonoBehaviour {
 	/// GetCardCodeForCard.
 	/// </summary>
 	void AddCardToSoldCards(GameObject card){
-		string refactorCode = string.Empty;
+		string cardCode = string.Empty;
 		cardData cD = card.GetComponent<cardData> ();
 		if(cD.cardType.Length > 1){
 			if(cD.amount > 0){
-				refactorCode = cD.cardType + "/" + cD.amount;
+				cardCode = cD.cardType + "/" + cD.amount;
 			}else{
-				refactorCode = cD.cardType;
+				cardCode = cD.cardType;
 			}
 		}else{
 			if(cD.amount > cD.maxAmount){
-				refactorCode = cD.cardType + "/" + cD.amount;
+				cardCode = cD.cardType + "/" + cD.amount;
 			}else{
-				refactorCode = cD.cardType + "/" + cD.maxAmount;
+				cardCode = cD.cardType + "/" + cD.maxAmount;
 			}
 		}
-		cardsSold.Add (refactorCode);
+		cardsSold.Add (cardCode);
 	}
 
 	void AddCardToRemovedCards(GameObject card){
-		string refactorCode = string.Empty;
+		string cardCode = string.Empty;
 		cardData cD = card.GetComponent<cardData> ();
 		if(cD.cardType.Length > 1){
 			if(cD.amount > 0){
-				refactorCode = cD.cardType + "/" + cD.amount;
+				cardCode = cD.cardType + "/" + cD.amount;
 			}else{
-				refactorCode = cD.cardType;
+				cardCode = cD.cardType;
 			}
 		}else{
 			if(cD.amount > cD.maxAmount){
-				refactorCode = cD.cardType + "/" + cD.amount;
+				cardCode = cD.cardType + "/" + cD.amount;
 			}else{
-				refactorCode = cD.cardType + "/" + cD.maxAmount;
+				cardCode = cD.cardType + "/" + cD.maxAmount;
 			}
 		}
-		cardsRemoved.Add(refactorCode);
-		string[] cardArray = refactorCode.Split (new char[]{ '/' });
+		cardsRemoved.Add(cardCode);
+		string[] cardArray = cardCode.Split (new char[]{ '/' });
 		// Only monster cards ("M") count as kills. They feed killedMonsters and the headhunt
 		// tally.
 		if (cardArray [0] == "M") {
-			killedMonsters.Add (refactorCode);
+			killedMonsters.Add (cardCode);
 			// The flag is set and saved before the popup is shown, so the quest box appears at
 			// most once per profile. Custom and playtest games never trigger it.
 			if ((ObscuredPrefs.GetString ("gameMode") != "custom") && (ObscuredPrefs.GetString ("gameMode") != "playtest") && (card.GetComponent<cardData> ().maxAmount >= 20) && (ObscuredPrefs.GetBool ("avatarQuestTopDone2") == false)) {
@@ -180,10 +179,9 @@ public partial class gameController : MonoBehaviour {
 				headhuntAmount += 1;
 			}
 
-			GameObject[] cards = GameObject.FindGameObjectsWithTag ("card");
-			foreach (GameObject card2 in cards) {
-				if (card2.GetComponent<cardData> ().cardType == "headhunt") {
-					card2.GetComponent<cardData> ().UpdateHeadHuntAmount ();
+			foreach (GameObject tableCard in GameObject.FindGameObjectsWithTag ("card")) {
+				if (tableCard.GetComponent<cardData> ().cardType == "headhunt") {
+					tableCard.GetComponent<cardData> ().UpdateHeadHuntAmount ();
 				}
 			}
 		}
@@ -196,44 +194,44 @@ public partial class gameController : MonoBehaviour {
 	void CreateGameState(){
 		string loadState = ObscuredPrefs.GetString ("gameState" + ObscuredPrefs.GetString ("gameMode"));
 
-		var dict = Json.Deserialize(loadState) as Dictionary<string, object>;
+		var stateJson = Json.Deserialize(loadState) as Dictionary<string, object>;
 
-		object obj;
-		List<object> objectList = new List<object> ();
-		if(dict.TryGetValue("gameState", out obj))
+		object gameStateObject;
+		List<object> gameStates = new List<object> ();
+		if(stateJson.TryGetValue("gameState", out gameStateObject))
 		{
-			objectList = (List<object>)obj;
+			gameStates = (List<object>)gameStateObject;
 		}
 
-		if (objectList.Count > 0) {
-			foreach (object listItem in objectList) {
-				Dictionary<string, object> dict2 = (Dictionary<string, object>)listItem;
+		if (gameStates.Count > 0) {
+			foreach (object stateItem in gameStates) {
+				Dictionary<string, object> state = (Dictionary<string, object>)stateItem;
 
 				deck.Clear();
 				// "empty" is the sentinel SaveGameState writes for an empty list. It must be
 				// checked before splitting, or the list would get one bogus card.
-				if((string)dict2["deck"] != "empty"){
-					string deckString = (string)dict2["deck"];
+				if((string)state["deck"] != "empty"){
+					string deckString = (string)state["deck"];
 					deck = deckString.Split(new char[]{','}).ToList();
 				}
 				cardsRemoved.Clear();
-				if((string)dict2["cardsRemoved"] != "empty"){
-					string cardsRem = (string)dict2["cardsRemoved"];
+				if((string)state["cardsRemoved"] != "empty"){
+					string cardsRem = (string)state["cardsRemoved"];
 					cardsRemoved = cardsRem.Split(new char[]{','}).ToList();
 				}
 				killedMonsters.Clear();
-				if((string)dict2["killedMonsters"] != "empty"){
-					string kills = (string)dict2["killedMonsters"];
+				if((string)state["killedMonsters"] != "empty"){
+					string kills = (string)state["killedMonsters"];
 					killedMonsters = kills.Split(new char[]{','}).ToList();
 				}
 				cardsSold.Clear();
-				if((string)dict2["cardsSold"] != "empty"){
-					string cardsSoldString = (string)dict2["cardsSold"];
+				if((string)state["cardsSold"] != "empty"){
+					string cardsSoldString = (string)state["cardsSold"];
 					cardsSold = cardsSoldString.Split(new char[]{','}).ToList();
 				}
-				headhuntAmount = int.Parse((string)dict2["headhuntAmount"]);
-				gold = int.Parse((string)dict2["gold"]);
-				redrawCost = int.Parse((string)dict2["redraw"]);
+				headhuntAmount = int.Parse((string)state["headhuntAmount"]);
+				gold = int.Parse((string)state["gold"]);
+				redrawCost = int.Parse((string)state["redraw"]);
 				firstDeal = false;
 				firstShuffle = false;
 				canSkip = true;
@@ -241,30 +239,30 @@ public partial class gameController : MonoBehaviour {
 				banderoleOpen = true;
 
 				specialCardsList.Clear();
-				string specialCardsString = (string)dict2["specialCards"];
+				string specialCardsString = (string)state["specialCards"];
 				List<string> specialCardsTemp = specialCardsString.Split(new char[]{','}).ToList();
 				specialCardsList = specialCardsTemp.Select(s => int.Parse(s)).ToList();
 
 
-				foreach(object listItem2 in (List<object>)dict2["player"]){
-					Dictionary<string, object> dict3 = (Dictionary<string, object>)listItem2;
+				foreach(object playerItem in (List<object>)state["player"]){
+					Dictionary<string, object> playerState = (Dictionary<string, object>)playerItem;
 
 					playerCard.transform.localPosition = playerButton.transform.localPosition;
 					playerCard.transform.localRotation = Quaternion.Euler (new Vector3 (0, 0, 0));
 					// The z saved for the player card is restored so it keeps its draw depth
 					// relative to the other cards.
-					playerCard.transform.localPosition = new Vector3(playerCard.transform.localPosition.x, playerCard.transform.localPosition.y, int.Parse((string)dict3["z"]));
+					playerCard.transform.localPosition = new Vector3(playerCard.transform.localPosition.x, playerCard.transform.localPosition.y, int.Parse((string)playerState["z"]));
 					playerCard.GetComponent<playerCardController>().MoveToLayer(4);
 
 					//Player
-					health = int.Parse((string)dict3["health"]);
-					maxHealth = int.Parse((string)dict3["maxHealth"]);
+					health = int.Parse((string)playerState["health"]);
+					maxHealth = int.Parse((string)playerState["maxHealth"]);
 
 					//Abilities
-					string reflect = (string)dict3["reflect"];
-					string revive = (string)dict3["revive"];
-					string bash = (string)dict3["bash"];
-					string frenzy = (string)dict3["frenzy"];
+					string reflect = (string)playerState["reflect"];
+					string revive = (string)playerState["revive"];
+					string bash = (string)playerState["bash"];
+					string frenzy = (string)playerState["frenzy"];
 
 					// Ability counts are added onto the current values, not assigned, so any count
 					// already active before the load is kept on top.
@@ -287,17 +285,17 @@ public partial class gameController : MonoBehaviour {
 					}
 				}
 				List<List<object>> playCardsArray = new List<List<object>> ();
-				playCardsArray.Add((List<object>)dict2["playCard0"]);
-				playCardsArray.Add((List<object>)dict2["playCard1"]);
-				playCardsArray.Add((List<object>)dict2["playCard2"]);
-				playCardsArray.Add((List<object>)dict2["playCard3"]);
+				playCardsArray.Add((List<object>)state["playCard0"]);
+				playCardsArray.Add((List<object>)state["playCard1"]);
+				playCardsArray.Add((List<object>)state["playCard2"]);
+				playCardsArray.Add((List<object>)state["playCard3"]);
 				List<GameObject> slotPos = new List<GameObject>(){slot0,slot1,slot2,slot3};
 
 				for (int i = 0; i < 4; i++) {
-					foreach(object listItem2 in playCardsArray[i]){
-						Dictionary<string, object> dict3 = (Dictionary<string, object>)listItem2;
+					foreach(object slotItem in playCardsArray[i]){
+						Dictionary<string, object> slotState = (Dictionary<string, object>)slotItem;
 
-						if((string)dict3["cardType"] == "empty"){
+						if((string)slotState["cardType"] == "empty"){
 							playCards[i] = empty;
 							// An empty table slot means the room is not full, so skipping stays
 							// disabled.
@@ -309,22 +307,22 @@ public partial class gameController : MonoBehaviour {
 							card.transform.localScale = new Vector3(1f,1f,1f);
 							card.transform.localPosition = new Vector3(card.transform.localPosition.x, card.transform.localPosition.y, -1);
 							cardData cD = card.GetComponent<cardData>();
-							string refactorCode = (string)dict3["cardType"];
-							string[] cardFormat = refactorCode.Split(new char[]{'/'});
-							string value = string.Empty;
+							string cardCode = (string)slotState["cardType"];
+							string[] cardFormat = cardCode.Split(new char[]{'/'});
+							string typePart = string.Empty;
 							// A code with no '/' or with a multi-letter type before the '/' marks
 							// a special card, which gets the special particle.
 							if(cardFormat.Length > 1){
-								value = cardFormat[0];
-								if(value.Length > 1){
+								typePart = cardFormat[0];
+								if(typePart.Length > 1){
 									cD.specialParticle = true;
 								}
 							}else{
 								cD.specialParticle = true;
 							}
-							cD.cardType = refactorCode;
+							cD.cardType = cardCode;
 							cD.SetupCard(string.Empty);
-							if(bool.Parse((string)dict3["isTrapped"])) cD.Trap();
+							if(bool.Parse((string)slotState["isTrapped"])) cD.Trap();
 							UpdateDeckDisplay();
 							if(card.GetComponent<cardData>().cardType == "headhunt"){
 								card.GetComponent<cardData>().UpdateHeadHuntAmount();
@@ -335,16 +333,16 @@ public partial class gameController : MonoBehaviour {
 				}
 
 				List<List<object>> playerHandArray = new List<List<object>> ();
-				playerHandArray.Add((List<object>)dict2["leftHand"]);
-				playerHandArray.Add((List<object>)dict2["rightHand"]);
-				playerHandArray.Add((List<object>)dict2["equip"]);
+				playerHandArray.Add((List<object>)state["leftHand"]);
+				playerHandArray.Add((List<object>)state["rightHand"]);
+				playerHandArray.Add((List<object>)state["equip"]);
 				List<GameObject> slotHandPos = new List<GameObject>(){playerLeftHandButton,playerRightHandButton,playerEquipHandButton};
 
 				for (int i = 0; i < 3; i++) {
-					foreach(object listItem2 in playerHandArray[i]){
-						Dictionary<string, object> dict3 = (Dictionary<string, object>)listItem2;
+					foreach(object handItem in playerHandArray[i]){
+						Dictionary<string, object> handState = (Dictionary<string, object>)handItem;
 
-						if((string)dict3["cardType"] == "empty"){
+						if((string)handState["cardType"] == "empty"){
 							switch(i){
 							case 0: leftHand = null;break;
 							case 1: rightHand = null;break;
@@ -355,20 +353,20 @@ public partial class gameController : MonoBehaviour {
 							card.transform.parent = tableObj.transform;
 							card.transform.position = slotHandPos[i].transform.position;
 							card.transform.localScale = new Vector3(1f,1f,1f);
-							card.transform.localPosition = new Vector3(card.transform.localPosition.x, card.transform.localPosition.y, int.Parse((string)dict3["z"]));
+							card.transform.localPosition = new Vector3(card.transform.localPosition.x, card.transform.localPosition.y, int.Parse((string)handState["z"]));
 							cardData cD = card.GetComponent<cardData>();
-							string refactorCode =(string)dict3["cardType"];
-							string[] cardFormat = refactorCode.Split(new char[]{'/'});
-							string value = string.Empty;
+							string cardCode =(string)handState["cardType"];
+							string[] cardFormat = cardCode.Split(new char[]{'/'});
+							string typePart = string.Empty;
 							if(cardFormat.Length > 1){
-								value = cardFormat[0];
-								if(value.Length > 1){
+								typePart = cardFormat[0];
+								if(typePart.Length > 1){
 									cD.specialParticle = true;
 								}
 							}else{
 								cD.specialParticle = true;
 							}
-							cD.cardType = refactorCode;
+							cD.cardType = cardCode;
 							cD.SetupCard(string.Empty);
 							UpdateDeckDisplay();
 							if(card.GetComponent<cardData>().cardType == "headhunt"){
@@ -382,7 +380,7 @@ public partial class gameController : MonoBehaviour {
 							}
 							// Cards that were marked for removal when saved are queued again, so
 							// the pending removal still happens after the load.
-							if(bool.Parse((string)dict3["playedCardsToRemove"]) == true){
+							if(bool.Parse((string)handState["playedCardsToRemove"]) == true){
 								switch(i){
 								case 0: playedCardsToRemove.Add(leftHand);break;
 								case 1: playedCardsToRemove.Add(rightHand);break;
@@ -782,14 +780,14 @@ public partial class gameController : MonoBehaviour {
 	/// the coroutine runs, so the relayout skips it.
 	/// </summary>
 	void RemoveStatusIcon(string ability){
-		GameObject bag = null;
+		GameObject iconToRemove = null;
 		foreach (GameObject icon in statusIcons) {
 			if(icon.name == ability){
-				bag = icon;
+				iconToRemove = icon;
 			}
 		}
-		statusIcons.Remove(bag);
-		StartCoroutine (CoRemoveIcon(bag));
+		statusIcons.Remove(iconToRemove);
+		StartCoroutine (CoRemoveIcon(iconToRemove));
 	}
 
 	IEnumerator CoRemoveIcon(GameObject icon){

@@ -60,29 +60,29 @@ public partial class gameController : MonoBehaviour
 	/// </summary>
 	IEnumerator CreateBlockParticleAt(GameObject target)
 	{	
-		GameObject hit = PoolManager.Pools["Pool"].Spawn("blockFx").gameObject;
-		hit.transform.parent = target.transform;
-		hit.transform.localScale = new Vector3(1,1,1);
+		GameObject blockFx = PoolManager.Pools["Pool"].Spawn("blockFx").gameObject;
+		blockFx.transform.parent = target.transform;
+		blockFx.transform.localScale = new Vector3(1,1,1);
 		// Pooled objects keep the faded alpha from the last use, so full opacity is restored
 		// before playing.
-		hit.GetComponent<tk2dSprite>().color = new Color(1,1,1,1);	
-		hit.transform.localPosition = new Vector3(0,0,-1);
+		blockFx.GetComponent<tk2dSprite>().color = new Color(1,1,1,1);	
+		blockFx.transform.localPosition = new Vector3(0,0,-1);
 			
-		hit.transform.parent = tableObj.transform;
-		hit.GetComponent<tk2dSprite>().SortingOrder = GetNextHighestSortLayer() + 10;
-		hit.GetComponent<tk2dSpriteAnimator>().PlayFromFrame(1);
-		iTween.ScaleTo(hit, iTween.Hash("x", 1.1f, "y", 1.1f, "islocal", true, "easeType", "easeOutQuad", "time", 2f));
+		blockFx.transform.parent = tableObj.transform;
+		blockFx.GetComponent<tk2dSprite>().SortingOrder = GetNextHighestSortLayer() + 10;
+		blockFx.GetComponent<tk2dSpriteAnimator>().PlayFromFrame(1);
+		iTween.ScaleTo(blockFx, iTween.Hash("x", 1.1f, "y", 1.1f, "islocal", true, "easeType", "easeOutQuad", "time", 2f));
 		
 		yield return new WaitForSeconds(0.3f);
 		
-		tk2dSprite sprite = hit.GetComponent<tk2dSprite>();
+		tk2dSprite sprite = blockFx.GetComponent<tk2dSprite>();
 		
 		// Fades alpha to 0 over 0.3s, which matches the wait before despawn.
 		Holoville.HOTween.HOTween.To(sprite, 0.3f, new Holoville.HOTween.TweenParms().Prop("color", new Color(sprite.color.r, sprite.color.g, sprite.color.b, 0f)));
 		
 		yield return new WaitForSeconds(0.3f);
 		
-		PoolManager.Pools["Pool"].Despawn(hit.transform, scalerObj.transform);				
+		PoolManager.Pools["Pool"].Despawn(blockFx.transform, scalerObj.transform);				
 	}
 	
 	IEnumerator CreatePotionParticleAt(GameObject target)
@@ -387,32 +387,32 @@ public partial class gameController : MonoBehaviour
 			}
 		}
 		
-		string menu = "resultMenu";
-		string parent = "Layout";
+		string menuPrefab = "resultMenu";
+		string parentName = "Layout";
 		
 		if (ObscuredPrefs.GetString("gameMode") == "daily")
 		{
-			menu = "dailyResultMenu";
-			parent = "Scaler";
+			menuPrefab = "dailyResultMenu";
+			parentName = "Scaler";
 		}
 		
 		if (ObscuredPrefs.GetString("gameMode") == "playtest")
 		{
-			menu = "playtestMenu";
-			parent = "Scaler";
+			menuPrefab = "playtestMenu";
+			parentName = "Scaler";
 		}
 		
 		if (ObscuredPrefs.GetString("gameMode") == "custom")
 		{
-			menu = "customResultMenu";
-			parent = "Scaler";
+			menuPrefab = "customResultMenu";
+			parentName = "Scaler";
 		}
 		
 		// Default mode uses resultMenu under Layout; daily, playtest and custom use their own
 		// prefab under Scaler. Renamed so it is always found as "resultMenu" whichever prefab was
 		// used.
-		GameObject resultMenu = Instantiate(Resources.Load(menu)) as GameObject;
-		resultMenu.transform.parent = GameObject.Find(parent).transform;
+		GameObject resultMenu = Instantiate(Resources.Load(menuPrefab)) as GameObject;
+		resultMenu.transform.parent = GameObject.Find(parentName).transform;
 		resultMenu.transform.localScale = new Vector3(1,1,1);
 		resultMenu.name = "resultMenu";
 		
@@ -502,36 +502,36 @@ public partial class gameController : MonoBehaviour
 		
 		if (!result.IsError()) 
 		{
-			foreach (AGSAchievement aGSAchievement in result.achievements)
+			foreach (AGSAchievement achievement in result.achievements)
 			{
-				if (aGSAchievement.id == victory && !aGSAchievement.isUnlocked)
+				if (achievement.id == victory && !achievement.isUnlocked)
 				{
 					AGSAchievementsClient.UpdateAchievementProgress(victory, 100.0f, 0);
 				}
 
 				// Thresholds are inclusive here (80 and 100 gold, 13 or more life, 3 or less
 				// life), unlike the strict limits in the quests.
-				if (aGSAchievement.id == win80 && !aGSAchievement.isUnlocked && gold >= 80)
+				if (achievement.id == win80 && !achievement.isUnlocked && gold >= 80)
 				{
 					AGSAchievementsClient.UpdateAchievementProgress(win80, 100.0f, 0);
 				}
 
-				if (aGSAchievement.id == win100 && !aGSAchievement.isUnlocked && gold >= 100)
+				if (achievement.id == win100 && !achievement.isUnlocked && gold >= 100)
 				{
 					AGSAchievementsClient.UpdateAchievementProgress(win100, 100.0f, 0);
 				}
 
-				if (aGSAchievement.id == easy && !aGSAchievement.isUnlocked && health >= 13)
+				if (achievement.id == easy && !achievement.isUnlocked && health >= 13)
 				{
 					AGSAchievementsClient.UpdateAchievementProgress(easy, 100.0f, 0);
 				}
 
-				if (aGSAchievement.id == close && !aGSAchievement.isUnlocked && health <= 3)
+				if (achievement.id == close && !achievement.isUnlocked && health <= 3)
 				{
 					AGSAchievementsClient.UpdateAchievementProgress(close, 100.0f, 0);
 				}
 
-				if (aGSAchievement.id == pure && !aGSAchievement.isUnlocked && !abilityCardUsed)
+				if (achievement.id == pure && !achievement.isUnlocked && !abilityCardUsed)
 				{
 					AGSAchievementsClient.UpdateAchievementProgress(pure, 100.0f, 0);
 				}
@@ -610,11 +610,11 @@ public partial class gameController : MonoBehaviour
 		// Moves the pause button out of view while its collider is off.
 		iTween.MoveTo(pauseBtnObj, iTween.Hash("x", 475, "y", 310, "islocal", true, "easeType", iTween.EaseType.easeInBack, "time", 0.5f));
 		
-		GameObject[] tarotCardSlots = GameObject.FindGameObjectsWithTag("slot");
+		GameObject[] taggedSlots = GameObject.FindGameObjectsWithTag("slot");
 		
-		foreach (GameObject tarotCardSlot in tarotCardSlots)
+		foreach (GameObject taggedSlot in taggedSlots)
 		{					
-			tarotCardSlot.GetComponent<BoxCollider>().enabled = false;
+			taggedSlot.GetComponent<BoxCollider>().enabled = false;
 		}
 		
 		StartCoroutine(CoGameOver(result));

@@ -144,15 +144,15 @@ public partial class gameController : MonoBehaviour {
 	/// monster tap just returns input.
 	/// </summary>
 	IEnumerator CoCheckDiscard () {
-		bool isNotInHand = false;
+		bool isInPlayRow = false;
 
 		foreach (GameObject card in playCards) {
 			if (card == selectedPlayCard) {
-				isNotInHand = true;
+				isInPlayRow = true;
 			}
 		}
 
-		if (isNotInHand || selectedPlayCard == equip) {
+		if (isInPlayRow || selectedPlayCard == equip) {
 			if (selectedPlayCard.GetComponent<cardData> ().cardType == "M") {
 				if (selectedPlayCard == equip) {
 					// This is nested inside selectedPlayCard == equip, so this inner check never
@@ -277,9 +277,9 @@ public partial class gameController : MonoBehaviour {
 	/// <summary>
 	/// Spawns one coin per point of amount, so an amount of 0 spawns none. Each coin starts at a
 	/// random point near its source: ±50 around the discard pile by default, or ±77 x and ±100 y
-	/// around the named slot. The obj string is also passed to each coin's controller.
+	/// around the named slot. The source string is also passed to each coin's controller.
 	/// </summary>
-	IEnumerator CreateMovingCoinFloater (int amount, string obj) {
+	IEnumerator CreateMovingCoinFloater (int amount, string source) {
 		for (var i = 0; i < amount; i++) {
 			GameObject coinFloater = PoolManager.Pools ["Pool"].Spawn ("coinParticleMove").gameObject;
 
@@ -290,7 +290,7 @@ public partial class gameController : MonoBehaviour {
 				float xPos = Random.Range (discard.transform.position.x - 50, discard.transform.position.x + 50);
 				float yPos = Random.Range (discard.transform.position.y - 50, discard.transform.position.y + 50);
 
-					switch (obj) {
+					switch (source) {
 					case ("leftHand"):
 						xPos = Random.Range (playerLeftHandButton.transform.position.x - 77, playerLeftHandButton.transform.position.x + 77);
 						yPos = Random.Range (playerLeftHandButton.transform.position.y - 100, playerLeftHandButton.transform.position.y + 100);
@@ -316,7 +316,7 @@ public partial class gameController : MonoBehaviour {
 				coinFloater.transform.position = new Vector2 (xPos, yPos);
 				coinFloater.transform.localScale = new Vector3(1f,1f,1f);
 
-				coinFloater.GetComponent<coinParticleController> ().obj = obj;
+				coinFloater.GetComponent<coinParticleController> ().obj = source;
 				coinFloater.GetComponent<coinParticleController> ().StartMove ();
 			}
 		}
@@ -725,7 +725,7 @@ public partial class gameController : MonoBehaviour {
 		} else {
 			GameObject[] slots = {slot0, slot1, slot2, slot3};
 
-			for (int i = 0; i < 4; i++) {
+			for (int i = 0; i < slots.Length; i++) {
 				if (playCards [i] == empty && deck.Count > 0) {
 					keeper.PlayAnimation ("draw");
 

@@ -14,10 +14,10 @@ using PathologicalGames;
 public partial class gameController : MonoBehaviour {
 
 	void UpdateDeckDisplay() {
-		string deckNumber;
+		string redrawCostText;
 		// The deck label shows the redraw cost behind a fixed prefix, not the deck size; the deck
 		// size goes to the main display below.
-		deckNumber = "%-" + redrawCost;
+		redrawCostText = "%-" + redrawCost;
 		var knifeSprite = knifeIcon.GetComponent<tk2dSprite>();
 		var cTextDeck = textDeck.GetComponent<tk2dTextMesh>();
 		// Fully opaque means skipping is allowed and 0.3 alpha shows it dimmed. In tutorial mode
@@ -44,7 +44,7 @@ public partial class gameController : MonoBehaviour {
 				Holoville.HOTween.HOTween.To (cTextDeck, 0.3f, "color", new Color (cTextDeck.color.r, cTextDeck.color.g, cTextDeck.color.b, 0.3f));
 			}
 		}
-		textDeck.GetComponent<tk2dTextMesh> ().text = deckNumber;
+		textDeck.GetComponent<tk2dTextMesh> ().text = redrawCostText;
 		textDeck.GetComponent<tk2dTextMesh> ().Commit ();
 
 
@@ -170,7 +170,7 @@ public partial class gameController : MonoBehaviour {
 		deck = deck.Mix (specialCardsSelected).ToList ();
 	}
 
-	static IEnumerable<T> MergeShuffle<T>(
+	static IEnumerable<T> MergeLists<T>(
 		IEnumerable<T> lista, IEnumerable<T> listb)
 	{
 		
@@ -458,9 +458,9 @@ public partial class gameController : MonoBehaviour {
 				sprite.color = new Color(sprite.color.r, sprite.color.g, sprite.color.b, 0f);
 				Holoville.HOTween.HOTween.To(sprite, 0.1f, "color", new Color(sprite.color.r, sprite.color.g, sprite.color.b, 1.0f));
 				foreach (Transform trans in child.transform) {
-					SortingLayerExposed renderer = trans.gameObject.GetComponent<SortingLayerExposed>();
-					renderer.order = layer;
-					renderer.UpdateOrder();
+					SortingLayerExposed sortingLayer = trans.gameObject.GetComponent<SortingLayerExposed>();
+					sortingLayer.order = layer;
+					sortingLayer.UpdateOrder();
 					
 					RemoveParticleHighlight particle = trans.gameObject.GetComponent<RemoveParticleHighlight>();
 					
@@ -497,9 +497,9 @@ public partial class gameController : MonoBehaviour {
 				Holoville.HOTween.HOTween.To(sprite, 0.1f, "color", new Color(sprite.color.r, sprite.color.g, sprite.color.b, 1.0f));
 			
 			foreach (Transform child in cardHighlight.transform) {
-				SortingLayerExposed renderer = child.gameObject.GetComponent<SortingLayerExposed>();
-				renderer.order = layer;
-				renderer.UpdateOrder();
+				SortingLayerExposed sortingLayer = child.gameObject.GetComponent<SortingLayerExposed>();
+				sortingLayer.order = layer;
+				sortingLayer.UpdateOrder();
 				
 				RemoveParticleHighlight particle = child.gameObject.GetComponent<RemoveParticleHighlight>();
 				
@@ -526,9 +526,9 @@ public partial class gameController : MonoBehaviour {
 		Holoville.HOTween.HOTween.To(sprite, 0.1f, "color", new Color(sprite.color.r, sprite.color.g, sprite.color.b, 1.0f));
 		
 		foreach (Transform child in cardHighlight.transform) {
-			SortingLayerExposed renderer = child.gameObject.GetComponent<SortingLayerExposed>();
-			renderer.order = GetNextHighestSortLayer();
-			renderer.UpdateOrder();
+			SortingLayerExposed sortingLayer = child.gameObject.GetComponent<SortingLayerExposed>();
+			sortingLayer.order = GetNextHighestSortLayer();
+			sortingLayer.UpdateOrder();
 			
 			RemoveParticleHighlight particle = child.gameObject.GetComponent<RemoveParticleHighlight>();
 			
@@ -621,11 +621,11 @@ public partial class gameController : MonoBehaviour {
 		// The description key is the special card type of the card being held.
 		textMesh.text = LanguageManager.GetText("specialcarddescription." + cardHoldOn.GetComponent<cardData> ().cardType);
 		
-		Bounds textWidth = textMesh.GetEstimatedMeshBoundsForString (
+		Bounds textBounds = textMesh.GetEstimatedMeshBoundsForString (
 			LanguageManager.GetText ("specialcarddescription." + cardHoldOn.GetComponent<cardData> ().cardType));
 		
 		// A padding of 110 in total gives 55 units per side around the measured text.
-		tooltipSprite.dimensions = new Vector2 (textWidth.extents.x * 2 + 110, textWidth.extents.y * 2 + 110);
+		tooltipSprite.dimensions = new Vector2 (textBounds.extents.x * 2 + 110, textBounds.extents.y * 2 + 110);
 		
 		float xOffset = 0;
 

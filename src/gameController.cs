@@ -216,33 +216,33 @@ public partial class gameController : MonoBehaviour {
 		// Screens 1280 pixels tall or more load the Retina background and cloth prefabs.
 		if(Screen.height >= 1280)
 		{
-			GameObject gbt = Instantiate(Resources.Load("GameBgTopRetina")) as GameObject;
-			gbt.transform.parent = GameObject.Find("TOP").transform;
-			gbt.transform.localScale = new Vector3(1, 1, 1);
-			gbt.transform.localPosition = new Vector3(0,0,0);
-			GameObject gbb = Instantiate(Resources.Load("GameBgBottomRetina")) as GameObject;
-			gbb.transform.parent = GameObject.Find("BOTTOM").transform;
-			gbb.transform.localScale = new Vector3(1, 1 , 1);
-			gbb.transform.localPosition = new Vector3(0,0,0);
-			GameObject gbg = Instantiate(Resources.Load("GameClothRetina")) as GameObject;
-			gbg.transform.parent = GameObject.Find("GAMECLOTH").transform;
-			gbg.transform.localScale = new Vector3(1, 1 , 1);
-			gbg.transform.localPosition = new Vector3(0,0,0);
+			GameObject bgTop = Instantiate(Resources.Load("GameBgTopRetina")) as GameObject;
+			bgTop.transform.parent = GameObject.Find("TOP").transform;
+			bgTop.transform.localScale = new Vector3(1, 1, 1);
+			bgTop.transform.localPosition = new Vector3(0,0,0);
+			GameObject bgBottom = Instantiate(Resources.Load("GameBgBottomRetina")) as GameObject;
+			bgBottom.transform.parent = GameObject.Find("BOTTOM").transform;
+			bgBottom.transform.localScale = new Vector3(1, 1 , 1);
+			bgBottom.transform.localPosition = new Vector3(0,0,0);
+			GameObject cloth = Instantiate(Resources.Load("GameClothRetina")) as GameObject;
+			cloth.transform.parent = GameObject.Find("GAMECLOTH").transform;
+			cloth.transform.localScale = new Vector3(1, 1 , 1);
+			cloth.transform.localPosition = new Vector3(0,0,0);
 		}
 		else
 		{
-			GameObject gbt = Instantiate(Resources.Load("GameBgTop")) as GameObject;
-			gbt.transform.parent = GameObject.Find("TOP").transform;
-			gbt.transform.localScale = new Vector3(1, 1, 1);
-			gbt.transform.localPosition = new Vector3(0,0,0);
-			GameObject gbb = Instantiate(Resources.Load("GameBgBottom")) as GameObject;
-			gbb.transform.parent = GameObject.Find("BOTTOM").transform;
-			gbb.transform.localScale = new Vector3(1, 1, 1);
-			gbb.transform.localPosition = new Vector3(0,0,0);
-			GameObject gbg = Instantiate(Resources.Load("GameCloth")) as GameObject;
-			gbg.transform.parent = GameObject.Find("GAMECLOTH").transform;
-			gbg.transform.localScale = new Vector3(1, 1 , 1);
-			gbg.transform.localPosition = new Vector3(0,0,0);
+			GameObject bgTop = Instantiate(Resources.Load("GameBgTop")) as GameObject;
+			bgTop.transform.parent = GameObject.Find("TOP").transform;
+			bgTop.transform.localScale = new Vector3(1, 1, 1);
+			bgTop.transform.localPosition = new Vector3(0,0,0);
+			GameObject bgBottom = Instantiate(Resources.Load("GameBgBottom")) as GameObject;
+			bgBottom.transform.parent = GameObject.Find("BOTTOM").transform;
+			bgBottom.transform.localScale = new Vector3(1, 1, 1);
+			bgBottom.transform.localPosition = new Vector3(0,0,0);
+			GameObject cloth = Instantiate(Resources.Load("GameCloth")) as GameObject;
+			cloth.transform.parent = GameObject.Find("GAMECLOTH").transform;
+			cloth.transform.localScale = new Vector3(1, 1 , 1);
+			cloth.transform.localPosition = new Vector3(0,0,0);
 		}
 
 
@@ -299,38 +299,36 @@ public partial class gameController : MonoBehaviour {
         // earlier load is reused instead of duplicated.
         if(!GameObject.Find("collectionCardSpecial(Clone)"))
         {
-            tk2dSpriteCollectionData temp = Instantiate(Resources.Load("collectionCardSpecial", typeof(tk2dSpriteCollectionData)) as tk2dSpriteCollectionData) as tk2dSpriteCollectionData;
-            temp.transform.parent = GameObject.FindGameObjectWithTag("scene").transform;
+            tk2dSpriteCollectionData collection = Instantiate(Resources.Load("collectionCardSpecial", typeof(tk2dSpriteCollectionData)) as tk2dSpriteCollectionData);
+            collection.transform.parent = GameObject.FindGameObjectWithTag("scene").transform;
         }
 
         if(!GameObject.Find("collectionCardSpecial2(Clone)"))
         {
-            tk2dSpriteCollectionData temp = Instantiate(Resources.Load("collectionCardSpecial2", typeof(tk2dSpriteCollectionData)) as tk2dSpriteCollectionData) as tk2dSpriteCollectionData;
-            temp.transform.parent = GameObject.FindGameObjectWithTag("scene").transform;
+            tk2dSpriteCollectionData collection = Instantiate(Resources.Load("collectionCardSpecial2", typeof(tk2dSpriteCollectionData)) as tk2dSpriteCollectionData);
+            collection.transform.parent = GameObject.FindGameObjectWithTag("scene").transform;
         }
 
         if(!GameObject.Find("collectionCards(Clone)"))
         {
-            tk2dSpriteCollectionData temp = Instantiate(Resources.Load("collectionCards", typeof(tk2dSpriteCollectionData)) as tk2dSpriteCollectionData) as tk2dSpriteCollectionData;
-            temp.transform.parent = GameObject.FindGameObjectWithTag("scene").transform;
+            tk2dSpriteCollectionData collection = Instantiate(Resources.Load("collectionCards", typeof(tk2dSpriteCollectionData)) as tk2dSpriteCollectionData);
+            collection.transform.parent = GameObject.FindGameObjectWithTag("scene").transform;
         }
 
 		GA.API.Design.NewEvent("gameflow:start");
 
-		GameObject c = Instantiate(Resources.Load("playerCard")) as GameObject;
-		c.name = "playerCard";
-		playerCard = c;
-		c.transform.parent = tableObj.transform;
-		c.transform.localPosition = new Vector3(-22, -1606, 1);
-		c.transform.localScale = new Vector3(1, 1, 1);
-		c.transform.localRotation = Quaternion.Euler(0,0,25);
-		textPlayerHp = c.transform.FindChild("numberTop").gameObject;
-		textPlayerGold = c.transform.FindChild("numberGold").gameObject;
+		GameObject newPlayerCard = Instantiate(Resources.Load("playerCard")) as GameObject;
+		newPlayerCard.name = "playerCard";
+		playerCard = newPlayerCard;
+		newPlayerCard.transform.parent = tableObj.transform;
+		newPlayerCard.transform.localPosition = new Vector3(-22, -1606, 1);
+		newPlayerCard.transform.localScale = new Vector3(1, 1, 1);
+		newPlayerCard.transform.localRotation = Quaternion.Euler(0,0,25);
+		textPlayerHp = newPlayerCard.transform.FindChild("numberTop").gameObject;
+		textPlayerGold = newPlayerCard.transform.FindChild("numberGold").gameObject;
 
 
-		List<string> cardTypes = new List<string>();
-		
-		cardTypes = specialCardTypes.cardTypes;
+		List<string> cardTypes = specialCardTypes.cardTypes;
 
 	
 		if(ObscuredPrefs.GetString("gameMode") == "normal")
@@ -383,41 +381,41 @@ public partial class gameController : MonoBehaviour {
 
 			// Strips everything except letters, digits and commas, so any "/" in the stored string
 			// is removed. Cards are then rebuilt in "suit/value" form below.
-			string tempString = Regex.Replace(dailyDeckStr, "[^0-9a-zA-Z,]+", string.Empty);
+			string cleanedDeckStr = Regex.Replace(dailyDeckStr, "[^0-9a-zA-Z,]+", string.Empty);
 
-			List<string> tempList = tempString.Split(',').ToList<string>();
+			List<string> dailyEntries = cleanedDeckStr.Split(',').ToList<string>();
 
-			for(int i = 0; i < tempList.Count; i++)
+			for(int i = 0; i < dailyEntries.Count; i++)
 			{
 				// Entries longer than two characters are taken as they stand. Two-character codes
 				// are digit then suit: "1X" becomes "X/10" and e.g. "5H" becomes "H/5". A
 				// one-character entry still reaches the else branch and fails on index 1.
-				if(tempList[i].Length > 2)
+				if(dailyEntries[i].Length > 2)
 				{
-					deck.Add(tempList[i]);
+					deck.Add(dailyEntries[i]);
 				}
 				else
 				{
-					if(tempList[i][0].ToString() == "1")
+					if(dailyEntries[i][0].ToString() == "1")
 					{
-						deck.Add(tempList[i][1].ToString() + "/10");
+						deck.Add(dailyEntries[i][1].ToString() + "/10");
 					}
 					else
 					{
-						deck.Add(tempList[i][1].ToString() + "/" + tempList[i][0].ToString());
+						deck.Add(dailyEntries[i][1].ToString() + "/" + dailyEntries[i][0].ToString());
 					}
 				}
 			}
 
 			for(int i = 0; i < deck.Count;i++)
 			{
-				string[] bla = deck[i].Split('/');
+				string[] cardParts = deck[i].Split('/');
 
 				// A part before "/" longer than one character marks a special card. Short suit
 				// letters such as "H" are not counted.
-				if(bla[0].Length > 1)
+				if(cardParts[0].Length > 1)
 				{
-					dailySpecialCardsUsed.Add(bla[0]);
+					dailySpecialCardsUsed.Add(cardParts[0]);
 				}
 			}
 
@@ -557,30 +555,30 @@ public partial class gameController : MonoBehaviour {
 		var json = MiniJSON.Json.Deserialize(myDraft) as Dictionary<string, object>;
 
 		object draftObject;
-		List<object> list = new List<object>();
+		List<object> drafts = new List<object>();
 		
 		// Without a "draft" key the list stays empty, and the deck string stays empty too.
 		if(json.TryGetValue("draft", out draftObject))
 		{
-			list = (List<object>)draftObject;
+			drafts = (List<object>)draftObject;
 		}
 		
 		string deckString = string.Empty;
 		string monstersString = string.Empty;
 		
-		if(list.Count > 0)
+		if(drafts.Count > 0)
 		{
-			foreach(object obj in list)
+			foreach(object draftItem in drafts)
 			{
-                var data = (Dictionary<string, object>)obj;
+                var draft = (Dictionary<string, object>)draftItem;
 
-				foreach(object objX in (List<object>)data["player"])
+				foreach(object entryItem in (List<object>)draft["player"])
 				{
-                    var data2 = (Dictionary<string, object>)objX;
+                    var entry = (Dictionary<string, object>)entryItem;
 
 					// Each "player" entry overwrites maxHealth, so with several entries the last
 					// one wins; health starts full at that value.
-					maxHealth = int.Parse((string)data2["health"]);
+					maxHealth = int.Parse((string)entry["health"]);
 					health = maxHealth;
 				}
 		
@@ -607,11 +605,11 @@ public partial class gameController : MonoBehaviour {
 						break;
 					}
 					
-					foreach(object objX in (List<object>)data[typeName])
+					foreach(object entryItem in (List<object>)draft[typeName])
 					{
-                        var data2 = (Dictionary<string, object>)objX;
+                        var entry = (Dictionary<string, object>)entryItem;
 
-						int amount = int.Parse((string)data2["amount"]);
+						int amount = int.Parse((string)entry["amount"]);
 						
 						if(amount > 0)
 						{
@@ -622,11 +620,11 @@ public partial class gameController : MonoBehaviour {
 								{
 									monstersString += ",";
 								}
-								monstersString += ((string)data2["cards"]);
+								monstersString += ((string)entry["cards"]);
 							}
 							else
 							{
-								deckString += ((string)data2["cards"]);
+								deckString += ((string)entry["cards"]);
 
 								// Every entry ends with a comma, so the entries of several
 								// categories and drafts stay apart; the last comma is removed
@@ -644,8 +642,7 @@ public partial class gameController : MonoBehaviour {
 		// throws here.
 		if(deckString[deckString.Length-1].ToString() == ",")
 		{
-			string tempStr = deckString.Remove(deckString.Length-1);
-			deckString = tempStr;
+			deckString = deckString.Remove(deckString.Length-1);
 		}
 		
 		List<string> cardTypes = new List<string>();
@@ -683,21 +680,21 @@ public partial class gameController : MonoBehaviour {
 		deck = deck.MixSpecial(cardTypes).ToList<string>();
 
 
-		List<string> startingsCards = new List<string>();
+		List<string> endCards = new List<string>();
 	
 		// Pulls the first 4 and the last 7 cards (11 in all) out of the mixed deck and reinserts
 		// each at a random index, so those positions no longer follow the order MixSpecial
 		// produced. The deck needs at least 11 cards or the RemoveAt calls throw.
 		for(int i = 0; i < 4; i++)
 		{
-			startingsCards.Add(deck[0]);
+			endCards.Add(deck[0]);
 			
 			deck.RemoveAt(0);
 		}	
 		
 		for(int i = 0; i < 7; i++)
 		{
-			startingsCards.Add(deck[deck.Count-1]);
+			endCards.Add(deck[deck.Count-1]);
 			
 			deck.RemoveAt(deck.Count-1);
 		}
@@ -706,7 +703,7 @@ public partial class gameController : MonoBehaviour {
 		{
 			// Random.Range with int arguments excludes the maximum, so a card is never appended
 			// after the current last card.
-			deck.Insert(UnityEngine.Random.Range(0,deck.Count),startingsCards[i]);
+			deck.Insert(UnityEngine.Random.Range(0,deck.Count),endCards[i]);
 		}
 
 		UpdateMainDisplay();

@@ -54,8 +54,8 @@ public class questController : MonoBehaviour {
 	/// </summary>
 	private float frontX, frontY, backX, backY;
 
-	private bool avatar;
-	private bool dealer;
+	private bool moveAvatarList;
+	private bool moveDealerList;
 	/// <summary>
 	/// canRelease lets only one drag end start a list move. CoMoveList sets it back once the tween
 	/// wait is over.
@@ -180,7 +180,7 @@ public class questController : MonoBehaviour {
 			if(activeDealer > 0){
 				activeDealer -= 1;
 
-				dealer = true;
+				moveDealerList = true;
 				
 
 				// false means a real move, so the new index is saved, a swoosh plays and the quest
@@ -196,7 +196,7 @@ public class questController : MonoBehaviour {
 			if(activeDealer < dealerListPositions.Count-1){
 				activeDealer += 1;
 
-				dealer = true;
+				moveDealerList = true;
 
 				StartCoroutine(CoMoveList(false));
 			}
@@ -510,13 +510,13 @@ public class questController : MonoBehaviour {
 
 					// These flags tell CoMoveList which strip to animate. Dealer takes priority if
 					// both drag flags were set.
-					avatar = false;
-					dealer = false;
+					moveAvatarList = false;
+					moveDealerList = false;
 
 					if(draggedOnDealer){
-						dealer = true;
+						moveDealerList = true;
 					}else if(draggedOnAvatar){
-						avatar = true;
+						moveAvatarList = true;
 					}
 
 					draggedOnAvatar = false;
@@ -539,7 +539,7 @@ public class questController : MonoBehaviour {
 						
 							switch(dragDirection){
 							case "right":
-								if(dealer){
+								if(moveDealerList){
 									if(posX > mouseStartX + threshold){
 										// Dragging right shows the previous item, so the index
 										// goes down.
@@ -552,7 +552,7 @@ public class questController : MonoBehaviour {
 									}else{
 										StartCoroutine(CoMoveList(true));
 									}
-								}else if(avatar){
+								}else if(moveAvatarList){
 									if(posX > mouseStartX + threshold){
 										if(activeAvatar > 0){
 											activeAvatar -= 1;
@@ -567,7 +567,7 @@ public class questController : MonoBehaviour {
 
 								break;
 							case "left":
-								if(dealer){
+								if(moveDealerList){
 									if(posX < mouseStartX - threshold){
 										if(activeDealer < dealerListPositions.Count-1){
 											activeDealer += 1;
@@ -578,7 +578,7 @@ public class questController : MonoBehaviour {
 									}else{
 										StartCoroutine(CoMoveList(true));
 									}
-								}else if(avatar){
+								}else if(moveAvatarList){
 									if(posX < mouseStartX - threshold){
 										if(activeAvatar < avatarListPositions.Count-1){
 											activeAvatar += 1;
@@ -632,9 +632,9 @@ public class questController : MonoBehaviour {
 	IEnumerator CoMoveList(bool reset){
 		interactionPhaseActive = true;
 
-		if(dealer){
+		if(moveDealerList){
 			iTween.MoveTo(dealerList,iTween.Hash("x", dealerListPositions[activeDealer], "islocal", true, "easeType", iTween.EaseType.easeOutBack, "time", 0.3f));
-		}else if(avatar){
+		}else if(moveAvatarList){
 			iTween.MoveTo(avatarList,iTween.Hash("x", avatarListPositions[activeAvatar], "islocal", true, "easeType", iTween.EaseType.easeOutBack, "time", 0.3f));
 		}
 
@@ -644,13 +644,13 @@ public class questController : MonoBehaviour {
 
 		if(!reset){
 
-			if(dealer){
+			if(moveDealerList){
 				ObscuredPrefs.SetInt("activeDealer", activeDealer);
 				ObscuredPrefs.Save();
 
 				UpdateHands();
 				UpdateDealerQuestUI();
-			}else if(avatar){
+			}else if(moveAvatarList){
 				ObscuredPrefs.SetInt("activeAvatar", activeAvatar);
 				ObscuredPrefs.Save();
 				
@@ -775,10 +775,10 @@ public class questController : MonoBehaviour {
 
 		List<string> unlockedAvatars = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("unlockedAvatars").Split(',').ToList();
 	
-		foreach(GameObject card in avatarItems){
-			if(card == avatarItems[activeAvatar]){
+		foreach(GameObject avatarItem in avatarItems){
+			if(avatarItem == avatarItems[activeAvatar]){
 				//active card
-				if(card == avatarItems[0]){
+				if(avatarItem == avatarItems[0]){
 					if(ObscuredPrefs.GetBool("androidActive") == true){
 						SetLayerForCard(toggleCards[1], 8, 9, 10);
 						SetLayerForCard(toggleCards[0], 1, 2, 3);
@@ -791,19 +791,19 @@ public class questController : MonoBehaviour {
 						toggleCards[1].transform.localPosition = new Vector3(backX, backY, -1f);
 					}
 				}else{
-					card.transform.FindChild("card").gameObject.transform.FindChild("base").gameObject.GetComponent<tk2dSprite>().SortingOrder = 8;
-					card.transform.FindChild("card").gameObject.transform.FindChild("background").gameObject.GetComponent<tk2dSprite>().SortingOrder = 9;
-					card.transform.FindChild("card").gameObject.transform.FindChild("image").gameObject.GetComponent<tk2dSprite>().SortingOrder = 10;
+					avatarItem.transform.FindChild("card").gameObject.transform.FindChild("base").gameObject.GetComponent<tk2dSprite>().SortingOrder = 8;
+					avatarItem.transform.FindChild("card").gameObject.transform.FindChild("background").gameObject.GetComponent<tk2dSprite>().SortingOrder = 9;
+					avatarItem.transform.FindChild("card").gameObject.transform.FindChild("image").gameObject.GetComponent<tk2dSprite>().SortingOrder = 10;
 					
 					// This comparison runs on a component from a chain that has already
 					// dereferenced FindChild. A card without a "pack" child throws before the
 					// check is reached.
-					if(card.transform.FindChild("pack").gameObject != null){
-						card.transform.FindChild("pack").gameObject.GetComponent<tk2dSprite>().SortingOrder = 11;
+					if(avatarItem.transform.FindChild("pack").gameObject != null){
+						avatarItem.transform.FindChild("pack").gameObject.GetComponent<tk2dSprite>().SortingOrder = 11;
 					}
 				}
 			}else{
-				if(card == avatarItems[0]){
+				if(avatarItem == avatarItems[0]){
 
 					if(ObscuredPrefs.GetBool("androidActive") == true){
 						SetLayerForCard(toggleCards[1], 4, 5, 6);
@@ -818,12 +818,12 @@ public class questController : MonoBehaviour {
 					}
 				}else{
 
-					card.transform.FindChild("card").gameObject.transform.FindChild("base").gameObject.GetComponent<tk2dSprite>().SortingOrder = 1;
-					card.transform.FindChild("card").gameObject.transform.FindChild("background").gameObject.GetComponent<tk2dSprite>().SortingOrder = 2;
-					card.transform.FindChild("card").gameObject.transform.FindChild("image").gameObject.GetComponent<tk2dSprite>().SortingOrder = 3;
+					avatarItem.transform.FindChild("card").gameObject.transform.FindChild("base").gameObject.GetComponent<tk2dSprite>().SortingOrder = 1;
+					avatarItem.transform.FindChild("card").gameObject.transform.FindChild("background").gameObject.GetComponent<tk2dSprite>().SortingOrder = 2;
+					avatarItem.transform.FindChild("card").gameObject.transform.FindChild("image").gameObject.GetComponent<tk2dSprite>().SortingOrder = 3;
 					
-					if(card.transform.FindChild("pack").gameObject != null){
-						card.transform.FindChild("pack").gameObject.GetComponent<tk2dSprite>().SortingOrder = 4;
+					if(avatarItem.transform.FindChild("pack").gameObject != null){
+						avatarItem.transform.FindChild("pack").gameObject.GetComponent<tk2dSprite>().SortingOrder = 4;
 					}
 				}
 			}
@@ -964,9 +964,7 @@ public class questController : MonoBehaviour {
 
 		StartCoroutine(Shake(8,2f));
 
-		string particleType = "dealerParticleRetina";
-
-		GameObject dealerParticle =  Instantiate(Resources.Load (particleType)) as GameObject;
+		GameObject dealerParticle =  Instantiate(Resources.Load ("dealerParticleRetina")) as GameObject;
 		dealerParticle.transform.parent = GameObject.Find("Dealer").transform;
 		dealerParticle.transform.localScale = new Vector3(1f, 1f, 1f);
 		dealerParticle.transform.localPosition = new Vector3(0, -200, -3f);
@@ -975,8 +973,8 @@ public class questController : MonoBehaviour {
 
 		yield return new WaitForSeconds(0.5f);
 
-		tk2dSprite dealer = dealerItems[activeDealer].GetComponent<tk2dSprite>();
-		HOTween.To(dealer, 2f, new TweenParms().Prop("color", new Color(1, 1, 1, 1)).Ease(EaseType.EaseOutQuad));
+		tk2dSprite dealerSprite = dealerItems[activeDealer].GetComponent<tk2dSprite>();
+		HOTween.To(dealerSprite, 2f, new TweenParms().Prop("color", new Color(1, 1, 1, 1)).Ease(EaseType.EaseOutQuad));
 
 		yield return new WaitForSeconds(0.5f);
 
@@ -1063,9 +1061,7 @@ public class questController : MonoBehaviour {
 
 		StartCoroutine(Shake(8,0.5f));
 
-		string particleType = "sparkParticleRetina";
-	
-		GameObject sparkParticle =  Instantiate(Resources.Load (particleType)) as GameObject;
+		GameObject sparkParticle =  Instantiate(Resources.Load ("sparkParticleRetina")) as GameObject;
 		sparkParticle.transform.parent = GameObject.Find("Scaler").transform;
 		sparkParticle.transform.localScale = new Vector3(1f, 1f, 1f);
 		sparkParticle.transform.position = pack.transform.position;
@@ -1101,7 +1097,7 @@ public class questController : MonoBehaviour {
 			GameObject anker = GameObject.Find("Scaler");
 
 			float elapsed = 0.0f;
-			Vector3 originalCamPos = anker.transform.localPosition;
+			Vector3 originalPos = anker.transform.localPosition;
 			
 			while (elapsed < duration){				
 				elapsed += Time.deltaTime;				
@@ -1114,12 +1110,12 @@ public class questController : MonoBehaviour {
 				x *= magnitude * damper;
 				y *= magnitude * damper;
 
-				anker.transform.localPosition = new Vector3(originalCamPos.x + x, originalCamPos.y + y, originalCamPos.z);
+				anker.transform.localPosition = new Vector3(originalPos.x + x, originalPos.y + y, originalPos.z);
 				
 				yield return null;
 			}
 			
-			anker.transform.localPosition = originalCamPos;
+			anker.transform.localPosition = originalPos;
 
 			canShake = true;
 		}
