@@ -279,29 +279,29 @@ public class builderController : MonoBehaviour
 			ObscuredPrefs.SetBool("isComplete"+draftID, false);
 		}
 		
-		GameObject cardScrollUI = null;
+		GameObject scrollContent = null;
 		GameObject cardTemplate = null;
 		
 		switch(type)
 		{
 			case "monster":
-				cardScrollUI = monsterScrollUI.transform.FindChild("Content").gameObject;
+				scrollContent = monsterScrollUI.transform.FindChild("Content").gameObject;
 				cardTemplate = monsterCard;
 				break;
 			case "sword":
-				cardScrollUI = swordScrollUI.transform.FindChild("Content").gameObject;
+				scrollContent = swordScrollUI.transform.FindChild("Content").gameObject;
 				cardTemplate = swordCard;
 				break;
 			case "shield":
-				cardScrollUI = shieldScrollUI.transform.FindChild("Content").gameObject;
+				scrollContent = shieldScrollUI.transform.FindChild("Content").gameObject;
 				cardTemplate = shieldCard;
 				break;
 			case "potion":
-				cardScrollUI = potionScrollUI.transform.FindChild("Content").gameObject;
+				scrollContent = potionScrollUI.transform.FindChild("Content").gameObject;
 				cardTemplate = potionCard;
 				break;
 			case "coin":
-				cardScrollUI = coinScrollUI.transform.FindChild("Content").gameObject;
+				scrollContent = coinScrollUI.transform.FindChild("Content").gameObject;
 				cardTemplate = coinCard;
 				break;
 		}
@@ -310,15 +310,15 @@ public class builderController : MonoBehaviour
 		// from the category's template card at the moment of adding.
 		GameObject cardItem = Instantiate(Resources.Load("builderCardItem")) as GameObject;
 		
-		cardItem.transform.parent = cardScrollUI.transform;
+		cardItem.transform.parent = scrollContent.transform;
 		// A temporary position only. The loop below lays out every card in the list again,
 		// including this one.
 		cardItem.transform.localPosition = new Vector3(1, 1, 10);
 		
-		builderCardItemController cardValue = cardItem.GetComponent<builderCardItemController>();
-		cardValue.type = type;
-		cardValue.value = cardTemplate.GetComponent<cardValueController>().cardValue;
-		cardValue.Setup();
+		builderCardItemController cardItemController = cardItem.GetComponent<builderCardItemController>();
+		cardItemController.type = type;
+		cardItemController.value = cardTemplate.GetComponent<cardValueController>().cardValue;
+		cardItemController.Setup();
 		
 		int posX = 100;
 		
@@ -672,32 +672,32 @@ public class builderController : MonoBehaviour
 		draftJson += "\"monsterCards\":[{";
 		draftJson += "\"amount\":\"" + monsterCardList.Count + "\",";
 		draftJson += "\"value\":\"" + monsterValue + "\",";
-		string cardsJson = GetCardsFromList(monsterCardList);
-		draftJson += "\"cards\":\"" + cardsJson + "\"";
+		string cardsString = GetCardsFromList(monsterCardList);
+		draftJson += "\"cards\":\"" + cardsString + "\"";
 		draftJson += "}],";
 		draftJson += "\"swordCards\":[{";
 		draftJson += "\"amount\":\"" + swordCardList.Count + "\",";
 		draftJson += "\"value\":\"" + swordValue + "\",";
-		cardsJson = GetCardsFromList(swordCardList);
-		draftJson += "\"cards\":\"" + cardsJson + "\"";
+		cardsString = GetCardsFromList(swordCardList);
+		draftJson += "\"cards\":\"" + cardsString + "\"";
 		draftJson += "}],";
 		draftJson += "\"shieldCards\":[{";
 		draftJson += "\"amount\":\"" + shieldCardList.Count + "\",";
 		draftJson += "\"value\":\"" + shieldValue + "\",";
-		cardsJson = GetCardsFromList(shieldCardList);
-		draftJson += "\"cards\":\"" + cardsJson + "\"";
+		cardsString = GetCardsFromList(shieldCardList);
+		draftJson += "\"cards\":\"" + cardsString + "\"";
 		draftJson += "}],";
 		draftJson += "\"potionCards\":[{";
 		draftJson += "\"amount\":\"" + potionCardList.Count + "\",";
 		draftJson += "\"value\":\"" + potionValue + "\",";
-		cardsJson = GetCardsFromList(potionCardList);
-		draftJson += "\"cards\":\"" + cardsJson + "\"";
+		cardsString = GetCardsFromList(potionCardList);
+		draftJson += "\"cards\":\"" + cardsString + "\"";
 		draftJson += "}],";
 		draftJson += "\"coinCards\":[{";
 		draftJson += "\"amount\":\"" + coinCardList.Count + "\",";
 		draftJson += "\"value\":\"" + coinValue + "\",";
-		cardsJson = GetCardsFromList(coinCardList);
-		draftJson += "\"cards\":\"" + cardsJson + "\"";
+		cardsString = GetCardsFromList(coinCardList);
+		draftJson += "\"cards\":\"" + cardsString + "\"";
 		draftJson += "}],";
 		draftJson += "\"stats\":[{";
 		draftJson += "\"gold\":\"" + goldStat + "\",";
@@ -745,7 +745,7 @@ public class builderController : MonoBehaviour
 				
 				if(ObscuredPrefs.GetBool ("isComplete"+ draftID) == false)
 				{
-					if(int.Parse((string)draftDict["totalCards"]) >= 25 && int.Parse((string)draftDict["totalCards"]) <= 100)
+					if(totalCards >= 25 && totalCards <= 100)
 					{
 						SetButton("Playtest");
 					}
@@ -817,21 +817,21 @@ public class builderController : MonoBehaviour
 					}
 					
 					// Each category entry is a one-element list holding "amount", "value" and
-					// "cards", all stored as strings. The local names say monster, but this loop
+					// "cards", all stored as strings. This loop
 					// reads whichever category cardsKey selects.
-					List<object> monsterCardsList = (List<object>)draftDict[cardsKey];
+					List<object> categoryEntries = (List<object>)draftDict[cardsKey];
 					
-					foreach(object monsterCards in monsterCardsList)
+					foreach(object categoryEntry in categoryEntries)
 					{
-						Dictionary<string, object> monsterCardDict = (Dictionary<string, object>)monsterCards;
-						count = int.Parse((string)monsterCardDict["amount"]);
-						value = int.Parse((string)monsterCardDict["value"]);
+						Dictionary<string, object> categoryDict = (Dictionary<string, object>)categoryEntry;
+						count = int.Parse((string)categoryDict["amount"]);
+						value = int.Parse((string)categoryDict["value"]);
 						
 						// With an amount of 0 the cards field holds "empty". Splitting that would
 						// fail at splitValue[1], so nothing is created for it.
 						if(count > 0)
 						{
-							string allCards = (string)monsterCardDict["cards"];
+							string allCards = (string)categoryDict["cards"];
 							
 							// The cards string has the form written by GetCardsFromList, for
 							// example "M/3,M/5". Only the number after the slash is used, because
@@ -846,11 +846,11 @@ public class builderController : MonoBehaviour
 								cardItem.transform.parent = scrollUI.transform.FindChild("Content").transform;
 								cardItem.transform.localPosition = new Vector3(1, 1, 10);
 								
-								builderCardItemController cardValue = cardItem.GetComponent<builderCardItemController>();
-								cardValue.type = type;
+								builderCardItemController cardItemController = cardItem.GetComponent<builderCardItemController>();
+								cardItemController.type = type;
 								string[] splitValue = splitCards[j].Split('/');
-								cardValue.value = int.Parse(splitValue[1]);
-								cardValue.Setup();
+								cardItemController.value = int.Parse(splitValue[1]);
+								cardItemController.Setup();
 								
 								cardList.Add(cardItem);
 							}
@@ -869,15 +869,15 @@ public class builderController : MonoBehaviour
 					}
 				}
 				
-				List<object> playerCardsList = (List<object>)draftDict["player"];
+				List<object> playerEntries = (List<object>)draftDict["player"];
 					
-				foreach(object playerCards in playerCardsList)
+				foreach(object playerEntry in playerEntries)
 				{
-					Dictionary<string, object> playerCardDict = (Dictionary<string, object>)playerCards;
+					Dictionary<string, object> playerDict = (Dictionary<string, object>)playerEntry;
 					// Restores the hero's health from the draft. UpdateValueLoad is expected to
 					// report back through UpdatePlayerLoad, which does not clear the completed
 					// flag.
-					playerCard.GetComponent<cardValueController>().cardValue = int.Parse((string)playerCardDict["health"]);
+					playerCard.GetComponent<cardValueController>().cardValue = int.Parse((string)playerDict["health"]);
 					playerCard.GetComponent<cardValueController>().UpdateValueLoad();
 				}
 			}
@@ -901,7 +901,7 @@ public class builderController : MonoBehaviour
 	/// </summary>
 	private string GetCardsFromList(List<GameObject> cardList)
 	{
-		string cardsJson = string.Empty;
+		string cardsString = string.Empty;
 		
 		if(cardList.Count == 0)
 		{
@@ -932,15 +932,15 @@ public class builderController : MonoBehaviour
 					break;
 			}
 			
-			cardsJson += type + "/" + cardInfo.value;
+			cardsString += type + "/" + cardInfo.value;
 
 			if(i < cardList.Count-1)
 			{
-				cardsJson += ",";
+				cardsString += ",";
 			}
 		}
 		
-		return cardsJson;
+		return cardsString;
 	}
 	
 	private void SetButton(string state)
@@ -1178,21 +1178,21 @@ public class builderController : MonoBehaviour
 
 		if(pingMasterServer.isDone && pingMasterServer.time > 2) 
 		{
-			string cardsJson = GetCardsFromList(monsterCardList);
-			cardsJson += "-";
-			cardsJson += GetCardsFromList(swordCardList);
-			cardsJson += "-";
-			cardsJson += GetCardsFromList(shieldCardList);
-			cardsJson += "-";
-			cardsJson += GetCardsFromList(potionCardList);
-			cardsJson += "-";
-			cardsJson += GetCardsFromList(coinCardList);
+			string cardsString = GetCardsFromList(monsterCardList);
+			cardsString += "-";
+			cardsString += GetCardsFromList(swordCardList);
+			cardsString += "-";
+			cardsString += GetCardsFromList(shieldCardList);
+			cardsString += "-";
+			cardsString += GetCardsFromList(potionCardList);
+			cardsString += "-";
+			cardsString += GetCardsFromList(coinCardList);
 			
 			// The upload payload is name#creator#cards#health#total. Inside the cards field the
 			// five categories are joined by '-' in a fixed order: monster, sword, shield, potion,
 			// coin. The names cannot hold '#' or '-', because SaveDungeonName strips every
 			// character that is not alphanumeric or whitespace.
-			string infoString = dungeonName + "#" + creatorName + "#" + cardsJson + "#" + health + "#" + totalCards;
+			string infoString = dungeonName + "#" + creatorName + "#" + cardsString + "#" + health + "#" + totalCards;
 			string cryptString = crypt.EncryptRJ256(infoString);
 			string url = "http://www.dungeonhost.example/CardCrawl/dungeons/uploadDungeon.php?info=" + cryptString;
 			
@@ -1308,8 +1308,8 @@ public class builderController : MonoBehaviour
 	{
 		// Turns the underscores added in SaveDungeonName back into URL-encoded spaces for the
 		// image request.
-		string name = dungeonName.Replace("_", "%20");
-		string url = "http://www.dungeonhost.example/CardCrawlTwitterImageDeck/index.php?dungeonID=" + dungeonID + "&name=" + name;
+		string urlName = dungeonName.Replace("_", "%20");
+		string url = "http://www.dungeonhost.example/CardCrawlTwitterImageDeck/index.php?dungeonID=" + dungeonID + "&name=" + urlName;
 		
 		WWW www = new WWW(url);
 		yield return www;

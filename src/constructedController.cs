@@ -671,7 +671,7 @@ public class constructedController : MonoBehaviour {
 			GameObject anker = GameObject.Find("Scaler");
 			float elapsed = 0.0f;
 		
-			Vector3 originalCamPos = anker.transform.localPosition;
+			Vector3 originalPos = anker.transform.localPosition;
 
 			while (elapsed < duration)
 			{
@@ -687,13 +687,13 @@ public class constructedController : MonoBehaviour {
 				x *= magnitude * damper;
 				y *= magnitude * damper;
 
-				anker.transform.localPosition = new Vector3 (originalCamPos.x + x, originalCamPos.y + y, originalCamPos.z);
+				anker.transform.localPosition = new Vector3 (originalPos.x + x, originalPos.y + y, originalPos.z);
 			
 				yield return null;
 			}
 
 			// Restores the exact starting position, since the last random offset is never zero.
-			anker.transform.localPosition = originalCamPos;
+			anker.transform.localPosition = originalPos;
 			canShake = true;
 		}
 	}

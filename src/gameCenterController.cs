@@ -126,7 +126,7 @@ public class gameCenterController : MonoBehaviour
 
         // Glass i is placed at local x = i * 540, so moving the list to -540 * i centres it. For
         // example, activeItem 3 gives a list x of -1620.
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < moveListXPos.Length; i++)
         {
             moveListXPos[i] = i * -540;
         }
@@ -143,7 +143,7 @@ public class gameCenterController : MonoBehaviour
             LanguageManager.GetText("trophy.constructedglobal") 
         };
 
-        for (int i = 0; i < 6; i++)
+        for (int i = 0; i < texts.Length; i++)
         {
             GameObject glass = Instantiate(Resources.Load("trophyGlass" + i)) as GameObject;
             glass.transform.parent = moveList.transform;
@@ -411,10 +411,10 @@ public class gameCenterController : MonoBehaviour
             button.GetComponent<BoxCollider>().enabled = false;
         }
 
-        var resultMenu = Instantiate(Resources.Load("dailyHighscoreMenu")) as GameObject;
-        resultMenu.transform.parent = GameObject.Find("Scaler").transform;
-        resultMenu.transform.localScale = new Vector3(1f, 1f, 1f);
-        resultMenu.GetComponent<dailyHighscoreController>().StartResult();
+        var highscoreMenu = Instantiate(Resources.Load("dailyHighscoreMenu")) as GameObject;
+        highscoreMenu.transform.parent = GameObject.Find("Scaler").transform;
+        highscoreMenu.transform.localScale = new Vector3(1f, 1f, 1f);
+        highscoreMenu.GetComponent<dailyHighscoreController>().StartResult();
 
         yield return null;
     }
@@ -486,7 +486,7 @@ public class gameCenterController : MonoBehaviour
     {
         GameObject anker = GameObject.Find("Scaler");
         float elapsed = 0f;
-        Vector3 originalCamPos = anker.transform.localPosition;
+        Vector3 originalPos = anker.transform.localPosition;
 
         while (elapsed < duration)
         {
@@ -504,12 +504,12 @@ public class gameCenterController : MonoBehaviour
             x *= magnitude * damper;
             y *= magnitude * damper;
 
-            anker.transform.localPosition = new Vector3(originalCamPos.x + x, originalCamPos.y + y, originalCamPos.z);
+            anker.transform.localPosition = new Vector3(originalPos.x + x, originalPos.y + y, originalPos.z);
 
             yield return null;
         }
 
-        anker.transform.localPosition = originalCamPos;
+        anker.transform.localPosition = originalPos;
     }
 
     /// <summary>
@@ -597,7 +597,7 @@ public class gameCenterController : MonoBehaviour
                         dragDirectionSet = false;
                         // The release test compares the end X with the start X, not with the list
                         // offset.
-                        float mouseMovedFor = gesture.Position.x;
+                        float mouseEndX = gesture.Position.x;
 
                         if (dragDirection != "empty")
                         {
@@ -609,7 +609,7 @@ public class gameCenterController : MonoBehaviour
                             {
                                 case "right":
 
-                                    if (mouseMovedFor > mouseStartX + swipeLenght)
+                                    if (mouseEndX > mouseStartX + swipeLenght)
                                     {
                                         // At the first or last glass a valid swipe only snaps
                                         // back, which keeps activeItem within 0..5.
@@ -629,7 +629,7 @@ public class gameCenterController : MonoBehaviour
                                     }
                                     break;
                                 case "left":
-                                    if (mouseMovedFor < mouseStartX - swipeLenght)
+                                    if (mouseEndX < mouseStartX - swipeLenght)
                                     {
                                         if (activeItem < moveListXPos.Length - 1)
                                         {
@@ -711,13 +711,13 @@ public class gameCenterController : MonoBehaviour
             // after a right swipe.
             foreach (GameObject glass in glasses)
             {
-                int dir = 5;
+                int punchZ = 5;
                 if (dragDirection == "right")
                 {
-                    dir *= -1;
+                    punchZ *= -1;
                 }
 
-                iTween.PunchRotation(glass, iTween.Hash("z", dir, "islocal", true, "time", 0.6f));
+                iTween.PunchRotation(glass, iTween.Hash("z", punchZ, "islocal", true, "time", 0.6f));
             }
 
             HideAllBanners();
@@ -1457,8 +1457,7 @@ public class gameCenterController : MonoBehaviour
                         {
                             if (highscoreType == "normalMode" || highscoreType == "constructedMode")
                             {
-                                string scoreRaw = score.LongScore.ToString();
-                                string longScore = scoreRaw.Replace(",", string.Empty);
+                                string longScore = score.LongScore.ToString().Replace(",", string.Empty);
                                 if (longScore.Length < 19 || longScore.StartsWith("-"))
                                 {
                                     continue;

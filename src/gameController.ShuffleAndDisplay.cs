@@ -207,7 +207,7 @@ public partial class gameController : MonoBehaviour {
 		float elapsed = 0.0f;
 		canShake = false;
 
-		Vector3 originalCamPos = anker.transform.localPosition;
+		Vector3 originalPos = anker.transform.localPosition;
 
 		while (elapsed < duration) {
 
@@ -224,13 +224,13 @@ public partial class gameController : MonoBehaviour {
 			x *= magnitude * damper;
 			y *= magnitude * damper;
 			
-			anker.transform.localPosition = new Vector3(originalCamPos.x + x, originalCamPos.y + y, originalCamPos.z);
+			anker.transform.localPosition = new Vector3(originalPos.x + x, originalPos.y + y, originalPos.z);
 			yield return null;
 		}
 		
 			 // Restoring the exact rest position removes the last random offset before the next
 			 // shake is allowed.
-			 anker.transform.localPosition = originalCamPos;
+			 anker.transform.localPosition = originalPos;
 			canShake = true;
 		}
 	}

@@ -319,26 +319,25 @@ public class startController : MonoBehaviour {
 		
 		if (www.error == null)
 		{
-			string json = www.text;							
-			var dict = MiniJSON.Json.Deserialize(json) as Dictionary<string, object>;									
+			var response = MiniJSON.Json.Deserialize(www.text) as Dictionary<string, object>;									
 			
 			List<object> dataList = new List<object>();
-			object val;
+			object messageValue;
 			
-			if(dict.TryGetValue("message", out val))
+			if(response.TryGetValue("message", out messageValue))
 			{
-				dataList = (List<object>)val;
+				dataList = (List<object>)messageValue;
 			}
 			
 			if(dataList.Count > 0)
 			{
 				foreach (object data in dataList) 
 				{
-					var test = (Dictionary<string, object>)data;
+					var messageEntry = (Dictionary<string, object>)data;
 					
-					foreach(object data2 in (List<object>)test["data"])
+					foreach(object dataItem in (List<object>)messageEntry["data"])
 					{					
-						var test2 = (Dictionary<string, object>)data2;
+						var announcement = (Dictionary<string, object>)dataItem;
 						
 						// On the very first check only the date is stored and nothing is shown.
 						// After that, a message appears only when the date differs from the stored
@@ -346,16 +345,16 @@ public class startController : MonoBehaviour {
 						// each announcement is shown at most once.
 						if(ObscuredPrefs.GetString("lastCheckedTime") == string.Empty)
 						{
-							ObscuredPrefs.SetString("lastCheckedTime", (string)test2["date"]);
+							ObscuredPrefs.SetString("lastCheckedTime", (string)announcement["date"]);
 							ObscuredPrefs.Save();
-						} else if(ObscuredPrefs.GetString("lastCheckedTime") != (string)test2["date"])
+						} else if(ObscuredPrefs.GetString("lastCheckedTime") != (string)announcement["date"])
 						{												
-							ObscuredPrefs.SetString("lastCheckedTime", (string)test2["date"]);
+							ObscuredPrefs.SetString("lastCheckedTime", (string)announcement["date"]);
 							ObscuredPrefs.Save();
 							
-							if((string)test2["message"] != "empty")
+							if((string)announcement["message"] != "empty")
 							{
-								StartCoroutine(CoDisplayMessage((string)test2["message"]));
+								StartCoroutine(CoDisplayMessage((string)announcement["message"]));
 							}
 						}
 					}
@@ -638,10 +637,10 @@ public class startController : MonoBehaviour {
 		
 		if (lizzardShadow) 
 		{
-			tk2dSprite GetBatSprite = lizzardShadow.GetComponent<tk2dSprite>();
-			HOTween.To (GetBatSprite, 3, 
+			tk2dSprite lizzardSprite = lizzardShadow.GetComponent<tk2dSprite>();
+			HOTween.To (lizzardSprite, 3, 
 				new TweenParms ()
-				    .Prop ("color", new Color(GetBatSprite.color.r, GetBatSprite.color.g, GetBatSprite.color.b, 0))
+				    .Prop ("color", new Color(lizzardSprite.color.r, lizzardSprite.color.g, lizzardSprite.color.b, 0))
 					.Ease (EaseType.EaseOutQuad)
 			);
 		}
@@ -672,10 +671,10 @@ public class startController : MonoBehaviour {
 			
 			if (foxShadow) 
 			{
-				tk2dSprite GetFoxSprite = foxShadow.GetComponent<tk2dSprite>();
-				HOTween.To (GetFoxSprite, 3, 
+				tk2dSprite foxSprite = foxShadow.GetComponent<tk2dSprite>();
+				HOTween.To (foxSprite, 3, 
 				            new TweenParms ()
-				            .Prop ("color", new Color(GetFoxSprite.color.r, GetFoxSprite.color.g, GetFoxSprite.color.b, 0))
+				            .Prop ("color", new Color(foxSprite.color.r, foxSprite.color.g, foxSprite.color.b, 0))
 				            .Ease (EaseType.EaseOutQuad)
 				            );
 			}
