@@ -8,7 +8,7 @@ public class androidAdsManager : MonoBehaviour
 	{
 		// Kept across scene loads together with the Chartboost instance created next.
 		DontDestroyOnLoad (gameObject);
-		GameObject prefabInstance = Instantiate (Resources.Load ("Chartboost")) as GameObject;
+		Instantiate (Resources.Load ("Chartboost"));
 	}
 
 	void Start ()

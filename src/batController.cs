@@ -30,12 +30,12 @@ public class batController : MonoBehaviour {
 	
 	public void Active() {
 		batAnimation.gotoAndStop("active");
-		MovieClip batAnim = batAnimation.getChildByName<MovieClip>("batActive");
-		batAnim.gotoAndPlay(1);
+		MovieClip batActive = batAnimation.getChildByName<MovieClip>("batActive");
+		batActive.gotoAndPlay(1);
 		
 		if(GameObject.Find("GameScene")) {
-			MovieClip batIdleIcon = batAnim.getChildByName<MovieClip>("icon");
-			batIdleIcon.gotoAndStop("pause");
+			MovieClip batActiveIcon = batActive.getChildByName<MovieClip>("icon");
+			batActiveIcon.gotoAndStop("pause");
 		}
 	}
 	

@@ -14,38 +14,38 @@ public class builderCardItemController : MonoBehaviour {
 	
 	public void Setup() {
 		string iconSprite = string.Empty;
-		// iconBlack is the chosen tint: white for monster, sword and shield, red for potion and
+		// iconColor is the chosen tint: white for monster, sword and shield, red for potion and
 		// coin, black for any other type.
-		Color32 iconBlack = new Color32(0, 0, 0, 255);
+		Color32 iconColor = new Color32(0, 0, 0, 255);
 		Color32 iconWhite = new Color32(255, 255, 255, 255);
 		Color32 iconRed = new Color32(184, 71, 67, 255);
 		switch(type) {
 			case "monster":
 				iconSprite = "M";
-				iconBlack = iconWhite;
+				iconColor = iconWhite;
 				break;
 			case "sword":
 				iconSprite = "S";
-				iconBlack = iconWhite;
+				iconColor = iconWhite;
 				break;
 			case "shield":
 				iconSprite = "C";
-				iconBlack = iconWhite;
+				iconColor = iconWhite;
 				break;
 			case "potion":
 				iconSprite = "H";
-				iconBlack = iconRed;
+				iconColor = iconRed;
 				break;
 			case "coin":
 				iconSprite = "D";
-				iconBlack = iconRed;
+				iconColor = iconRed;
 				break;
 		}
 		valueText.GetComponent<tk2dTextMesh>().text = value.ToString();
 		valueText.GetComponent<tk2dTextMesh>().Commit();
-		valueText.GetComponent<tk2dTextMesh>().color = iconBlack;
+		valueText.GetComponent<tk2dTextMesh>().color = iconColor;
 		icon.GetComponent<tk2dSprite>().SetSprite(iconSprite);
-		icon.GetComponent<tk2dSprite>().color = iconBlack;
+		icon.GetComponent<tk2dSprite>().color = iconColor;
 		
 		// The button sends "Remove" to this object by message, which reaches the private Remove
 		// method.

@@ -202,17 +202,17 @@ public class constructedController : MonoBehaviour {
 	/// Fades the text out over 0.2 s, swaps in the card description, then fades it back in.
 	/// </summary>
 	IEnumerator CoShowCardText(string cardType) {
-		tk2dTextMesh cardTextSprite = cardText.GetComponent<tk2dTextMesh>();
+		tk2dTextMesh cardTextMesh = cardText.GetComponent<tk2dTextMesh>();
 		float hideTime = 0.2f;
 
-		HOTween.To(cardTextSprite, hideTime, new TweenParms().Prop("color", new Color(cardTextSprite.color.r, cardTextSprite.color.g, cardTextSprite.color.b, 0)));
+		HOTween.To(cardTextMesh, hideTime, new TweenParms().Prop("color", new Color(cardTextMesh.color.r, cardTextMesh.color.g, cardTextMesh.color.b, 0)));
 
 		yield return new WaitForSeconds(hideTime);
 
 		cardText.GetComponent<tk2dTextMesh>().text = LanguageManager.GetText("specialcarddescription." + cardType);
 		cardText.GetComponent<tk2dTextMesh>().Commit();
 
-		HOTween.To(cardTextSprite, hideTime, new TweenParms().Prop("color", new Color(cardTextSprite.color.r, cardTextSprite.color.g, cardTextSprite.color.b, 1)));
+		HOTween.To(cardTextMesh, hideTime, new TweenParms().Prop("color", new Color(cardTextMesh.color.r, cardTextMesh.color.g, cardTextMesh.color.b, 1)));
 
 		// Set only after a description is shown, so a finger-up restores the default text once and
 		// never interrupts a plain tap.
@@ -223,17 +223,17 @@ public class constructedController : MonoBehaviour {
 		// The flag is cleared first, so repeated finger-up events in a row start only one fade.
 		if(canResetCardText) {
 			canResetCardText = false;
-			tk2dTextMesh cardTextSprite = cardText.GetComponent<tk2dTextMesh>();
+			tk2dTextMesh cardTextMesh = cardText.GetComponent<tk2dTextMesh>();
 			float hideTime = 0.2f;
 
-			HOTween.To(cardTextSprite, hideTime, new TweenParms().Prop("color", new Color(cardTextSprite.color.r, cardTextSprite.color.g, cardTextSprite.color.b, 0)));
+			HOTween.To(cardTextMesh, hideTime, new TweenParms().Prop("color", new Color(cardTextMesh.color.r, cardTextMesh.color.g, cardTextMesh.color.b, 0)));
 
 			yield return new WaitForSeconds(hideTime);
 	
 			cardText.GetComponent<tk2dTextMesh>().text = LanguageManager.GetText("constructed.cardInfo");
 			cardText.GetComponent<tk2dTextMesh>().Commit();
 
-			HOTween.To(cardTextSprite, hideTime, new TweenParms().Prop("color", new Color(cardTextSprite.color.r, cardTextSprite.color.g, cardTextSprite.color.b, 1)));
+			HOTween.To(cardTextMesh, hideTime, new TweenParms().Prop("color", new Color(cardTextMesh.color.r, cardTextMesh.color.g, cardTextMesh.color.b, 1)));
 		}
 	}
 
@@ -275,8 +275,8 @@ public class constructedController : MonoBehaviour {
 		string[] specialCardsUnlocked = (CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("specialCardUnlocked")).Split(',');
 		List<string> specialCardsSelected = (CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("specialCardsSelected")).Split(',').ToList();
 
-		int xPos = -280;
-		int yPos = 183;
+		int cardY = -280;
+		int cardX = 183;
 		int x = 0;
 		
 		// Locked types are skipped, so their listItems entries stay null; RemoveCard indexes
@@ -286,9 +286,9 @@ public class constructedController : MonoBehaviour {
 				//card
 				GameObject card = Instantiate(Resources.Load("constructedCard")) as GameObject;
 				card.transform.parent = content.transform;
-				// Note the swapped use: yPos is the local x. It starts at 183 and grows by 336 for
-				// each unlocked card (183, 519, 855, …), while xPos stays fixed at -280 as y.
-				card.transform.localPosition = new Vector3(yPos,xPos, -1);
+				// cardX starts at 183 and grows by 336 for each unlocked card (183, 519, 855, …), while
+				// cardY stays fixed at -280.
+				card.transform.localPosition = new Vector3(cardX,cardY, -1);
 				card.transform.localScale = new Vector3(1,1,1); 
 
 				listItems[i] = card;
@@ -296,7 +296,7 @@ public class constructedController : MonoBehaviour {
 				//cardbg
 				GameObject cardBg = Instantiate(Resources.Load("constructedCardBg")) as GameObject;
 				cardBg.transform.parent = content.transform;
-				cardBg.transform.localPosition = new Vector3(yPos,xPos, 0);
+				cardBg.transform.localPosition = new Vector3(cardX,cardY, 0);
 				cardBg.transform.localScale = new Vector3(1,1,1); 
 
 				card.GetComponent<cardData>().cardType = specialCards[i];
@@ -311,7 +311,7 @@ public class constructedController : MonoBehaviour {
 					}
 				}
 				x += 1;
-				yPos = yPos + 336;
+				cardX = cardX + 336;
 			}
 		}
 		
@@ -331,10 +331,10 @@ public class constructedController : MonoBehaviour {
 	public int GetNextHighestSortLayer() {
 		GameObject[] cards = GameObject.FindGameObjectsWithTag("card");
 		int nextHighestSortLayer = 20;
-		foreach(GameObject newCard in cards) {
-			if(newCard.GetComponent<tk2dSprite>()) {
-				if(newCard.GetComponent<tk2dSprite>().SortingOrder + 6 > nextHighestSortLayer) {
-					nextHighestSortLayer = newCard.GetComponent<tk2dSprite>().SortingOrder + 6;
+		foreach(GameObject card in cards) {
+			if(card.GetComponent<tk2dSprite>()) {
+				if(card.GetComponent<tk2dSprite>().SortingOrder + 6 > nextHighestSortLayer) {
+					nextHighestSortLayer = card.GetComponent<tk2dSprite>().SortingOrder + 6;
 				}
 			}
 		}
@@ -509,7 +509,7 @@ public class constructedController : MonoBehaviour {
 				bool slotselected = false;
 				GameObject slot = null;
 				// slotselected keeps the first free slot, so cards fill the lowest free index.
-				for(int i = 0; i < 5; i++) {
+				for(int i = 0; i < cardSlots.Length; i++) {
 					if(cardSlots[i].GetComponent<constructedSlotController>().slotFree && !slotselected) {
 						slotselected = true;
 						slot = cardSlots[i];
@@ -524,7 +524,7 @@ public class constructedController : MonoBehaviour {
 				card.GetComponent<cardData>().FadeOut(false);
 				Destroy(card.GetComponent<BoxCollider>());
 
-				StartCoroutine(Shake((int)8, 0.2f));
+				StartCoroutine(Shake(8, 0.2f));
 			
 				GameObject particle = Instantiate(Resources.Load("specialParticle")) as GameObject;
 				// The particle takes the card's position through parenting, then moves to "Layout"
@@ -579,7 +579,7 @@ public class constructedController : MonoBehaviour {
 				
 		ResetSortingLayers();
 
-		StartCoroutine(Shake((int)8, 0.2f));
+		StartCoroutine(Shake(8, 0.2f));
 	}
 
 	IEnumerator CoParticle(GameObject card) {

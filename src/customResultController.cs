@@ -38,10 +38,10 @@ public class customResultController : MonoBehaviour {
 			cardIcons[i].GetComponent<tk2dSprite>().SetSprite(specialCardTypes.cardTypes[specialCardsUsed[i]]);
 		}
 
-		topText.GetComponent<tk2dTextMesh>().text = (string)ObscuredPrefs.GetString("dungeonName");
+		topText.GetComponent<tk2dTextMesh>().text = ObscuredPrefs.GetString("dungeonName");
 		topText.GetComponent<tk2dTextMesh>().Commit();
 
-		idText.GetComponent<tk2dTextMesh>().text = (string)ObscuredPrefs.GetString("dungeonID");
+		idText.GetComponent<tk2dTextMesh>().text = ObscuredPrefs.GetString("dungeonID");
 		idText.GetComponent<tk2dTextMesh>().Commit();
  
 		if(result=="win") {
@@ -80,7 +80,7 @@ public class customResultController : MonoBehaviour {
 		int gold = GC.gold;
 		string imageString = "?gold=";
 		imageString += GC.gold.ToString();
-		imageString += "&dungeonID="+(string)ObscuredPrefs.GetString("dungeonID");
+		imageString += "&dungeonID="+ObscuredPrefs.GetString("dungeonID");
 		imageString += "&result="+result;
 		string url = "http://www.studio.example/CardCrawlTwitterImageMerchant/index.php"+imageString;
 		WWW www = new WWW(url);
@@ -91,17 +91,17 @@ public class customResultController : MonoBehaviour {
 			int imgWidth = www.texture.width;
 			string msg = string.Empty;
 			string platform = "iOS";
-			if((bool)ObscuredPrefs.GetBool("isAmazon")) {
+			if(ObscuredPrefs.GetBool("isAmazon")) {
 				platform = "Amazon";
 			} else {
 				platform = "Android";
 			}
 
 			if(result=="win") {
-				msg = "I survived and collected "+gold+" gold in a Merchant Deck ("+(string)ObscuredPrefs.GetString("dungeonID")+") for @CardCrawl";
+				msg = "I survived and collected "+gold+" gold in a Merchant Deck ("+ObscuredPrefs.GetString("dungeonID")+") for @CardCrawl";
 			}
 			else {
-				msg = "I died and collected "+gold+" gold in a Merchant Deck ("+(string)ObscuredPrefs.GetString("dungeonID")+") for @CardCrawl";
+				msg = "I died and collected "+gold+" gold in a Merchant Deck ("+ObscuredPrefs.GetString("dungeonID")+") for @CardCrawl";
 			}
 
 			if(imgHeight==8 && imgWidth==8) {
@@ -150,7 +150,7 @@ public class customResultController : MonoBehaviour {
 	} 
 	IEnumerator CoCheckLike() {
 		btnLike.GetComponent<BoxCollider>().enabled = false;
-		string url = "http://www.studio.example/CardCrawl/dungeons/checkLike.php?dungeonID="+(string)ObscuredPrefs.GetString("dungeonID")+"&playerID="+(string)ObscuredPrefs.GetString("ID");
+		string url = "http://www.studio.example/CardCrawl/dungeons/checkLike.php?dungeonID="+ObscuredPrefs.GetString("dungeonID")+"&playerID="+ObscuredPrefs.GetString("ID");
 
 		WWW www = new WWW(url);
 		yield return www;
@@ -169,7 +169,7 @@ public class customResultController : MonoBehaviour {
 	}
 	IEnumerator CoLike() {
 		btnLike.GetComponent<BoxCollider>().enabled = false;
-		string url = "http://www.studio.example/CardCrawl/dungeons/like.php?dungeonID="+(string)ObscuredPrefs.GetString("dungeonID")+"&playerID="+(string)ObscuredPrefs.GetString("ID");
+		string url = "http://www.studio.example/CardCrawl/dungeons/like.php?dungeonID="+ObscuredPrefs.GetString("dungeonID")+"&playerID="+ObscuredPrefs.GetString("ID");
 
 		WWW www = new WWW(url);
 		yield return www;
@@ -182,7 +182,7 @@ public class customResultController : MonoBehaviour {
 		
 	}
 	public void Close() {
-		if((bool)ObscuredPrefs.GetBool("music")) {
+		if(ObscuredPrefs.GetBool("music")) {
 			GameObject.Find("TaverneAtmo").GetComponent<sharedAudio>().FadeIn();
 			GameObject.Find("MusicGame").GetComponent<sharedAudio>().FadeTo(0.0f);
 		}
@@ -238,7 +238,7 @@ public class customResultController : MonoBehaviour {
 		}
 	}
 	IEnumerator CoLoadScores() {
-		string url = "http://www.studio.example/CardCrawl/dungeons/getPlayerScoreForDungeon.php?dungeonID="+(string)ObscuredPrefs.GetString("dungeonID")+"&playerID="+(string)ObscuredPrefs.GetString("ID");
+		string url = "http://www.studio.example/CardCrawl/dungeons/getPlayerScoreForDungeon.php?dungeonID="+ObscuredPrefs.GetString("dungeonID")+"&playerID="+ObscuredPrefs.GetString("ID");
 		WWW www = new WWW(url);
 		yield return www;
 		if(www.text=="empty" || string.IsNullOrEmpty(www.text)) {
@@ -279,11 +279,10 @@ public class customResultController : MonoBehaviour {
 		}
 	}
 	IEnumerator CoDisplayHighscore() {
-		string url = "http://www.studio.example/CardCrawl/dungeons/getHighscoreForDungeon.php?dungeonID="+(string)ObscuredPrefs.GetString("dungeonID");
+		string url = "http://www.studio.example/CardCrawl/dungeons/getHighscoreForDungeon.php?dungeonID="+ObscuredPrefs.GetString("dungeonID");
 		WWW www = new WWW(url);
 		yield return www;
-		string scoreJson = www.text;
-		var dict = Json.Deserialize(scoreJson) as Dictionary<string,object>;
+		var dict = Json.Deserialize(www.text) as Dictionary<string,object>;
 		if(www.text!="error" && dict != null) {
 			errorText.SetActive(false);
 			List<object> scoreList = new List<object>();
@@ -295,10 +294,10 @@ public class customResultController : MonoBehaviour {
 			int y = 0;
 			int rank = 1;
 			if(scoreList.Count>0) {
-				foreach(object key in scoreList) {
-					var keyData = (Dictionary<string, object>)key;
-					foreach(object scoreKey in (List<object>)keyData["score"]) {
-						var scoreData = (Dictionary<string, object>)scoreKey;
+				foreach(object highscoreEntry in scoreList) {
+					var highscoreData = (Dictionary<string, object>)highscoreEntry;
+					foreach(object scoreEntry in (List<object>)highscoreData["score"]) {
+						var scoreData = (Dictionary<string, object>)scoreEntry;
 						string playerName = (string)scoreData["playerName"];
 						int score = int.Parse((string)scoreData["score"]);
 						string cards = (string)scoreData["cards"];

@@ -28,14 +28,14 @@ public class customScoreItemController : MonoBehaviour {
 
         // cards must hold at least five comma-separated integers that index
         // specialCardTypes.cardTypes, or parsing throws and the row stays half set.
-        string[] cardarray = cards.Split(',');
-		int[] cardArray = new int[5];
+        string[] cardParts = cards.Split(',');
+		int[] cardIds = new int[5];
 		for (int i = 0; i < 5; i++) {
-			cardArray[i] = int.Parse(cardarray[i]);
+			cardIds[i] = int.Parse(cardParts[i]);
 		}
 
 		for (int j = 0; j < 5; j++) {
-			cardIcons[j].GetComponent<tk2dSprite>().SetSprite(specialCardTypes.cardTypes[cardArray[j]]);
+			cardIcons[j].GetComponent<tk2dSprite>().SetSprite(specialCardTypes.cardTypes[cardIds[j]]);
 		}
 	}
 

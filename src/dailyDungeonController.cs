@@ -71,26 +71,25 @@ public class dailyDungeonController : MonoBehaviour {
 		if (InternetConnectivity) {
 			
 			string url = "http://www.melnorix.example/time";
-			WWW servertime = new WWW (url);
+			WWW timeRequest = new WWW (url);
 
-			yield return servertime;
+			yield return timeRequest;
 			
-			if (servertime.error == null) {
+			if (timeRequest.error == null) {
 				bool error = true;
-				if (servertime.text.Length != 0)
+				if (timeRequest.text.Length != 0)
 				{
-					char first = servertime.text[0];
-					string firstChar = first.ToString();
+					string firstChar = timeRequest.text[0].ToString();
 					if(firstChar == "0" || firstChar == "1" || firstChar == "2" || firstChar == "3" || firstChar == "4" || firstChar == "5" || firstChar == "6" || firstChar == "7" || firstChar == "8" || firstChar == "9")
 					{
 						error = false;
 					}
 				}
-				if (!error && servertime.error == null  && servertime.text.Length != 0 && GameObject.Find("StartScene")) {
+				if (!error && timeRequest.error == null  && timeRequest.text.Length != 0 && GameObject.Find("StartScene")) {
 					fixedDailyTime = new DateTime();
 					serverTime = new DateTime();
 					
-					serverTime = DateTime.ParseExact(servertime.text, "ddMMyyyyHHmmss", null);
+					serverTime = DateTime.ParseExact(timeRequest.text, "ddMMyyyyHHmmss", null);
 					
 					if(ObscuredPrefs.GetString("fixedDailyTime") != string.Empty)
 					{
@@ -296,10 +295,10 @@ public class dailyDungeonController : MonoBehaviour {
 	
 	private IEnumerator CoLoadHighscore()
 	{
-		GameObject resultMenu = Instantiate(Resources.Load("dailyHighscoreMenu")) as GameObject;
-		resultMenu.transform.parent = GameObject.Find("Tavern").transform;
-		resultMenu.transform.localScale = new Vector3(1,1,1);
-		resultMenu.GetComponent<dailyHighscoreController>().StartResult();
+		GameObject highscoreMenu = Instantiate(Resources.Load("dailyHighscoreMenu")) as GameObject;
+		highscoreMenu.transform.parent = GameObject.Find("Tavern").transform;
+		highscoreMenu.transform.localScale = new Vector3(1,1,1);
+		highscoreMenu.GetComponent<dailyHighscoreController>().StartResult();
 		
 		yield return null;
 	}
@@ -404,8 +403,7 @@ public class dailyDungeonController : MonoBehaviour {
 			yield return www;
 			
 			if (www.error == null) {
-				string idString = www.text;
-				string newIdString = Regex.Replace (idString, @"\s+", string.Empty);
+				string newIdString = Regex.Replace (www.text, @"\s+", string.Empty);
 				ObscuredPrefs.SetString ("ID", newIdString);
 				ObscuredPrefs.SetBool ("hasID", true);
 				ObscuredPrefs.Save ();
@@ -460,7 +458,7 @@ public class dailyDungeonController : MonoBehaviour {
 	
 	private void LoadOverlay()
 	{
-		overlay = (GameObject)Instantiate(Resources.Load ("Overlay")) as GameObject;
+		overlay = (GameObject)Instantiate(Resources.Load ("Overlay"));
 		overlay.transform.parent = GameObject.Find ("StartScene").transform.FindChild ("tk2dCamera").transform.FindChild ("Anchor (UpperCenter)").transform;
 		overlay.transform.localPosition = new Vector3 (0, 0, -2);
 		tk2dSlicedSprite overlayComp = overlay.GetComponent<tk2dSlicedSprite> ();

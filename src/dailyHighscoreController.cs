@@ -64,16 +64,15 @@ public class dailyHighscoreController : MonoBehaviour {
 		}
         if (InternetConnectivity) {
             string url = "http://www.gamebackend.example/time";
-            WWW servertime = new WWW(url);
-            yield return servertime;
-            print(servertime.text);
+            WWW timeRequest = new WWW(url);
+            yield return timeRequest;
+            print(timeRequest.text);
 
-            if (servertime.error == null) {
+            if (timeRequest.error == null) {
                 bool error = true;
                 string firstChar = string.Empty;
-                if (servertime.text.Length != 0) {
-                    var first = servertime.text[0];
-                    firstChar = first.ToString();
+                if (timeRequest.text.Length != 0) {
+                    firstChar = timeRequest.text[0].ToString();
                 }
                 // Only a reply starting with a digit counts as a time value; an empty reply leaves
                 // firstChar empty and falls to the default error branch.
@@ -115,11 +114,11 @@ public class dailyHighscoreController : MonoBehaviour {
                 
                 // The menu only opens while an object named TrophyScene exists; otherwise the
                 // error popup is shown even when the time request succeeded.
-                if (!error && servertime.error == null && servertime.text.Length!=0 &&  GameObject.Find("TrophyScene")){//If success
+                if (!error && timeRequest.error == null && timeRequest.text.Length!=0 &&  GameObject.Find("TrophyScene")){//If success
                     // The time text must be exactly 14 digits in day, month, year, hour, minute,
                     // second order; the earlier digit check only looks at the first character, so
                     // ParseExact still throws on anything else.
-                    serverTime = DateTime.ParseExact(servertime.text, "ddMMyyyyHHmmss", null);  
+                    serverTime = DateTime.ParseExact(timeRequest.text, "ddMMyyyyHHmmss", null);  
                     topText.GetComponent<tk2dTextMesh>().text = LanguageManager.GetText("result.topText");
                     topText.GetComponent<tk2dTextMesh>().Commit();
                     timeText.GetComponent<tk2dTextMesh>().text = serverTime.ToString("dd/MM/yyyy");
@@ -235,8 +234,8 @@ public class dailyHighscoreController : MonoBehaviour {
         // destroyed.
         yield return new WaitForSeconds(0.6f);
         GameObject[] buttons = GameObject.FindGameObjectsWithTag("button");
-        foreach (GameObject buttonToDisable in buttons) {
-            buttonToDisable.GetComponent<BoxCollider>().enabled = true;
+        foreach (GameObject buttonToEnable in buttons) {
+            buttonToEnable.GetComponent<BoxCollider>().enabled = true;
         }
         Destroy(gameObject);
     }
@@ -300,14 +299,14 @@ public class dailyHighscoreController : MonoBehaviour {
         bool highscoresEmpty=false;
         if (www.error == null) {
             Dictionary<string, object> dict = Json.Deserialize(www.text) as Dictionary<string, object>;
-            List<object> allUsersPlayingApp = new List<object>();
+            List<object> scoreEntries = new List<object>();
             
             object allData;
             if (dict.TryGetValue("highscores", out allData)) {
-                allUsersPlayingApp= (List<object>)allData;
+                scoreEntries= (List<object>)allData;
             }
             
-            if(allUsersPlayingApp.Count>0){
+            if(scoreEntries.Count>0){
                 errorText.GetComponent<tk2dTextMesh>().text = string.Empty;
                 errorText.GetComponent<tk2dTextMesh>().Commit();
                 int xPos = 84;
@@ -315,20 +314,20 @@ public class dailyHighscoreController : MonoBehaviour {
                 int rank = 1;
                 bool anyEntryVisible=false;
                 GameObject lastDivider=null;
-                foreach(object key in allUsersPlayingApp){
-                    Dictionary<string,object> keyData =(Dictionary<string, object>) key;
+                foreach(object entry in scoreEntries){
+                    Dictionary<string,object> entryData =(Dictionary<string, object>) entry;
                     // Only winning entries get a row, and the shown rank counts winners only, not
                     // every entry in the reply.
-                    if((string)keyData["result"]=="win"){
+                    if((string)entryData["result"]=="win"){
                         GameObject listItem = Instantiate(Resources.Load("dailyResultListItem")) as GameObject;
                         listItem.transform.parent = content.transform;
                         listItem.transform.localScale = new Vector3(1f, 1f, 1f);
                         listItem.transform.localPosition = new Vector3(xPos, yPos, 0f);  
                         listItem.transform.FindChild("userRank").GetComponent<tk2dTextMesh>().text = rank.ToString(); 
                         listItem.transform.FindChild("userRank").GetComponent<tk2dTextMesh>().Commit();
-                        listItem.transform.FindChild("userScore").GetComponent<tk2dTextMesh>().text = (string)keyData["score"];  
+                        listItem.transform.FindChild("userScore").GetComponent<tk2dTextMesh>().text = (string)entryData["score"];  
                         listItem.transform.FindChild("userScore").GetComponent<tk2dTextMesh>().Commit();
-                        listItem.transform.FindChild("userName").GetComponent<tk2dTextMesh>().text = (string)keyData["username"];  
+                        listItem.transform.FindChild("userName").GetComponent<tk2dTextMesh>().text = (string)entryData["username"];  
                         listItem.transform.FindChild("userName").GetComponent<tk2dTextMesh>().Commit();
                         lastDivider=listItem.transform.FindChild("divider").gameObject;
                         // Rows step down by 130 units, so three winners sit at y 0, -130 and -260.
@@ -371,31 +370,31 @@ public class dailyHighscoreController : MonoBehaviour {
                 yield return www;
                 if(www.error == null) {
                     dict = Json.Deserialize(www.text) as Dictionary<string, object>;
-                    allUsersPlayingApp = new List<object>();
+                    scoreEntries = new List<object>();
                     
                     if (dict.TryGetValue("playerScore", out allData)) {
-                        allUsersPlayingApp= (List<object>)allData;
+                        scoreEntries= (List<object>)allData;
                     }
                     
-                    if(allUsersPlayingApp.Count>0){
+                    if(scoreEntries.Count>0){
                         // Each entry overwrites the same labels, so if several come back the last
                         // one is what stays on screen.
-                        foreach(object key in allUsersPlayingApp){
-                            Dictionary<string,object> keyData =(Dictionary<string, object>) key;
+                        foreach(object entry in scoreEntries){
+                            Dictionary<string,object> entryData =(Dictionary<string, object>) entry;
                             stateText.GetComponent<tk2dTextMesh>().text = string.Empty;
                             stateText.GetComponent<tk2dTextMesh>().Commit();
                             // Any result other than "win" shows the died message and keeps the
                             // own-score row hidden.
-                            if((string)keyData["result"]!="win"){
+                            if((string)entryData["result"]!="win"){
                                 stateText.GetComponent<tk2dTextMesh>().text = LanguageManager.GetText("trophy.daily.died");
                                 stateText.GetComponent<tk2dTextMesh>().Commit();
                             }else{
                                 userScoreItem.SetActive(true);
-                                userRank.GetComponent<tk2dTextMesh>().text=(string)keyData["rank"];  
+                                userRank.GetComponent<tk2dTextMesh>().text=(string)entryData["rank"];  
                                 userRank.GetComponent<tk2dTextMesh>().Commit();
-                                userScore.GetComponent<tk2dTextMesh>().text=(string)keyData["score"];  
+                                userScore.GetComponent<tk2dTextMesh>().text=(string)entryData["score"];  
                                 userScore.GetComponent<tk2dTextMesh>().Commit();
-                                userName.GetComponent<tk2dTextMesh>().text=(string)keyData["username"];  
+                                userName.GetComponent<tk2dTextMesh>().text=(string)entryData["username"];  
                                 userName.GetComponent<tk2dTextMesh>().Commit();
                             }
                         }

@@ -128,10 +128,10 @@ public class dailyResultController : MonoBehaviour
 			overlay = Instantiate(Resources.Load("loadOverlay")) as GameObject;
 			overlay.transform.parent=GameObject.Find("tk2dCamera/Anchor (UpperCenter)").transform;
 			overlay.transform.localPosition=new Vector3(0,0,-2);
-			tk2dSlicedSprite o=overlay.GetComponent<tk2dSlicedSprite>();
-			o.SortingOrder=99;
-			o.color=new Color32(0,0,0,0);
-			Holoville.HOTween.HOTween.To(o, 0.2f, new Holoville.HOTween.TweenParms().Prop("color", new Color(o.color.b,o.color.g,o.color.b,0.5f)));
+			tk2dSlicedSprite overlaySprite=overlay.GetComponent<tk2dSlicedSprite>();
+			overlaySprite.SortingOrder=99;
+			overlaySprite.color=new Color32(0,0,0,0);
+			Holoville.HOTween.HOTween.To(overlaySprite, 0.2f, new Holoville.HOTween.TweenParms().Prop("color", new Color(overlaySprite.color.b,overlaySprite.color.g,overlaySprite.color.b,0.5f)));
 		}
 	}
 	
@@ -141,8 +141,8 @@ public class dailyResultController : MonoBehaviour
 	
 	IEnumerator CoDisableLoadOverlay() {
 		if(overlay) {
-			tk2dSlicedSprite o=overlay.GetComponent<tk2dSlicedSprite>();
-			Holoville.HOTween.HOTween.To(o,0.2f, new Holoville.HOTween.TweenParms().Prop("color",new Color(o.color.b,o.color.g,o.color.b,0f)));
+			tk2dSlicedSprite overlaySprite=overlay.GetComponent<tk2dSlicedSprite>();
+			Holoville.HOTween.HOTween.To(overlaySprite,0.2f, new Holoville.HOTween.TweenParms().Prop("color",new Color(overlaySprite.color.b,overlaySprite.color.g,overlaySprite.color.b,0f)));
 			yield return new WaitForSeconds(0.2f);
 			Destroy(overlay);
 		}
@@ -238,14 +238,14 @@ public class dailyResultController : MonoBehaviour
 		yield return www;
 		bool highscoresEmpty=false;
 		if (www.error == null) {
-			List<object> allUsersPlayingApp = new List<object>();
+			List<object> scoreEntries = new List<object>();
 			Dictionary<string, object> dict = Json.Deserialize(www.text) as Dictionary<string, object>;
 			object allData;
 			if (dict.TryGetValue("highscores", out allData))
 			{
-				allUsersPlayingApp = (List<object>)allData;
+				scoreEntries = (List<object>)allData;
 			}
-			if(allUsersPlayingApp.Count>0) {
+			if(scoreEntries.Count>0) {
 				errorText.GetComponent<tk2dTextMesh>().text=string.Empty;
 				errorText.GetComponent<tk2dTextMesh>().Commit();
 				int xPos=84;
@@ -253,18 +253,18 @@ public class dailyResultController : MonoBehaviour
 				int rank=1;
 				bool anyEntryVisible=false;
 				GameObject lastDivider=null;
-				foreach(object item in allUsersPlayingApp) {
-					Dictionary<string, object> item2 = (Dictionary<string, object>) item;
-					if((string)item2["result"]=="win") {
+				foreach(object item in scoreEntries) {
+					Dictionary<string, object> entry = (Dictionary<string, object>) item;
+					if((string)entry["result"]=="win") {
 						GameObject listItem= Instantiate(Resources.Load("dailyResultListItem")) as GameObject;
 						listItem.transform.parent=content.transform;
 						listItem.transform.localScale=new Vector3(1f,1f,1f);
 						listItem.transform.localPosition=new Vector3(xPos,yPos,0f);
 						listItem.transform.FindChild("userRank").GetComponent<tk2dTextMesh>().text=rank.ToString();
 						listItem.transform.FindChild("userRank").GetComponent<tk2dTextMesh>().Commit();
-						listItem.transform.FindChild("userScore").GetComponent<tk2dTextMesh>().text=(string)item2["score"];
+						listItem.transform.FindChild("userScore").GetComponent<tk2dTextMesh>().text=(string)entry["score"];
 						listItem.transform.FindChild("userScore").GetComponent<tk2dTextMesh>().Commit();
-						listItem.transform.FindChild("userName").GetComponent<tk2dTextMesh>().text=(string)item2["username"];
+						listItem.transform.FindChild("userName").GetComponent<tk2dTextMesh>().text=(string)entry["username"];
 						listItem.transform.FindChild("userName").GetComponent<tk2dTextMesh>().Commit();
 						lastDivider=listItem.transform.FindChild("divider").gameObject;
 						yPos-=130;
@@ -303,25 +303,25 @@ public class dailyResultController : MonoBehaviour
 					
 					
 					dict = Json.Deserialize(www.text) as Dictionary<string, object>;
-					allUsersPlayingApp = new List<object>();
+					scoreEntries = new List<object>();
 					if (dict.TryGetValue("playerScore", out allData))
 					{
-						allUsersPlayingApp = (List<object>)allData;
+						scoreEntries = (List<object>)allData;
 					}
 					
-					foreach(object item in allUsersPlayingApp) {
-						Dictionary<string, object> item2 = (Dictionary<string, object>) item;
+					foreach(object item in scoreEntries) {
+						Dictionary<string, object> entry = (Dictionary<string, object>) item;
 						stateText.GetComponent<tk2dTextMesh>().text=string.Empty;
 						stateText.GetComponent<tk2dTextMesh>().Commit();
-						if((string)item2["result"]!="win") {
+						if((string)entry["result"]!="win") {
 							continue;
 						}
 						userScoreItem.SetActive(true);
-						userRank.GetComponent<tk2dTextMesh>().text=(string)item2["rank"];
+						userRank.GetComponent<tk2dTextMesh>().text=(string)entry["rank"];
 						userRank.GetComponent<tk2dTextMesh>().Commit();
-						userScore.GetComponent<tk2dTextMesh>().text=(string)item2["score"];
+						userScore.GetComponent<tk2dTextMesh>().text=(string)entry["score"];
 						userScore.GetComponent<tk2dTextMesh>().Commit();
-						userName.GetComponent<tk2dTextMesh>().text=(string)item2["username"];
+						userName.GetComponent<tk2dTextMesh>().text=(string)entry["username"];
 						userName.GetComponent<tk2dTextMesh>().Commit();
 					}
 				}

@@ -23,11 +23,11 @@ public class draftController : MonoBehaviour {
     void CreateDraftUI() {
         int ypos = 0;
         for (int i = 0; i < 3; i++) {
-            GameObject ui = Instantiate(Resources.Load("draftItem")) as GameObject;
-            ui.transform.parent = draftUI.transform;
-            ui.transform.localPosition = new Vector3(0, ypos, 0);
-            ui.GetComponent<draftItemController>().draftID = i;
-            ui.GetComponent<draftItemController>().Setup();
+            GameObject draftItem = Instantiate(Resources.Load("draftItem")) as GameObject;
+            draftItem.transform.parent = draftUI.transform;
+            draftItem.transform.localPosition = new Vector3(0, ypos, 0);
+            draftItem.GetComponent<draftItemController>().draftID = i;
+            draftItem.GetComponent<draftItemController>().Setup();
 
             // Slots stack downward 240 units apart.
             ypos -= 240;

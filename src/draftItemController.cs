@@ -22,10 +22,10 @@ public class draftItemController : MonoBehaviour {
             // The stored JSON must be an object, otherwise dict is null and TryGetValue throws.
             var dict = Json.Deserialize(jsonString) as Dictionary<string, object>;
 
-            object cubeListObject;
+            object draftObject;
             List<object> draft = new List<object>();
-            if (dict.TryGetValue("draft", out cubeListObject)) {
-                draft = (List<object>)cubeListObject;
+            if (dict.TryGetValue("draft", out draftObject)) {
+                draft = (List<object>)draftObject;
             }
             // Each entry overwrites totalCards, so the last entry's count is shown; totalCards
             // must be a string.

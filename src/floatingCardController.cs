@@ -31,8 +31,8 @@ public class floatingCardController : MonoBehaviour {
 		// Cards are removed from the end of the list, so the leftmost cards and their sorting
 		// orders stay put.
 		if (deckSize < cards.Count) {
-			int z = cards.Count - deckSize;
-			for (int j = 0; j < z; j++) {
+			int cardsToRemove = cards.Count - deckSize;
+			for (int j = 0; j < cardsToRemove; j++) {
 
 					Destroy (cards [cards.Count - 1]);
 					cards.RemoveAt (cards.Count - 1);
@@ -44,9 +44,9 @@ public class floatingCardController : MonoBehaviour {
 		else if (deckSize > cards.Count) {
 			// Negated difference gives the number of cards to add, e.g. 5 held and 8 wanted gives
 			// 3.
-			int z = cards.Count - deckSize;
-			z *= -1;
-			for(int i = 0; i < z; i ++){
+			int cardsToAdd = cards.Count - deckSize;
+			cardsToAdd *= -1;
+			for(int i = 0; i < cardsToAdd; i ++){
 				GameObject card = Instantiate(Resources.Load("floatingCard")) as GameObject;
 				card.transform.parent = gameObject.transform;
 				card.transform.localScale =  new Vector3(1, 1, 1);

@@ -33,18 +33,18 @@ public class gamecenterPopupController : MonoBehaviour {
 		// singular.
 		if (isStreak)
 		{
-			string days = string.Empty;
+			string gamesWord = string.Empty;
 			if (streak > 1)
 			{
-				days = LanguageManager.GetText("result.games");
+				gamesWord = LanguageManager.GetText("result.games");
 			}
 			else
 			{
-				days = LanguageManager.GetText("result.game");
+				gamesWord = LanguageManager.GetText("result.game");
 			}
 			// The ^ sequences are tk2d inline markup inside the text and must stay paired around
 			// the values.
-			goldText.GetComponent<tk2dTextMesh>().text = "^1$^0^2" + score + " in " + streak + " " + days + "^0";
+			goldText.GetComponent<tk2dTextMesh>().text = "^1$^0^2" + score + " in " + streak + " " + gamesWord + "^0";
 		}
 		else
 		{

@@ -18,7 +18,6 @@ public class keeperAnimationController : MonoBehaviour {
     public bool resetSchaum = false;
     public bool isDummy;
     int activeDealer;
-    static Dictionary<string, int> bnn;
 
     // Use this for initialization
     void Start() {
@@ -40,9 +39,8 @@ public class keeperAnimationController : MonoBehaviour {
     public void RaiseUndead() {
         if (!ObscuredPrefs.GetBool("energySave")) {
             keeper.gotoAndStop("evilstare");
-            MovieClip porok = null;
-            porok = keeper.getChildByName<MovieClip>("KEEPER_STARE");
-            porok.gotoAndPlay("raise");
+            MovieClip stareClip = keeper.getChildByName<MovieClip>("KEEPER_STARE");
+            stareClip.gotoAndPlay("raise");
         }
     }
     /// <summary>
@@ -52,16 +50,16 @@ public class keeperAnimationController : MonoBehaviour {
     public void PlayAnimation(string anim) {
         if (!ObscuredPrefs.GetBool("energySave")) {
             keeper.gotoAndStop(anim);
-            MovieClip a = null;
+            MovieClip clip = null;
             switch (anim) {
                 case "idle":
-                a = keeper.getChildByName<MovieClip>("KEEPER_IDLE");
+                clip = keeper.getChildByName<MovieClip>("KEEPER_IDLE");
                 break;
                 case "draw":
                 // Dealer 1 has no separate draw clip and plays a deal motion on the hand inside
                 // the idle clip instead.
                 if (activeDealer != 1) {
-                    a = keeper.getChildByName<MovieClip>("KEEPER_DRAW");
+                    clip = keeper.getChildByName<MovieClip>("KEEPER_DRAW");
                     // resetSchaum is a one-shot request, cleared so the effect restarts only on
                     // the next armed draw.
                     if (this.resetSchaum) {
@@ -70,8 +68,8 @@ public class keeperAnimationController : MonoBehaviour {
                         schaum.gotoAndPlay(1);
                     }
                 } else if (activeDealer == 1) {
-                    a = keeper.getChildByName<MovieClip>("KEEPER_IDLE");
-                    MovieClip keeperDeck = a.getChildByName<MovieClip>("KEEPER_DECK");
+                    clip = keeper.getChildByName<MovieClip>("KEEPER_IDLE");
+                    MovieClip keeperDeck = clip.getChildByName<MovieClip>("KEEPER_DECK");
 
                     MovieClip handContainer = keeperDeck.getChildByName<MovieClip>("A_HANDR");
                     MovieClip handR = handContainer.getChildByName<MovieClip>("A_HANDR");
@@ -82,27 +80,27 @@ public class keeperAnimationController : MonoBehaviour {
                 }
                 break;
                 case "shuffle":
-                a = keeper.getChildByName<MovieClip>("KEEPER_SHUFFLE");
+                clip = keeper.getChildByName<MovieClip>("KEEPER_SHUFFLE");
                 break;
                 case "shuffleStart":
-                a = keeper.getChildByName<MovieClip>("KEEPER_SHUFFLE");
+                clip = keeper.getChildByName<MovieClip>("KEEPER_SHUFFLE");
                 break;
                 case "evilstare":
-                a = keeper.getChildByName<MovieClip>("KEEPER_STARE");
+                clip = keeper.getChildByName<MovieClip>("KEEPER_STARE");
                 if (activeDealer == 0) {
                     StartCoroutine(CoShake());
                 }
                 break;
                 case "drink":
-                a = keeper.getChildByName<MovieClip>("KEEPER_DRINK");
+                clip = keeper.getChildByName<MovieClip>("KEEPER_DRINK");
                 if (activeDealer == 1 && ObscuredPrefs.GetBool("sound")) {
                     GameObject.Find("alchiJoyLoop").GetComponent<sharedAudio>().FadeOut();
                 }
                 break;
                 case "joy":
-                a = keeper.getChildByName<MovieClip>("KEEPER_JOY");
+                clip = keeper.getChildByName<MovieClip>("KEEPER_JOY");
                 if (activeDealer == 1) {
-                    MovieClip deckStack = a.getChildByName<MovieClip>("KEEPER_DECK");
+                    MovieClip deckStack = clip.getChildByName<MovieClip>("KEEPER_DECK");
                     deckStack.gotoAndPlay(1);
                     if (ObscuredPrefs.GetBool("sound")) {
                         GameObject.Find("alchiJoyLoop").GetComponent<sharedAudio>().FadeIn();
@@ -110,22 +108,22 @@ public class keeperAnimationController : MonoBehaviour {
                 }
                 break;
                 case "gnomi_refill":
-                a = keeper.getChildByName<MovieClip>("GNOMI_REFILL");
+                clip = keeper.getChildByName<MovieClip>("GNOMI_REFILL");
                 break;
             }
             // For dealers 0 and 2 the refill clip starts at frame 3 instead of frame 1.
-            if (activeDealer == 0 || activeDealer == 2) {
+            if (activeDealer == 0 || activeDealer == (int)Dealers.Raner) {
                 if (anim == "gnomi_refill") {
-                    a.gotoAndPlay(3);
+                    clip.gotoAndPlay(3);
                 } else {
-                    a.gotoAndPlay(1);
+                    clip.gotoAndPlay(1);
                 }
             } else {
-                a.gotoAndPlay(1);
+                clip.gotoAndPlay(1);
             }
             // cardStack is taken from whichever clip just played, so UpdateCardStack must follow
             // PlayAnimation.
-            cardStack = a.getChildByName<MovieClip>("KEEPER_DECK");
+            cardStack = clip.getChildByName<MovieClip>("KEEPER_DECK");
             // Only deal-style animations show the card pile; the others leave it untouched.
             if (anim != "evilstare" && anim != "drink" && anim != "joy" && anim != "gnomi_refill") {
                 if (anim != "shuffle" && anim != "shuffleStart") {

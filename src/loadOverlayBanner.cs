@@ -7,27 +7,27 @@ public class loadOverlayBanner : MonoBehaviour
 	/// </summary>
 	public static void displayLoadOverlayBanner()
 	{
-		GameObject loadOverlayObject =  Instantiate( Resources.Load( "loadOverlayBanner" ) ) as GameObject;
+		GameObject banner =  Instantiate( Resources.Load( "loadOverlayBanner" ) ) as GameObject;
 		
-		loadOverlayObject.transform.parent = GameObject.Find( "ScalerMain" ).transform;
-		loadOverlayObject.transform.localScale = new Vector3( 1, 1, 1 );
-		int x = 0;
-		int y = -2482;
-		loadOverlayObject.transform.localPosition = new Vector3( 0, x, 5 );
+		banner.transform.parent = GameObject.Find( "ScalerMain" ).transform;
+		banner.transform.localScale = new Vector3( 1, 1, 1 );
+		int startY = 0;
+		int targetY = -2482;
+		banner.transform.localPosition = new Vector3( 0, startY, 5 );
 		GameObject.Find( "Sound").GetComponent<audioController>().PlaySound( "menuAppear" );
-		iTween.MoveTo( loadOverlayObject, iTween.Hash( "y", y, "islocal", true, "easeType", "easeOutBounce", "time", 1f) );
+		iTween.MoveTo( banner, iTween.Hash( "y", targetY, "islocal", true, "easeType", "easeOutBounce", "time", 1f) );
 	}
 	
 	public static void hideLoadOverlayBanner()
 	{
 		// Finds the banner by its clone name, so only one banner should exist at a time.
-		GameObject loadOverlayObject = GameObject.Find( "loadOverlayBanner(Clone)" );
-		int x = 100;
-		int y = -2482;
-		loadOverlayObject.transform.localPosition = new Vector3( 0, y, -1 );
+		GameObject banner = GameObject.Find( "loadOverlayBanner(Clone)" );
+		int targetY = 100;
+		int startY = -2482;
+		banner.transform.localPosition = new Vector3( 0, startY, -1 );
 		// Moves from -2482 back up to y 100 over 0.5 s; removeOverlay destroys it once that time
 		// is up.
-		iTween.MoveTo( loadOverlayObject, iTween.Hash( "y", x, "islocal", true, "easeType", iTween.EaseType.easeOutQuad, "time", 0.5f) );
-		loadOverlayObject.GetComponent< removeOverlay >().RemoveOverlay();
+		iTween.MoveTo( banner, iTween.Hash( "y", targetY, "islocal", true, "easeType", iTween.EaseType.easeOutQuad, "time", 0.5f) );
+		banner.GetComponent< removeOverlay >().RemoveOverlay();
 	}
 }

@@ -18,30 +18,30 @@ public class moveHeartParticle : MonoBehaviour {
 
 	IEnumerator CoMove()
 	{
-		int neg = 1;
+		int direction = 1;
 		// The values run from 1 to 100, and 49 of them fall below 50, so the wiggle starts to the
 		// left slightly less than half the time.
 		if (Random.Range(1, 101) < 50)
 		{
-			neg = -1;
+			direction = -1;
 		}
 
 		StartCoroutine(CoScale());
 
 		// The sway is 50 to 99 units. The four legs go out, back, to the opposite side, and back,
 		// each taking time/4, so the heart ends where it started.
-		int with = Random.Range(50, 100);
+		int swayDistance = Random.Range(50, 100);
 
-		iTween.MoveTo(gameObject, iTween.Hash("x", gameObject.transform.localPosition.x + with * neg, "islocal", true, "easeType", iTween.EaseType.easeInOutQuad, "time", time / 4.0f));
+		iTween.MoveTo(gameObject, iTween.Hash("x", gameObject.transform.localPosition.x + swayDistance * direction, "islocal", true, "easeType", iTween.EaseType.easeInOutQuad, "time", time / 4.0f));
 		yield return new WaitForSeconds(time / 4.0f);
 
-		iTween.MoveTo(gameObject, iTween.Hash("x", gameObject.transform.localPosition.x - with * neg, "islocal", true, "easeType", iTween.EaseType.easeInOutQuad, "time", time / 4.0f));
+		iTween.MoveTo(gameObject, iTween.Hash("x", gameObject.transform.localPosition.x - swayDistance * direction, "islocal", true, "easeType", iTween.EaseType.easeInOutQuad, "time", time / 4.0f));
 		yield return new WaitForSeconds(time / 4.0f);
 
-		iTween.MoveTo(gameObject, iTween.Hash("x", gameObject.transform.localPosition.x - with * neg, "islocal", true, "easeType", iTween.EaseType.easeInOutQuad, "time", time / 4.0f));
+		iTween.MoveTo(gameObject, iTween.Hash("x", gameObject.transform.localPosition.x - swayDistance * direction, "islocal", true, "easeType", iTween.EaseType.easeInOutQuad, "time", time / 4.0f));
 		yield return new WaitForSeconds(time / 4.0f);
 
-		iTween.MoveTo(gameObject, iTween.Hash("x", gameObject.transform.localPosition.x + with * neg, "islocal", true, "easeType", iTween.EaseType.easeInOutQuad, "time", time / 4.0f));
+		iTween.MoveTo(gameObject, iTween.Hash("x", gameObject.transform.localPosition.x + swayDistance * direction, "islocal", true, "easeType", iTween.EaseType.easeInOutQuad, "time", time / 4.0f));
 	}
 
 	IEnumerator CoScale()

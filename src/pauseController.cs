@@ -31,10 +31,10 @@ public class pauseController : MonoBehaviour {
 		if(ObscuredPrefs.GetString("gameMode") == "normal"){
 			// Unlock list is comma separated; any entry of exactly "0" means a card is still
 			// locked. An empty stored string splits to one empty entry, which counts as completed.
-			var arrayString = ObscuredPrefs.GetString("specialCardUnlocked").Split (',').ToList ();
+			var unlockFlags = ObscuredPrefs.GetString("specialCardUnlocked").Split (',').ToList ();
 			var unlockCompleted = true;
 
-			foreach(var card in arrayString){
+			foreach(var card in unlockFlags){
 				if(card == "0"){
 					unlockCompleted = false;
 				}

@@ -111,7 +111,7 @@ public class playtestMenuController : MonoBehaviour {
 		}
 	} 
 	public void Done() {
-		if((bool)ObscuredPrefs.GetBool("music")) {
+		if(ObscuredPrefs.GetBool("music")) {
 			GameObject.Find("MusicGame").GetComponent<sharedAudio>().FadeTo(0.0f);
 		}
 		StartCoroutine(CoLoadSceneGame("BuilderBuilderScene"));

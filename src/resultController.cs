@@ -123,8 +123,8 @@ public class resultController : MonoBehaviour {
         yield return www;
 
         if (String.IsNullOrEmpty(www.error) ) {
-			int imgHeight = (int)www.texture.height;
-			int imgWidth = (int)www.texture.width;
+			int imgHeight = www.texture.height;
+			int imgWidth = www.texture.width;
 			string msg = String.Empty;
 			string platform = "iOS";
 			if(ObscuredPrefs.GetBool("isAmazon")) platform = "Amazon";
@@ -430,26 +430,26 @@ public class resultController : MonoBehaviour {
 					// The streak leaderboard value is the streak score followed by the game count
 					// padded to six digits. For example, 320 gold over 4 games gives 320000004, so
 					// a higher score ranks first and the game count breaks ties.
-					string String = String.Empty;
-					String += ObscuredPrefs.GetInt("streakScore").ToString();
-					if(ObscuredPrefs.GetInt("streak") < 10) String += "00000"+ObscuredPrefs.GetInt("streak");
-					else if(ObscuredPrefs.GetInt("streak") < 100) String += "0000"+ObscuredPrefs.GetInt("streak");
-					else if(ObscuredPrefs.GetInt("streak") < 1000) String += "000"+ObscuredPrefs.GetInt("streak");
-					else if(ObscuredPrefs.GetInt("streak") < 10000) String += "00"+ObscuredPrefs.GetInt("streak");
-					else if(ObscuredPrefs.GetInt("streak") < 100000) String += "0"+ObscuredPrefs.GetInt("streak");
-					else String += ObscuredPrefs.GetInt("streak");
+					string streakScoreString = String.Empty;
+					streakScoreString += ObscuredPrefs.GetInt("streakScore").ToString();
+					if(ObscuredPrefs.GetInt("streak") < 10) streakScoreString += "00000"+ObscuredPrefs.GetInt("streak");
+					else if(ObscuredPrefs.GetInt("streak") < 100) streakScoreString += "0000"+ObscuredPrefs.GetInt("streak");
+					else if(ObscuredPrefs.GetInt("streak") < 1000) streakScoreString += "000"+ObscuredPrefs.GetInt("streak");
+					else if(ObscuredPrefs.GetInt("streak") < 10000) streakScoreString += "00"+ObscuredPrefs.GetInt("streak");
+					else if(ObscuredPrefs.GetInt("streak") < 100000) streakScoreString += "0"+ObscuredPrefs.GetInt("streak");
+					else streakScoreString += ObscuredPrefs.GetInt("streak");
 
 					if(ObscuredPrefs.GetBool("isAmazon")) {
-						ObscuredPrefs.SetString("amazonLastStreakHighscore", String);
+						ObscuredPrefs.SetString("amazonLastStreakHighscore", streakScoreString);
 						ObscuredPrefs.SetBool("amazonLastStreakHighscoreSynched", false);
 					} else {
-						ObscuredPrefs.SetString("androidLastStreakHighscore", String);
+						ObscuredPrefs.SetString("androidLastStreakHighscore", streakScoreString);
 						ObscuredPrefs.SetBool("androidLastStreakHighscoreSynched", false);
 					}
 					ObscuredPrefs.Save();
 					// The string is parsed after it is saved, so the stored copy and the submitted
 					// value are always the same number.
-					newStreakHighscore = long.Parse(String);
+					newStreakHighscore = long.Parse(streakScoreString);
 
 					ReportStreakHighscoreToGameCenter();
 				} else {
@@ -556,22 +556,22 @@ public class resultController : MonoBehaviour {
 
 				// The first digit is the result flag written above: 1 shows the loss icon,
 				// anything else shows the win icon.
-				string scoreId = savedHighscores[i].ToString();
-				scoreId = scoreId[0].ToString();
-				if(int.Parse(scoreId) == 1) {
+				string resultDigit = savedHighscores[i].ToString();
+				resultDigit = resultDigit[0].ToString();
+				if(int.Parse(resultDigit) == 1) {
 					item.transform.FindChild("icon").GetComponent<tk2dSprite>().SetSprite("M");
 				} else {
 					item.transform.FindChild("icon").GetComponent<tk2dSprite>().SetSprite("H");
 				}
 				item.transform.FindChild("icon").GetComponent<tk2dSprite>().SortingOrder = nextLayer+2;
 
-				string goldId = savedHighscores[i].ToString();
-				goldId = goldId.Substring(1, 3);
-				int goldScore = int.Parse(goldId);
+				string goldDigits = savedHighscores[i].ToString();
+				goldDigits = goldDigits.Substring(1, 3);
+				int goldScore = int.Parse(goldDigits);
 				item.transform.FindChild("scoreText").GetComponent<tk2dTextMesh>().text = "$"+goldScore.ToString();
 				item.transform.FindChild("scoreText").GetComponent<tk2dTextMesh>().Commit();
 				item.transform.FindChild("scoreText").GetComponent<tk2dTextMesh>().SortingOrder = nextLayer+2;
-				string cardId = savedHighscores[i].ToString();
+				string packedScore = savedHighscores[i].ToString();
 
 				card1 = item.transform.FindChild("cardIcon0").gameObject;
 				card2 = item.transform.FindChild("cardIcon1").gameObject;
@@ -588,17 +588,17 @@ public class resultController : MonoBehaviour {
 				// These offsets assume the store flag is the same as when the entry was saved;
 				// otherwise the card fields would be read at the wrong width.
 				if(ObscuredPrefs.GetBool("isAmazon")) {
-					cardId1 = int.Parse(cardId.Substring(4, 2));
-					cardId2 = int.Parse(cardId.Substring(6, 2));
-					cardId3 = int.Parse(cardId.Substring(8, 2));
-					cardId4 = int.Parse(cardId.Substring(10, 2));
-					cardId5 = int.Parse(cardId.Substring(12, 2));
+					cardId1 = int.Parse(packedScore.Substring(4, 2));
+					cardId2 = int.Parse(packedScore.Substring(6, 2));
+					cardId3 = int.Parse(packedScore.Substring(8, 2));
+					cardId4 = int.Parse(packedScore.Substring(10, 2));
+					cardId5 = int.Parse(packedScore.Substring(12, 2));
 				} else {
-					cardId1 = int.Parse(cardId.Substring(4, 3));
-					cardId2 = int.Parse(cardId.Substring(7, 3));
-					cardId3 = int.Parse(cardId.Substring(10, 3));
-					cardId4 = int.Parse(cardId.Substring(13, 3));
-					cardId5 = int.Parse(cardId.Substring(16, 3));
+					cardId1 = int.Parse(packedScore.Substring(4, 3));
+					cardId2 = int.Parse(packedScore.Substring(7, 3));
+					cardId3 = int.Parse(packedScore.Substring(10, 3));
+					cardId4 = int.Parse(packedScore.Substring(13, 3));
+					cardId5 = int.Parse(packedScore.Substring(16, 3));
 				}
 				
 				card1.GetComponent<tk2dSprite>().SetSprite(specialCardTypes.cardTypes[cardId1]);
@@ -845,11 +845,11 @@ public class resultController : MonoBehaviour {
 		// The rating prompt appears after 30 runs unless the player has rated or declined.
 		// Choosing remind resets the counter, so the prompt returns after 30 more runs.
 		if(!ObscuredPrefs.GetBool("hasRated") && ObscuredPrefs.GetInt("rateCounter") >= 30) {
-			string packageName = "market://details?id=com.example.cardcrawl";
+			string rateUrl = "market://details?id=com.example.cardcrawl";
 			if(ObscuredPrefs.GetBool("isAmazon")) {
-				packageName = "http://www.amazon.com/gp/mas/dl/android/com.example.cardcrawl";
+				rateUrl = "http://www.amazon.com/gp/mas/dl/android/com.example.cardcrawl";
 			}
-			AndroidRateUsPopUp popup = AndroidRateUsPopUp.Create(LanguageManager.GetText("game.rate.title"), LanguageManager.GetText("game.rate.message"), packageName, LanguageManager.GetText("game.rate.rate"), LanguageManager.GetText("game.rate.remind"), LanguageManager.GetText("game.rate.decline"));
+			AndroidRateUsPopUp popup = AndroidRateUsPopUp.Create(LanguageManager.GetText("game.rate.title"), LanguageManager.GetText("game.rate.message"), rateUrl, LanguageManager.GetText("game.rate.rate"), LanguageManager.GetText("game.rate.remind"), LanguageManager.GetText("game.rate.decline"));
 		    popup.ActionComplete += onRatePopUpCloseAndroid;	
 		}
 	}

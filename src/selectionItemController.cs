@@ -236,10 +236,9 @@ public class selectionItemController : MonoBehaviour {
 	        WWW www = new WWW(url);
 	        yield return www;
 	        if (www.error == null) {
-	            string idString = www.text;
 	            // Whitespace, such as a trailing newline in the reply, is stripped before the ID
 	            // is stored.
-	            string newIdString = System.Text.RegularExpressions.Regex.Replace(idString, @"\s+", string.Empty);
+	            string newIdString = System.Text.RegularExpressions.Regex.Replace(www.text, @"\s+", string.Empty);
 	            ObscuredPrefs.SetString("ID", newIdString);
 	            ObscuredPrefs.SetBool("hasID", true);
 	            ObscuredPrefs.Save();

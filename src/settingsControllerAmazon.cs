@@ -42,33 +42,33 @@ public class settingsControllerAmazon : MonoBehaviour
 		btnTutorial.transform.FindChild("text").gameObject.GetComponent<tk2dTextMesh>().text = LanguageManager.GetText("settings.tutorial");
 		btnTutorial.transform.FindChild("text").gameObject.GetComponent<tk2dTextMesh>().Commit();		
 		
-		string text = string.Empty;
-		string text2 = string.Empty;
+		string soundText = string.Empty;
+		string musicText = string.Empty;
 		
 		// ObscuredPrefs.GetBool returns false for a missing key, so on a fresh install these
 		// labels read off until the flag is first saved.
 		if(CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetBool("sound"))
 		{
-			text = LanguageManager.GetText("settings.soundon");
+			soundText = LanguageManager.GetText("settings.soundon");
 		}
 		else
 		{
-			text = LanguageManager.GetText("settings.soundoff");
+			soundText = LanguageManager.GetText("settings.soundoff");
 		}
 		
 		if(CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetBool("music"))
 		{
-			text2 = LanguageManager.GetText("settings.musicon");
+			musicText = LanguageManager.GetText("settings.musicon");
 		}
 		else
 		{
-			text2 = LanguageManager.GetText("settings.musicoff");
+			musicText = LanguageManager.GetText("settings.musicoff");
 		}
 		
-		btnSound.transform.FindChild("text").gameObject.GetComponent<tk2dTextMesh>().text = text;
+		btnSound.transform.FindChild("text").gameObject.GetComponent<tk2dTextMesh>().text = soundText;
 		btnSound.transform.FindChild("text").gameObject.GetComponent<tk2dTextMesh>().Commit();
 		
-		btnMusic.transform.FindChild("text").gameObject.GetComponent<tk2dTextMesh>().text = text2;
+		btnMusic.transform.FindChild("text").gameObject.GetComponent<tk2dTextMesh>().text = musicText;
 		btnMusic.transform.FindChild("text").gameObject.GetComponent<tk2dTextMesh>().Commit();
 		
 		btnMoreGames.transform.FindChild("text").gameObject.GetComponent<tk2dTextMesh>().text = LanguageManager.GetText("settings.moregames");
@@ -363,12 +363,12 @@ public class settingsControllerAmazon : MonoBehaviour
 			
 			// Whitespace is stripped and then every non-ASCII-alphanumeric character is removed.
 			// For example, "Tom Äx-1" becomes "Tomx1".
-			string result = System.Text.RegularExpressions.Regex.Replace(usernameInput, @"\s+", "");
-			result = System.Text.RegularExpressions.Regex.Replace(result, @"[^0-9a-zA-Z]+", "");
+			string cleanName = System.Text.RegularExpressions.Regex.Replace(usernameInput, @"\s+", "");
+			cleanName = System.Text.RegularExpressions.Regex.Replace(cleanName, @"[^0-9a-zA-Z]+", "");
 			
-			print (result);
+			print (cleanName);
 			
-			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetString("username", result);
+			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetString("username", cleanName);
 			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.Save();
 			
 			StartCoroutine(CoRemoveUsernameMenu());			

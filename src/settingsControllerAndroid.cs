@@ -342,11 +342,11 @@ public class settingsControllerAndroid : MonoBehaviour
 		if(!string.IsNullOrEmpty(usernameInput))
 		{
 			print(usernameInput);
-			string s = Regex.Replace(usernameInput, @"\s+", string.Empty);
-			s = Regex.Replace(s, @"[^0-9a-zA-Z]+", string.Empty);
-			print(s);
+			string cleanName = Regex.Replace(usernameInput, @"\s+", string.Empty);
+			cleanName = Regex.Replace(cleanName, @"[^0-9a-zA-Z]+", string.Empty);
+			print(cleanName);
 			
-			ObscuredPrefs.SetString("username", s);
+			ObscuredPrefs.SetString("username", cleanName);
 			ObscuredPrefs.Save();
 			StartCoroutine(CoRemoveUsernameMenu());
 		}

@@ -843,7 +843,7 @@ public class shopController : MonoBehaviour
 		dragKey = false;
 	}
 	
-	IEnumerator CoMoveList(bool reset, string dir)
+	IEnumerator CoMoveList(bool reset, string moveDirection)
 	{
 		// The index is saved before the move starts, so reopening the shop returns to this card.
 		ObscuredPrefs.SetInt("activeItem", activeItem);
@@ -926,13 +926,12 @@ public class shopController : MonoBehaviour
 						// The key gets a small nudge in the swipe's direction, downward for a down
 						// swipe, to show that this card can be unlocked.
 						float kickDir = 15;
-						if (dir == "down")
+						if (moveDirection == "down")
 							kickDir = -15;
 					
 						iTween.PunchPosition(key, iTween.Hash("y", kickDir, "time", 0.5f));
 				
-						string particleTypeKey = "keyParticleRetina";
-						GameObject keyParticle = Instantiate(Resources.Load(particleTypeKey)) as GameObject;
+						GameObject keyParticle = Instantiate(Resources.Load("keyParticleRetina")) as GameObject;
 						keyParticle.transform.parent = GameObject.Find("Scaler").transform;
 						keyParticle.transform.localScale = new Vector3(1,1,1);
 						keyParticle.transform.position = key.transform.position;
@@ -987,13 +986,12 @@ public class shopController : MonoBehaviour
 						shopItems[activeItem].GetComponent<BoxCollider>().enabled = true;
 						
 						float kickDir = 15;
-						if (dir == "down")
+						if (moveDirection == "down")
 							kickDir = -15;
 						
 						iTween.PunchPosition(key, iTween.Hash("y", kickDir, "time", 0.5f));
 						
-						string particleTypeKey = "keyParticleRetina";
-						GameObject keyParticle = Instantiate(Resources.Load(particleTypeKey)) as GameObject;
+						GameObject keyParticle = Instantiate(Resources.Load("keyParticleRetina")) as GameObject;
 						keyParticle.transform.parent = GameObject.Find("Scaler").transform;
 						keyParticle.transform.localScale = new Vector3(1,1,1);
 						keyParticle.transform.position = key.transform.position;

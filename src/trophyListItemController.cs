@@ -21,7 +21,7 @@ public class trophyListItemController : MonoBehaviour {
 
 		string scoreString = score.LongScore.ToString();
 		// Removes any commas before slicing so digit positions line up.
-		string scoreStirngReplaced = scoreString.Replace (",", string.Empty);
+		string scoreDigits = scoreString.Replace (",", string.Empty);
 
 		//USER RANK
 		tk2dTextMesh userRank = transform.FindChild ("userRank").gameObject.GetComponent<tk2dTextMesh> ();
@@ -38,16 +38,16 @@ public class trophyListItemController : MonoBehaviour {
 		//GOLD SCORE
 		tk2dTextMesh userGold = transform.FindChild ("userGold").gameObject.GetComponent<tk2dTextMesh> ();
 		// Skip digit 0; gold at 1-3; five 3-digit card indexes follow at 4, 7, 10, 13 and 16.
-		int goldScore = int.Parse (scoreStirngReplaced.Substring (1, 3));
+		int goldScore = int.Parse (scoreDigits.Substring (1, 3));
 		userGold.text = (goldScore).ToString ();
 		userGold.Commit ();
 
 
-		transform.FindChild ("cardIcon1").gameObject.GetComponent<tk2dSprite>().SetSprite (specialCardTypes.cardTypes[int.Parse(scoreStirngReplaced.Substring (4, 3))]);
-		transform.FindChild ("cardIcon2").gameObject.GetComponent<tk2dSprite>().SetSprite (specialCardTypes.cardTypes[int.Parse(scoreStirngReplaced.Substring (7, 3))]);
-		transform.FindChild ("cardIcon3").gameObject.GetComponent<tk2dSprite>().SetSprite (specialCardTypes.cardTypes[int.Parse(scoreStirngReplaced.Substring (10, 3))]);
-		transform.FindChild ("cardIcon4").gameObject.GetComponent<tk2dSprite>().SetSprite (specialCardTypes.cardTypes[int.Parse(scoreStirngReplaced.Substring (13, 3))]);
-		transform.FindChild ("cardIcon5").gameObject.GetComponent<tk2dSprite>().SetSprite (specialCardTypes.cardTypes[int.Parse(scoreStirngReplaced.Substring (16, 3))]);
+		transform.FindChild ("cardIcon1").gameObject.GetComponent<tk2dSprite>().SetSprite (specialCardTypes.cardTypes[int.Parse(scoreDigits.Substring (4, 3))]);
+		transform.FindChild ("cardIcon2").gameObject.GetComponent<tk2dSprite>().SetSprite (specialCardTypes.cardTypes[int.Parse(scoreDigits.Substring (7, 3))]);
+		transform.FindChild ("cardIcon3").gameObject.GetComponent<tk2dSprite>().SetSprite (specialCardTypes.cardTypes[int.Parse(scoreDigits.Substring (10, 3))]);
+		transform.FindChild ("cardIcon4").gameObject.GetComponent<tk2dSprite>().SetSprite (specialCardTypes.cardTypes[int.Parse(scoreDigits.Substring (13, 3))]);
+		transform.FindChild ("cardIcon5").gameObject.GetComponent<tk2dSprite>().SetSprite (specialCardTypes.cardTypes[int.Parse(scoreDigits.Substring (16, 3))]);
 		
 		// remove user icon if it's not the local player
 		if (score.PlayerId != GameCenterManager.Player.Id) {
@@ -56,23 +56,23 @@ public class trophyListItemController : MonoBehaviour {
 
 		// remove challenge button + icon
 		if (isFriend){
-			GameObject shareButton = transform.FindChild ("challengeButton").gameObject;
-			GameObject shareButtonGraphic = transform.FindChild ("challengeButtonGraphic").gameObject;
+			GameObject challengeButton = transform.FindChild ("challengeButton").gameObject;
+			GameObject challengeButtonGraphic = transform.FindChild ("challengeButtonGraphic").gameObject;
 			if(score.PlayerId == GameCenterManager.Player.Id){
-				Destroy (shareButton);
-				Destroy (shareButtonGraphic);
+				Destroy (challengeButton);
+				Destroy (challengeButtonGraphic);
 			}else if(ObscuredPrefs.GetBool ("gamecenterScoreSubmitted")){
 				// The button stays unclickable until leaderboard info arrives and Setup runs; on a
 				// failed load it stays disabled.
-				shareButton.GetComponent<BoxCollider>().enabled = false;
+				challengeButton.GetComponent<BoxCollider>().enabled = false;
 				print ("request leader board info");
 				// Subscribe before loading so a fast reply is not missed; the handler unsubscribes
 				// itself.
 				GameCenterManager.OnLeadrboardInfoLoaded += OnLeadrboardInfoLoaded;
 				GameCenterManager.LoadLeaderboardInfo(selectedLeaderBoard);
 			}else{
-				Destroy (shareButton);
-				Destroy (shareButtonGraphic);
+				Destroy (challengeButton);
+				Destroy (challengeButtonGraphic);
 			}
 		}
 		
@@ -90,19 +90,19 @@ public class trophyListItemController : MonoBehaviour {
 			print ("get info");
 			// Uses the local player's own all-time global score, not this row's, as the challenge
 			// payload.
-			GK_Score score = result.Leaderboard.GetCurrentPlayerScore (GK_TimeSpan.ALL_TIME, GK_CollectionType.GLOBAL);
-			string realScoreString = score.LongScore.ToString();
+			GK_Score localPlayerScore = result.Leaderboard.GetCurrentPlayerScore (GK_TimeSpan.ALL_TIME, GK_CollectionType.GLOBAL);
+			string realScoreString = localPlayerScore.LongScore.ToString();
 			print (realScoreString);
-			print (score.Player.Alias);
+			print (localPlayerScore.Player.Alias);
 			
-			GameObject shareButton = transform.FindChild ("challengeButton").gameObject;
+			GameObject challengeButton = transform.FindChild ("challengeButton").gameObject;
 			
-			shareButton.GetComponent<challengeButtonController>().playerId = score.PlayerId;
-			shareButton.GetComponent<challengeButtonController>().leaderboardId = selectedLeaderBoard;
+			challengeButton.GetComponent<challengeButtonController>().playerId = localPlayerScore.PlayerId;
+			challengeButton.GetComponent<challengeButtonController>().leaderboardId = selectedLeaderBoard;
 			// Decoded with the same layout as Display: gold at 1-3, card indexes in 3-digit slices
 			// from 4.
-			shareButton.GetComponent<challengeButtonController>().score = int.Parse (realScoreString.Substring (1, 3));
-			shareButton.GetComponent<challengeButtonController>().cards = new string[]{
+			challengeButton.GetComponent<challengeButtonController>().score = int.Parse (realScoreString.Substring (1, 3));
+			challengeButton.GetComponent<challengeButtonController>().cards = new string[]{
 				LanguageManager.GetText ("cardtype." + specialCardTypes.cardTypes[int.Parse(realScoreString.Substring (4, 3))]),
 				LanguageManager.GetText ("cardtype." + specialCardTypes.cardTypes[int.Parse(realScoreString.Substring (7, 3))]),
 				LanguageManager.GetText ("cardtype." + specialCardTypes.cardTypes[int.Parse(realScoreString.Substring (10, 3))]),
@@ -111,12 +111,12 @@ public class trophyListItemController : MonoBehaviour {
 			};
 			// Any leaderboard id other than goldNormalMode is treated as not normal.
 			if(selectedLeaderBoard == "goldNormalMode"){
-				shareButton.GetComponent<challengeButtonController>().isNormal = true;
+				challengeButton.GetComponent<challengeButtonController>().isNormal = true;
 			}else{
-				shareButton.GetComponent<challengeButtonController>().isNormal = false;
+				challengeButton.GetComponent<challengeButtonController>().isNormal = false;
 			}
 			
-			shareButton.GetComponent<challengeButtonController>().Setup ();
+			challengeButton.GetComponent<challengeButtonController>().Setup ();
 		}
 	}
 	
@@ -139,9 +139,8 @@ public class trophyListItemController : MonoBehaviour {
 		}
 		
 		tk2dTextMesh userName = transform.FindChild ("userName").gameObject.GetComponent<tk2dTextMesh> ();
-		string gecklName = player.Alias;
-		string geckl = Regex.Replace(gecklName, @"[^0-9a-zA-Z\s]+", string.Empty);
-		userName.text = geckl;
+		string cleanName = Regex.Replace(player.Alias, @"[^0-9a-zA-Z\s]+", string.Empty);
+		userName.text = cleanName;
 		userName.Commit ();
 		
 	}

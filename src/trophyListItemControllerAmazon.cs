@@ -71,13 +71,13 @@ public class trophyListItemControllerAmazon : MonoBehaviour {
 	/// On error or when the row is not the local player the user icon is destroyed; it stays only
 	/// for a confirmed match.
 	/// </summary>
-	void HandleRequestLocalPlayerCompleted (AGSRequestPlayerResponse obj) {
+	void HandleRequestLocalPlayerCompleted (AGSRequestPlayerResponse response) {
 		AGSPlayerClient.RequestLocalPlayerCompleted -= HandleRequestLocalPlayerCompleted;
 		
-		if(obj.IsError()) {
+		if(response.IsError()) {
 			Destroy (transform.FindChild ("userIcon").gameObject);
 		} else {
-			if (score.player.playerId != obj.player.playerId) {
+			if (score.player.playerId != response.player.playerId) {
 				Destroy (transform.FindChild ("userIcon").gameObject);
 			}
 		}
@@ -100,11 +100,10 @@ public class trophyListItemControllerAmazon : MonoBehaviour {
 		}
 		
 		tk2dTextMesh userName = transform.FindChild ("userName").gameObject.GetComponent<tk2dTextMesh> ();
-		string gecklName = player.alias;
 		// Strips every character except ASCII letters, digits and whitespace, so a name made only
 		// of other characters shows empty.
-		string geckl = Regex.Replace(gecklName, @"[^0-9a-zA-Z\s]+", string.Empty);
-		userName.text = geckl;
+		string cleanName = Regex.Replace(player.alias, @"[^0-9a-zA-Z\s]+", string.Empty);
+		userName.text = cleanName;
 		userName.Commit ();
 		
 	}

@@ -61,8 +61,8 @@ public class trophyListItemControllerAndroid : MonoBehaviour {
 		if (isFriend){
 			// Only the button is hidden here; a challengeButtonGraphic child, if present, stays
 			// visible.
-			GameObject shareButton = transform.FindChild ("challengeButton").gameObject;
-			shareButton.SetActive (false);
+			GameObject challengeButton = transform.FindChild ("challengeButton").gameObject;
+			challengeButton.SetActive (false);
 		}
 		
 		
@@ -87,9 +87,8 @@ public class trophyListItemControllerAndroid : MonoBehaviour {
 		}
 		
 		tk2dTextMesh userName = transform.FindChild ("userName").gameObject.GetComponent<tk2dTextMesh> ();
-		string gecklName = player.name;
-		string geckl = Regex.Replace(gecklName, @"[^0-9a-zA-Z\s]+", string.Empty);
-		userName.text = geckl;
+		string cleanName = Regex.Replace(player.name, @"[^0-9a-zA-Z\s]+", string.Empty);
+		userName.text = cleanName;
 		userName.Commit ();
 		
 	}

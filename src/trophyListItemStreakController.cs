@@ -20,8 +20,8 @@ public class trophyListItemStreakController : MonoBehaviour {
 		player = GameCenterManager.GetPlayerById (score.PlayerId);
 		print (player);
 		string scoreString = score.LongScore.ToString();
-		string scoreStirngReplaced = scoreString.Replace (",", string.Empty);
-		print (scoreStirngReplaced);
+		string scoreDigits = scoreString.Replace (",", string.Empty);
+		print (scoreDigits);
 
 		//USER RANK
 		tk2dTextMesh userRank = transform.FindChild ("userRank").gameObject.GetComponent<tk2dTextMesh> ();
@@ -37,19 +37,19 @@ public class trophyListItemStreakController : MonoBehaviour {
 
 		//GOLD SCORE
 		tk2dTextMesh userGold = transform.FindChild ("userGold").gameObject.GetComponent<tk2dTextMesh> ();
-		string goldScoreString = scoreStirngReplaced;
+		string goldScoreString = scoreDigits;
 		// Strips the six game-count digits; 1500000004 gives gold 1500 and 4 games.
 		for(int i = 0; i < 6; i++){
 			goldScoreString = goldScoreString.Remove(goldScoreString.Length-1);
 		}
 		int goldScore = int.Parse (goldScoreString);
-		int pairs = int.Parse(scoreStirngReplaced.Substring (scoreStirngReplaced.Length - 6, 6));
+		int streakGames = int.Parse(scoreDigits.Substring (scoreDigits.Length - 6, 6));
 		string games = LanguageManager.GetText("result.game");
 		// Singular text for zero and one, plural above.
-		if (pairs > 1){
+		if (streakGames > 1){
 			games = LanguageManager.GetText ("result.games");
 		}
-		userGold.text = "$" + (goldScore).ToString () + " in " + (pairs).ToString () + " " + games;
+		userGold.text = "$" + (goldScore).ToString () + " in " + (streakGames).ToString () + " " + games;
 		userGold.Commit ();
 
 		// remove user icon if it's not the local player
@@ -76,9 +76,8 @@ public class trophyListItemStreakController : MonoBehaviour {
 		}
 		
 		tk2dTextMesh userName = transform.FindChild ("userName").gameObject.GetComponent<tk2dTextMesh> ();
-		string gecklName = player.Alias;
-		string geckl = System.Text.RegularExpressions.Regex.Replace(gecklName, @"[^0-9a-zA-Z\s]+", string.Empty);
-		userName.text = geckl;
+		string cleanName = System.Text.RegularExpressions.Regex.Replace(player.Alias, @"[^0-9a-zA-Z\s]+", string.Empty);
+		userName.text = cleanName;
 		userName.Commit ();
 		
 	}

@@ -41,13 +41,13 @@ public class trophyListItemStreakControllerAmazon : MonoBehaviour {
 			goldScoreString = goldScoreString.Remove(goldScoreString.Length-1);
 		}
 		int goldScore = int.Parse (goldScoreString);
-		int pairs = int.Parse(scoreString.Substring (scoreString.Length - 6, 6));
+		int streakGames = int.Parse(scoreString.Substring (scoreString.Length - 6, 6));
 		string games = LanguageManager.GetText("result.game");
 		// Uses the plural text only above one, so zero games reads as singular.
-		if (pairs > 1){
+		if (streakGames > 1){
 			games = LanguageManager.GetText ("result.games");
 		}
-		userGold.text = "$" + (goldScore).ToString () + " in " + (pairs).ToString () + " " + games;
+		userGold.text = "$" + (goldScore).ToString () + " in " + (streakGames).ToString () + " " + games;
 		userGold.Commit ();
 		
 		// remove user icon if it's not the local player
@@ -63,13 +63,13 @@ public class trophyListItemStreakControllerAmazon : MonoBehaviour {
 	}
 	
 
-	void HandleRequestLocalPlayerCompleted (AGSRequestPlayerResponse obj) {
+	void HandleRequestLocalPlayerCompleted (AGSRequestPlayerResponse response) {
 		AGSPlayerClient.RequestLocalPlayerCompleted -= HandleRequestLocalPlayerCompleted;
 		
-		if(obj.IsError()) {
+		if(response.IsError()) {
 			Destroy (transform.FindChild ("userIcon").gameObject);
 		} else {
-			if (score.player.playerId != obj.player.playerId) {
+			if (score.player.playerId != response.player.playerId) {
 				Destroy (transform.FindChild ("userIcon").gameObject);
 			}
 		}
@@ -87,9 +87,8 @@ public class trophyListItemStreakControllerAmazon : MonoBehaviour {
 		}
 		
 		tk2dTextMesh userName = transform.FindChild ("userName").gameObject.GetComponent<tk2dTextMesh> ();
-		string gecklName = player.alias;
-		string geckl = Regex.Replace(gecklName, @"[^0-9a-zA-Z\s]+", string.Empty);
-		userName.text = geckl;
+		string cleanName = Regex.Replace(player.alias, @"[^0-9a-zA-Z\s]+", string.Empty);
+		userName.text = cleanName;
 		userName.Commit ();
 		
 		

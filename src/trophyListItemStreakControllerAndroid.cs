@@ -44,13 +44,13 @@ public class trophyListItemStreakControllerAndroid : MonoBehaviour {
 			goldScoreString = goldScoreString.Remove(goldScoreString.Length-1);
 		}
 		int goldScore = int.Parse (goldScoreString);
-		int pairs = int.Parse(scoreString.Substring (scoreString.Length - 6, 6));
+		int streakGames = int.Parse(scoreString.Substring (scoreString.Length - 6, 6));
 		string games = LanguageManager.GetText("result.game");
 		// Plural only above one; zero reads as singular.
-		if (pairs > 1){
+		if (streakGames > 1){
 			games = LanguageManager.GetText ("result.games");
 		}
-		userGold.text = "$" + (goldScore).ToString () + " in " + (pairs).ToString () + " " + games;
+		userGold.text = "$" + (goldScore).ToString () + " in " + (streakGames).ToString () + " " + games;
 		userGold.Commit ();
 		
 		// remove user icon if it's not the local player
@@ -79,9 +79,8 @@ public class trophyListItemStreakControllerAndroid : MonoBehaviour {
 		}
 		
 		tk2dTextMesh userName = transform.FindChild ("userName").gameObject.GetComponent<tk2dTextMesh> ();
-		string gecklName = player.name;
-		string geckl = Regex.Replace(gecklName, @"[^0-9a-zA-Z\s]+", string.Empty);
-		userName.text = geckl;
+		string cleanName = Regex.Replace(player.name, @"[^0-9a-zA-Z\s]+", string.Empty);
+		userName.text = cleanName;
 		userName.Commit ();
 		
 	}
