@@ -1,7 +1,6 @@
 /// <summary>
 /// The dealers by their index in "unlockedDealers" and gameController.activeDealer. Raner, the
-/// undead dealer of rope and bone sounds, is dealer 2 (resultController compares the same place
-/// with 2).
+/// undead dealer of rope and bone sounds, is dealer 2.
 /// </summary>
 public enum Dealers {
 	Raner = 2

@@ -770,7 +770,7 @@ public partial class gameController : MonoBehaviour {
 					playCards [i] = card;
 
 					audioPlayer.PlaySounds (new string[]{"cardHoerniPlay1", "cardHoerniPlay2", "cardHoerniPlay3", "cardHoerniPlay4"});
-					if (activeDealer == 2) {
+					if (activeDealer == (int)Dealers.Raner) {
 						audioPlayer.PlaySounds (new string[]{"undeadRope0", "undeadRope1", "undeadRope2", "undeadRope3"});
 						audioPlayer.PlaySounds (new string[]{"undeadBone0", "undeadBone1", "undeadBone2", "undeadBone3"});
 					}

@@ -739,7 +739,7 @@ public class resultController : MonoBehaviour {
 	IEnumerator CoRetry() {
 		GC.canTap = false;
 		// Winning with dealer 2 plays the undead-raise step before the book slides away.
-		if(result == "win" && GC.activeDealer == 2) {
+		if(result == "win" && GC.activeDealer == (int)Dealers.Raner) {
 			GC.keeper.RaiseUndead();
 			GameObject.Find("Sound").GetComponent<audioController>().PlaySound("undeadRaise");
 		}
