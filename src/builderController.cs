@@ -817,8 +817,7 @@ public class builderController : MonoBehaviour
 					}
 					
 					// Each category entry is a one-element list holding "amount", "value" and
-					// "cards", all stored as strings. This loop
-					// reads whichever category cardsKey selects.
+					// "cards", all stored as strings. This loop reads whichever category cardsKey selects.
 					List<object> categoryEntries = (List<object>)draftDict[cardsKey];
 					
 					foreach(object categoryEntry in categoryEntries)
